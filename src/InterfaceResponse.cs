@@ -751,7 +751,7 @@ public class InterfaceResponse : MonoBehaviour
                     {
                         int thaco = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveThaco;
 
-                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco - 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac);
+                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac);
                         if (hitResult.hit)
                         {
                             int damage = 0;
@@ -943,8 +943,7 @@ public class InterfaceResponse : MonoBehaviour
                         SoundManager.PlaySFX("Negative", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                     }
                 }
-
-                if (Party.Instance.Inventory[Player.Instance.ActiveItemIndex].Caption == "Potion Of Mana")
+                else if (Party.Instance.Inventory[Player.Instance.ActiveItemIndex].Caption == "Potion Of Mana")
                 {
                     if (Party.Instance.Characters[_characterSheetIndex].MpRemaining < Party.Instance.Characters[_characterSheetIndex].EffectiveMpTotal)
                     {

@@ -49,7 +49,7 @@ public class Location : MonoBehaviour
 	/// Calls CallAction on every Recordable whose GlobalId matches a trimmed target id; an empty
 	/// list skips the delay and does nothing.
 	/// </summary>
-	public IEnumerator ActionTargets(System.Collections.Generic.List<string> targetsList, float delay)
+	public IEnumerator ActionTargets(System.Collections.Generic.List<string> targetsList, float delay = 0f)
 	{
 		if (targetsList.Count > 0)
 		{
@@ -81,7 +81,7 @@ public class Location : MonoBehaviour
 		yield return 0;
 	}
 	
-	public IEnumerator DeactivateTargets(System.Collections.Generic.List<string> targetsList, float delay)
+	public IEnumerator DeactivateTargets(System.Collections.Generic.List<string> targetsList, float delay = 0f)
 	{
 		if (targetsList.Count > 0)
 		{
@@ -148,7 +148,7 @@ public class Location : MonoBehaviour
 		SaveLoad.Instance.SaveString(Caption + ":itemDatabase", _itemsSeriesString, string.Empty);
 	}
 
-	public void ShowNarration(string narration, bool isTutorial)
+	public void ShowNarration(string narration, bool isTutorial = false)
 	{
 		SoundManager.PlaySFX("Narration", false, 0f, 1f, 1f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0f, 1f);
 		if (narration.Contains("|"))

@@ -458,7 +458,7 @@ public class Monster : MonoBehaviour
         LoseHP(500, "Falling", false, false, false, false);
     }
 
-    public void LoseHP(float amount, string cause, bool isSpell, bool withAnimation, bool withBlood, bool isBackstab, bool isCritical = false)
+    public void LoseHP(float amount, string cause, bool isSpell = false, bool withAnimation = false, bool withBlood = false, bool isBackstab = false, bool isCritical = false)
     {
         if (!_isDead)
         {
@@ -514,7 +514,7 @@ public class Monster : MonoBehaviour
                 {
                     if (isCritical)
                     {
-                        Location.Instance.Feedback.Add("[" + Global.Instance.ColorPrimary + "]" + cause + "[-] inflicted [" + Global.Instance.ColorNegative + "]" + (roll <= MagicResistance && isSpell ? Mathf.CeilToInt(damage / 2f) : damage) + "[-] [" + Global.Instance.ColorSecondary + "]Critial Backstab[-] damage on [" + Global.Instance.ColorSecondary + "]" + Caption + "[-]!");
+                        Location.Instance.Feedback.Add("[" + Global.Instance.ColorPrimary + "]" + cause + "[-] inflicted [" + Global.Instance.ColorNegative + "]" + (roll <= MagicResistance && isSpell ? Mathf.CeilToInt(damage / 2f) : damage) + "[-] [" + Global.Instance.ColorSecondary + "]Critical Backstab[-] damage on [" + Global.Instance.ColorSecondary + "]" + Caption + "[-]!");
                     }
                     else
                     {
