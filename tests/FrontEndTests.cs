@@ -23,4 +23,27 @@ public class FrontEndTests : GameTest
         Assert.True(Saw("Scene loaded: PartyBuilder"), string.Join("\n", Printed));
         Assert.Empty(Engine.Errors);
     }
+
+    [Fact]
+    public void MenuShowsTheServersMessageAndKeepsItAfterwards()
+    {
+        UseServer();
+        Play("wait 7", "show LabelLiveInfo");
+        Assert.True(Saw("LabelLiveInfo: \"Welcome back"));
+        Engine.ServerUrl = null;
+        Printed.Clear();
+        Play("click ButtonCredits", "wait 1", "click ButtonPrevious", "wait 1", "show LabelLiveInfo");
+        Assert.True(Saw("Scene loaded: Credits"));
+        Assert.True(Saw("LabelLiveInfo: \"Welcome back"));
+    }
+
+    [Fact]
+    public void PublisherLinkPrintsItsAddressAndQuitEndsTheProgram()
+    {
+        Play("wait 7", "click ButtonLorriTec", "wait 1");
+        Assert.True(Saw("Open URL: http://www.publisher.example/"));
+        Assert.False(Engine.QuitRequested);
+        Play("click ButtonQuitGame", "wait 1");
+        Assert.True(Engine.QuitRequested);
+    }
 }

@@ -33,6 +33,38 @@ public abstract class GameTest : IDisposable
         foreach (string line in lines) Host.Execute(line);
     }
 
+    /// <summary>From the splash to the party builder.</summary>
+    protected static readonly string[] ToPartyBuilder = { "wait 7", "click ButtonNewGame", "wait 0.5" };
+
+    /// <summary>A Mage, a Fighter, a Rogue and a female Fighter, then Begin Game and the story, to location "0".</summary>
+    protected static readonly string[] ToLocation =
+    {
+        "wait 7", "click ButtonNewGame", "wait 0.5",
+        "toggle ToggleProfessionMage", "type TextCharacterName Alda", "click ButtonCharacter0",
+        "toggle ToggleProfessionFighter", "click ButtonCharacter1",
+        "toggle ToggleProfessionRogue", "click ButtonCharacter2",
+        "toggle ToggleProfessionFighter", "toggle ToggleGenderFemale", "click ButtonCharacter3",
+        "click ButtonBeginGame", "wait 0.5", "click ButtonNext", "wait 7"
+    };
+
+    /// <summary>Starts the game's server stand-in once, on a free port of this machine, and points the game at it.</summary>
+    protected static void UseServer()
+    {
+        if (_serverUrl == null)
+        {
+            var probe = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            probe.Start();
+            string port = ((System.Net.IPEndPoint)probe.LocalEndpoint).Port.ToString();
+            probe.Stop();
+            new System.Threading.Thread(() => Server.Main(new[] { "--port", port })) { IsBackground = true }.Start();
+            System.Threading.Thread.Sleep(500);
+            _serverUrl = "http://127.0.0.1:" + port;
+        }
+        Engine.ServerUrl = _serverUrl;
+    }
+
+    private static string _serverUrl;
+
     protected bool Saw(string text) => Printed.Any(line => line.Contains(text));
 
     public void Dispose()

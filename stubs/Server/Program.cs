@@ -10,9 +10,9 @@ using System.Linq;
 using System.Net;
 using System.Text;
 
-static class Server
+public static class Server
 {
-    static void Main(string[] args)
+    public static void Main(string[] args)
     {
         string port = "8085";
         string motd = Path.Combine(AppContext.BaseDirectory, "motd.txt");
