@@ -49,10 +49,13 @@ public static class Host
                 Input.Press(rest);
                 break;
             case "hold":
-                Input.Hold(rest);
-                break;
             case "release":
-                Input.Release(rest);
+                // An on-screen button held down (NGUI press and release), else an Input button.
+                GameObject pressed = GameObject.Find(rest);
+                UIEventTrigger held = pressed != null ? pressed.GetComponent<UIEventTrigger>() : null;
+                if (held != null) EventDelegate.Execute(command == "hold" ? held.onPress : held.onRelease);
+                else if (command == "hold") Input.Hold(rest);
+                else Input.Release(rest);
                 break;
             case "show":
                 Show(rest);

@@ -47,6 +47,17 @@ public abstract class GameTest : IDisposable
         "click ButtonBeginGame", "wait 0.5", "click ButtonNext", "wait 7"
     };
 
+    /// <summary>
+    /// Makes the party as ToLocation does, then has the story open the given level (one the tests
+    /// bring) through Global's debug level, at spawn point 1 facing north.
+    /// </summary>
+    protected void Arrive(string scene)
+    {
+        Play(ToLocation.Take(ToLocation.Length - 2).ToArray());
+        Global.Instance.DebugLevel = scene;
+        Play("click ButtonNext", "wait 7");
+    }
+
     /// <summary>Starts the game's server stand-in once, on a free port of this machine, and points the game at it.</summary>
     protected static void UseServer()
     {
