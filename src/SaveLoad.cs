@@ -44,11 +44,12 @@ public class SaveLoad : MonoBehaviour
     public string CurrentSaveGuid { get; set; } = string.Empty;
 
     /// <summary>
-    /// Caption of the loaded slot, or empty once that slot is gone. The save dialog refuses this name.
+    /// Caption of the loaded slot; null for a new game, so that an empty name is not refused as
+    /// the active save. The save dialog refuses this name.
     /// </summary>
     public string CurrentLoadName
     {
-        get { return GetCaptionOfEntry(CurrentSaveGuid); }
+        get { return CurrentSaveGuid.Length > 0 ? GetCaptionOfEntry(CurrentSaveGuid) : null; }
     }
 
     /// <summary>
@@ -193,12 +194,8 @@ public class SaveLoad : MonoBehaviour
         return _autoSaveMarker;
     }
 
-    /// <summary>
-    /// Only an entry of the list is deleted, so an id can never remove another PlayerPrefs key.
-    /// </summary>
     public void DeleteGame(string id)
     {
-        ReadSaveGameEntries();
         SaveGame entry = _saveGames.Find(x => x.Id == id);
         if (entry != null)
         {
@@ -210,9 +207,9 @@ public class SaveLoad : MonoBehaviour
 
     /// <summary>
     /// Gathers the scene into the working state, then writes it with the party and the conditional
-    /// triggers into a slot. A manual save overwrites the row picked in the save dialog (or a row of
-    /// the same caption) and deletes every AutoSave; an autosave always takes a new slot and only the
-    /// newest Global.MaximumAutoSaveGames autosaves are kept. The loaded slot is never overwritten.
+    /// triggers into a slot. A manual save overwrites the row picked in the save dialog and deletes
+    /// every AutoSave; an autosave always takes a new slot and only the newest
+    /// Global.MaximumAutoSaveGames autosaves are kept.
     /// </summary>
     public void ExecuteSaveGame(string caption)
     {
@@ -231,19 +228,12 @@ public class SaveLoad : MonoBehaviour
             Player.Instance.Save();
         }
 
-        // PlayerPrefs is the master copy of the list, so a session that skipped the menu keeps
-        // the saves made before it.
-        ReadSaveGameEntries();
         bool isAutoSave = caption.Contains(_autoSaveMarker);
         SaveGame target = null;
         if (!isAutoSave)
         {
             string picked = InterfaceResponse.Instance != null ? InterfaceResponse.Instance.SelectedSaveGameEntry : string.Empty;
-            target = _saveGames.Find(x => x.Id == picked && x.Id != CurrentSaveGuid);
-            if (target == null)
-            {
-                target = _saveGames.Find(x => x.Caption == caption && x.Id != CurrentSaveGuid);
-            }
+            target = _saveGames.Find(x => x.Id == picked);
             // The pick is used once; the dialog does not clear it when it closes.
             if (InterfaceResponse.Instance != null)
             {
@@ -257,15 +247,7 @@ public class SaveLoad : MonoBehaviour
         string id = target != null ? target.Id : Guid.NewGuid().ToString();
         _saveGames.RemoveAll(x => x.Id == id);
 
-        // Ages only grow, so two saves in the same instant still sort in the order they were made.
         double age = (DateTime.UtcNow - new DateTime(1970, 1, 1)).TotalSeconds;
-        foreach (SaveGame saveGame in _saveGames)
-        {
-            if (saveGame.Age >= age)
-            {
-                age = saveGame.Age + 0.001;
-            }
-        }
         _saveGames.Add(new SaveGame { Id = id, Caption = caption, Age = age, Playtime = Party.Instance.GetPlaytimeAsString() });
         PlayerPrefs.SetString(id, WriteSlot());
 
@@ -286,10 +268,6 @@ public class SaveLoad : MonoBehaviour
     /// </summary>
     public void ExecuteLoadGame(string id)
     {
-        if (!PlayerPrefs.HasKey(id))
-        {
-            return;
-        }
         ReadSlot(PlayerPrefs.GetString(id, string.Empty));
         CurrentSaveGuid = id;
         Global.Instance.LoadLocation(LoadString("PlayerLocation"), 0, LoadString("PlayerFacing"), false);

@@ -112,6 +112,8 @@ namespace UnityEngine
             Resources.ClearCache();
             Input.ResetState();
             Screen.ResetState();
+            SoundManager.MuteMusic(false);
+            SoundManager.MuteSFX(false);
             PlayerPrefs.Reload();
             QuitRequested = false;
             Errors.Clear();
