@@ -61,7 +61,15 @@ public static class Host
                 Show(rest);
                 return;
             default:
-                if (!Widget(command, rest)) Engine.Output("Unknown command: " + line);
+                // A handler that throws is logged and the frame goes on, as the engine does.
+                try
+                {
+                    if (!Widget(command, rest)) Engine.Output("Unknown command: " + line);
+                }
+                catch (Exception e)
+                {
+                    Engine.Report(e is System.Reflection.TargetInvocationException && e.InnerException != null ? e.InnerException : e);
+                }
                 break;
         }
         Engine.Frame();

@@ -272,7 +272,7 @@ namespace UnityEngine
             }
         }
 
-        internal static void Report(Exception e)
+        public static void Report(Exception e)
         {
             Errors.Add(e);
             Console.Error.WriteLine(e);
