@@ -43,6 +43,12 @@ public class PushButtonTimed : MonoBehaviour
 	{
 		_isDeactivated = !_isDeactivated;
 	}
+	
+	public void Save ()
+	{
+		if (_isDeactivated)
+			SaveLoad.Instance.SaveBool(string.Format("{0}{1}", MyRecordable.GlobalId, ":_isDeactivated"), _isDeactivated, string.Empty);
+	}
 
 	//  Messages
 	void Awake ()
@@ -124,7 +130,7 @@ public class PushButtonTimed : MonoBehaviour
 	
 	void Start ()
 	{
-		// This class has no Save, so this key is only ever written elsewhere.
+		// Key must match the one written by Save, GlobalId plus ":_isDeactivated".
 		if (SaveLoad.Instance.KeyExistsBool(MyRecordable.GlobalId + ":_isDeactivated"))
 			_isDeactivated = SaveLoad.Instance.LoadBool(MyRecordable.GlobalId + ":_isDeactivated");
 		else

@@ -1,5 +1,6 @@
 // Stand-in for the Unity engine: GameObject (components, activation, Find, SendMessage/BroadcastMessage).
 using System;
+using System.Reflection;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -94,6 +95,11 @@ namespace UnityEngine
         {
             if (componentType == typeof(Transform)) return _transform;
             var c = (Component)Activator.CreateInstance(componentType, true);
+            // Unity's serializer gives a serialized string field "" rather than null.
+            foreach (FieldInfo f in componentType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (f.FieldType == typeof(string) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)) && f.GetValue(c) == null) f.SetValue(c, "");
+            }
             c.gameObjectField = this;
             components.Add(c);
             if (c is MonoBehaviour mb) Engine.behaviours.Add(mb);
