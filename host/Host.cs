@@ -99,15 +99,16 @@ public static class Host
             Engine.Output("No active object: " + name);
             return true;
         }
+        // A disabled button takes no click and no drop (NGUI turns its collider off).
+        UIButton button = target != null ? target.GetComponent<UIButton>() : null;
+        if (button != null && !button.isEnabled && (command == "click" || command == "drop"))
+        {
+            Engine.Output(name + " is disabled");
+            return true;
+        }
         switch (command)
         {
             case "click":
-                UIButton button = target.GetComponent<UIButton>();
-                if (button != null && !button.isEnabled)
-                {
-                    Engine.Output(name + " is disabled");
-                    return true;
-                }
                 bool isDouble = _lastClicked == target && Time.time - _lastClickTime <= 0.25f;
                 _lastClicked = target;
                 _lastClickTime = Time.time;
