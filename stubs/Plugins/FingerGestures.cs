@@ -4,9 +4,7 @@ using UnityEngine;
 /// <summary>The phases of a gesture that lasts (a drag).</summary>
 public enum ContinuousGesturePhase
 {
-    None,
     Started,
-    Updated,
     Ended,
 }
 
@@ -16,19 +14,10 @@ public struct ScreenRaycastData
     public RaycastHit Hit3D;
 }
 
-/// <summary>
-/// Base of the gestures. The host fills Raycast with the physics hit under the pointer and
-/// Selection with the object hit, then sends the gesture to that object.
-/// </summary>
+/// <summary>Base of the gestures; the host fills Raycast with the physics hit under the pointer.</summary>
 public class Gesture
 {
     public ScreenRaycastData Raycast;
-
-    /// <summary>The object under the pointer now.</summary>
-    public GameObject Selection { get; set; }
-
-    /// <summary>The object under the pointer when the gesture began.</summary>
-    public GameObject StartSelection { get; set; }
 }
 
 /// <summary>A tap, sent as OnTap(TapGesture).</summary>

@@ -10,286 +10,52 @@ using UnityEngine;
 // ---------------------------------------------------------------------------------------------
 
 /// <summary>
-/// A call to a method, by name, on a target script. Scenes build these from
-/// "@Path:Component.Method" with the (target, methodName) constructor. The method may be public
-/// or not. Arguments may follow the name in brackets, separated by commas, as the scene files
-/// write them: "Method(@PATH)" passes the object at PATH (or its Transform, or its component of
-/// the parameter's type), any other text is converted to the parameter's type. A parameter with
-/// no argument is filled from the widget that raised the event: a GameObject parameter gets that
-/// widget's GameObject (or UICamera.hoveredObject when no widget is known), a component
-/// parameter its component of that type, anything else its default value.
+/// A call to a public method, by name, on a target script. Scenes build these from
+/// "@Path:Component.Method" with the (target, methodName) constructor; "Method(@PATH)" passes the
+/// object at PATH as the one argument.
 /// </summary>
 public class EventDelegate
 {
-    public delegate void Callback();
-
     private MonoBehaviour mTarget;
     private string mMethodName;
-    private Callback mCallback;
-    // Arguments written after the name: the text of each, and the object each "@PATH" names.
-    private string[] mArguments = new string[0];
-    private Object[] mArgumentObjects = new Object[0];
-
-    public EventDelegate() { }
-
-    public EventDelegate(Callback call)
-    {
-        mCallback = call;
-    }
+    private bool mHasArgument;
+    private GameObject mArgument;
 
     public EventDelegate(MonoBehaviour target, string methodName)
     {
         mTarget = target;
-        this.methodName = methodName;
-    }
-
-    public MonoBehaviour target
-    {
-        get { return mTarget; }
-        set { mTarget = value; mCallback = null; }
-    }
-
-    /// <summary>The method's name; setting "Name(arguments)" also sets the arguments.</summary>
-    public string methodName
-    {
-        get { return mMethodName; }
-        set
+        mMethodName = methodName;
+        int open = methodName.IndexOf('(');
+        if (open >= 0)
         {
-            mCallback = null;
-            mMethodName = value;
-            mArguments = new string[0];
-            mArgumentObjects = new Object[0];
-            int open = value == null ? -1 : value.IndexOf('(');
-            if (open < 0)
-            {
-                return;
-            }
-            int close = value.LastIndexOf(')');
-            string inside = close > open ? value.Substring(open + 1, close - open - 1) : value.Substring(open + 1);
-            mMethodName = value.Substring(0, open).Trim();
-            if (inside.Trim().Length == 0)
-            {
-                return;
-            }
-            mArguments = inside.Split(',');
-            mArgumentObjects = new Object[mArguments.Length];
-            for (int i = 0; i < mArguments.Length; i++)
-            {
-                mArguments[i] = mArguments[i].Trim();
-                if (mArguments[i].StartsWith("@"))
-                {
-                    mArgumentObjects[i] = FindByPath(mArguments[i].Substring(1).Trim());
-                }
-            }
+            mMethodName = methodName.Substring(0, open).Trim();
+            string path = methodName.Substring(open + 1, methodName.LastIndexOf(')') - open - 1).Trim();
+            mHasArgument = true;
+            mArgument = GameObject.Find(path.Substring(1).Trim());
         }
     }
 
-    /// <summary>False once the target is destroyed or when there is nothing to call.</summary>
-    public bool isValid
+    /// <summary>Runs the call; an exception of the method comes out as itself.</summary>
+    public void Execute()
     {
-        get { return mCallback != null || (mTarget != null && !string.IsNullOrEmpty(mMethodName)); }
-    }
-
-    /// <summary>Runs the call with no sending widget.</summary>
-    public bool Execute()
-    {
-        return Execute((GameObject)null);
-    }
-
-    /// <summary>Runs the call; sender is the GameObject of the widget that raised the event.</summary>
-    public bool Execute(GameObject sender)
-    {
-        if (mCallback != null)
-        {
-            mCallback();
-            return true;
-        }
-        if (mTarget == null || string.IsNullOrEmpty(mMethodName))
-        {
-            return false;
-        }
-
-        MethodInfo method = FindMethod(mTarget.GetType(), mMethodName, mArguments.Length);
-        if (method == null)
-        {
-            throw new System.MissingMethodException(string.Format(
-                "EventDelegate: {0} on '{1}' has no method '{2}'", mTarget.GetType().Name, mTarget.name, mMethodName));
-        }
-
-        ParameterInfo[] parameters = method.GetParameters();
-        object[] args = new object[parameters.Length];
-        GameObject source = sender != null ? sender : UICamera.hoveredObject;
-        for (int i = 0; i < parameters.Length; i++)
-        {
-            System.Type type = parameters[i].ParameterType;
-            if (i < mArguments.Length)
-            {
-                args[i] = Argument(i, type);
-            }
-            else if (type == typeof(GameObject))
-            {
-                args[i] = source;
-            }
-            else if (typeof(Component).IsAssignableFrom(type))
-            {
-                args[i] = source != null ? (object)source.GetComponent(type) : null;
-            }
-            else if (parameters[i].HasDefaultValue)
-            {
-                args[i] = parameters[i].DefaultValue;
-            }
-            else
-            {
-                args[i] = type.IsValueType ? System.Activator.CreateInstance(type) : null;
-            }
-        }
-
+        MethodInfo method = mTarget.GetType().GetMethod(mMethodName);
         try
         {
-            method.Invoke(mTarget, args);
+            method.Invoke(mTarget, mHasArgument ? new object[] { mArgument } : null);
         }
         catch (TargetInvocationException e)
         {
             ExceptionDispatchInfo.Capture(e.InnerException ?? e).Throw();
         }
-        return true;
-    }
-
-    public override string ToString()
-    {
-        string call = mArguments.Length > 0 ? mMethodName + "(" + string.Join(", ", mArguments) + ")" : mMethodName;
-        if (mCallback != null)
-        {
-            return "[delegate]";
-        }
-        return mTarget != null ? mTarget.GetType().Name + "." + call : "[no target]." + call;
-    }
-
-    /// <summary>The written argument i as a value of the parameter's type.</summary>
-    private object Argument(int i, System.Type type)
-    {
-        string text = mArguments[i];
-        if (!text.StartsWith("@"))
-        {
-            if (text.Length >= 2 && text.StartsWith("\"") && text.EndsWith("\""))
-            {
-                text = text.Substring(1, text.Length - 2);
-            }
-            object converted;
-            if (PropertyReference.TryConvert(text, type, out converted))
-            {
-                return converted;
-            }
-            throw new System.FormatException(string.Format("EventDelegate {0}: cannot pass '{1}' as {2}", this, text, type.Name));
-        }
-
-        Object named = mArgumentObjects[i];
-        if (named == null)
-        {
-            named = mArgumentObjects[i] = FindByPath(text.Substring(1).Trim());
-        }
-        GameObject go = named as GameObject;
-        if (go == null && named is Component)
-        {
-            go = ((Component)named).gameObject;
-        }
-        if (go == null || type == typeof(GameObject) || type == typeof(Object) || type == typeof(object))
-        {
-            return go;
-        }
-        if (type == typeof(Transform))
-        {
-            return go.transform;
-        }
-        if (typeof(Component).IsAssignableFrom(type))
-        {
-            return go.GetComponent(type);
-        }
-        throw new System.FormatException(string.Format("EventDelegate {0}: an object cannot be passed as {1}", this, type.Name));
-    }
-
-    /// <summary>The object at an "A/B" path: an active one first, else an inactive one.</summary>
-    private static GameObject FindByPath(string path)
-    {
-        GameObject found = GameObject.Find(path);
-        if (found != null)
-        {
-            return found;
-        }
-        string[] parts = path.Trim('/').Split('/');
-        foreach (Transform t in Resources.FindObjectsOfTypeAll<Transform>())
-        {
-            Transform walk = t;
-            int i = parts.Length - 1;
-            while (i >= 0 && walk != null && walk.name == parts[i])
-            {
-                walk = walk.parent;
-                i--;
-            }
-            if (i < 0 && (!path.StartsWith("/") || walk == null))
-            {
-                return t.gameObject;
-            }
-        }
-        return null;
     }
 
     /// <summary>Runs every delegate of the list, in order.</summary>
     public static void Execute(List<EventDelegate> list)
     {
-        Execute(list, (GameObject)null);
-    }
-
-    /// <summary>Runs every delegate of the list, in order, naming the widget that raised the event.</summary>
-    public static void Execute(List<EventDelegate> list, GameObject sender)
-    {
-        if (list == null)
+        foreach (EventDelegate del in list)
         {
-            return;
+            del.Execute();
         }
-        // A handler may change the list, so run over a copy.
-        foreach (EventDelegate del in list.ToArray())
-        {
-            if (del != null)
-            {
-                del.Execute(sender);
-            }
-        }
-    }
-
-    /// <summary>
-    /// The method by name on the type or its bases, public or not: the one taking as many
-    /// parameters as arguments are given, else the one with the fewest.
-    /// </summary>
-    private static MethodInfo FindMethod(System.Type type, string name, int argumentCount)
-    {
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (System.Type t = type; t != null; t = t.BaseType)
-        {
-            MethodInfo best = null;
-            foreach (MethodInfo m in t.GetMethods(flags))
-            {
-                if (m.Name != name || m.IsGenericMethodDefinition)
-                {
-                    continue;
-                }
-                int count = m.GetParameters().Length;
-                if (best == null || count == argumentCount
-                    || (best.GetParameters().Length != argumentCount && count < best.GetParameters().Length))
-                {
-                    best = m;
-                    if (count == argumentCount)
-                    {
-                        break;
-                    }
-                }
-            }
-            if (best != null)
-            {
-                return best;
-            }
-        }
-        return null;
     }
 }
 
@@ -297,137 +63,31 @@ public class EventDelegate
 // Property references and bindings
 // ---------------------------------------------------------------------------------------------
 
-/// <summary>
-/// A field or property, by name, of a component (public or not), read and written by reflection.
-/// Values are converted to the member's type: the same type as is, anything to a string by
-/// ToString, a string to a number, bool or enum by parsing, numbers between number types.
-/// </summary>
+/// <summary>A public property, by name, of a component, read and written by reflection.</summary>
 public class PropertyReference
 {
     private Component mTarget;
-    private string mName;
-    private MemberInfo mMember;
-    private System.Type mCachedType;
-
-    public PropertyReference() { }
+    private PropertyInfo mProperty;
 
     public PropertyReference(Component target, string fieldName)
     {
         mTarget = target;
-        mName = fieldName;
+        mProperty = target.GetType().GetProperty(fieldName);
     }
 
-    public Component target
+    internal Component target
     {
         get { return mTarget; }
-        set { mTarget = value; mMember = null; }
-    }
-
-    public string name
-    {
-        get { return mName; }
-        set { mName = value; mMember = null; }
-    }
-
-    public bool isValid
-    {
-        get { return mTarget != null && !string.IsNullOrEmpty(mName); }
-    }
-
-    public System.Type GetPropertyType()
-    {
-        MemberInfo member = isValid ? Resolve() : null;
-        if (member is FieldInfo)
-        {
-            return ((FieldInfo)member).FieldType;
-        }
-        if (member is PropertyInfo)
-        {
-            return ((PropertyInfo)member).PropertyType;
-        }
-        return typeof(void);
     }
 
     public object Get()
     {
-        if (!isValid)
-        {
-            return null;
-        }
-        MemberInfo member = Resolve();
-        if (member is FieldInfo)
-        {
-            return ((FieldInfo)member).GetValue(mTarget);
-        }
-        PropertyInfo property = member as PropertyInfo;
-        if (property != null && property.CanRead)
-        {
-            return Unwrap(() => property.GetValue(mTarget, null));
-        }
-        return null;
+        return Unwrap(() => mProperty.GetValue(mTarget));
     }
 
-    /// <summary>Writes the value, converted to the member's type; false when it cannot.</summary>
-    public bool Set(object value)
+    public void Set(object value)
     {
-        if (!isValid)
-        {
-            return false;
-        }
-        MemberInfo member = Resolve();
-        if (member == null)
-        {
-            return false;
-        }
-        object converted;
-        if (!TryConvert(value, GetPropertyType(), out converted))
-        {
-            return false;
-        }
-        if (member is FieldInfo)
-        {
-            ((FieldInfo)member).SetValue(mTarget, converted);
-            return true;
-        }
-        PropertyInfo property = (PropertyInfo)member;
-        if (!property.CanWrite)
-        {
-            return false;
-        }
-        Unwrap(() => { property.SetValue(mTarget, converted, null); return null; });
-        return true;
-    }
-
-    public override string ToString()
-    {
-        return mTarget != null ? string.Format("{0}.{1}", mTarget.GetType().Name, mName) : "[none]." + mName;
-    }
-
-    private MemberInfo Resolve()
-    {
-        System.Type type = mTarget.GetType();
-        if (mMember != null && mCachedType == type)
-        {
-            return mMember;
-        }
-        mMember = null;
-        mCachedType = type;
-        const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
-        for (System.Type t = type; t != null && mMember == null; t = t.BaseType)
-        {
-            PropertyInfo property = t.GetProperty(mName, flags);
-            if (property != null && property.GetIndexParameters().Length == 0)
-            {
-                mMember = property;
-                break;
-            }
-            FieldInfo field = t.GetField(mName, flags);
-            if (field != null)
-            {
-                mMember = field;
-            }
-        }
-        return mMember;
+        Unwrap(() => { mProperty.SetValue(mTarget, value); return null; });
     }
 
     private static object Unwrap(System.Func<object> call)
@@ -442,75 +102,19 @@ public class PropertyReference
             return null;
         }
     }
-
-    internal static bool TryConvert(object value, System.Type type, out object result)
-    {
-        result = null;
-        if (value == null)
-        {
-            if (type.IsValueType)
-            {
-                return false;
-            }
-            return true;
-        }
-        if (type.IsInstanceOfType(value))
-        {
-            result = value;
-            return true;
-        }
-        if (type == typeof(string))
-        {
-            result = System.Convert.ToString(value, System.Globalization.CultureInfo.InvariantCulture);
-            return true;
-        }
-        try
-        {
-            string text = value as string;
-            if (type.IsEnum)
-            {
-                result = text != null ? System.Enum.Parse(type, text.Trim(), true) : System.Enum.ToObject(type, value);
-                return true;
-            }
-            if (type == typeof(bool) && text != null)
-            {
-                result = bool.Parse(text.Trim());
-                return true;
-            }
-            if (value is System.IConvertible && typeof(System.IConvertible).IsAssignableFrom(type))
-            {
-                result = System.Convert.ChangeType(text != null ? text.Trim() : value, type, System.Globalization.CultureInfo.InvariantCulture);
-                return true;
-            }
-        }
-        catch (System.FormatException) { }
-        catch (System.InvalidCastException) { }
-        catch (System.OverflowException) { }
-        catch (System.ArgumentException) { }
-        return false;
-    }
 }
 
 /// <summary>
 /// Ties two members together, as scenes tie a control's value to a script property (a toggle's
 /// value to PartyBuilder.IsMale, an input's value to PartyBuilder.CharacterName, a label's text
-/// to PartyBuilder.Strength). The default, BiDirectional, keeps target = source on every Update
-/// and, when the target changed instead (a toggle set by a click), writes it back to the source.
-/// On the first sync the source wins, unless it is null and the target is not. A control that
-/// changes (UIToggle, UIInput, UIPopupList) also syncs the active bindings that name it at once.
+/// to PartyBuilder.Strength). Every Update keeps target = source and, when the target changed
+/// instead (a toggle set by a click), writes it back to the source; the first sync sets the
+/// target. A toggle or an input that changes also syncs the active bindings that name it at once.
 /// </summary>
 public class PropertyBinding : MonoBehaviour
 {
-    public enum Direction
-    {
-        SourceUpdatesTarget,
-        TargetUpdatesSource,
-        BiDirectional,
-    }
-
     public PropertyReference source;
     public PropertyReference target;
-    public Direction direction = Direction.BiDirectional;
 
     private static readonly List<PropertyBinding> mAll = new List<PropertyBinding>();
     private bool mSynced;
@@ -532,45 +136,22 @@ public class PropertyBinding : MonoBehaviour
         UpdateTarget();
     }
 
-    /// <summary>Brings the two ends in line, following the direction.</summary>
+    /// <summary>Brings the two ends in line.</summary>
     public void UpdateTarget()
     {
-        if (source == null || target == null || !source.isValid || !target.isValid)
+        object sourceValue = source.Get();
+        object targetValue = target.Get();
+        if (!mSynced)
         {
-            return;
+            target.Set(sourceValue);
         }
-
-        switch (direction)
+        else if (!Equals(sourceValue, mLastSource))
         {
-            case Direction.SourceUpdatesTarget:
-                target.Set(source.Get());
-                break;
-            case Direction.TargetUpdatesSource:
-                source.Set(target.Get());
-                break;
-            default:
-                object sourceValue = source.Get();
-                object targetValue = target.Get();
-                if (!mSynced)
-                {
-                    if (sourceValue == null && targetValue != null)
-                    {
-                        source.Set(targetValue);
-                    }
-                    else
-                    {
-                        target.Set(sourceValue);
-                    }
-                }
-                else if (!Equals(sourceValue, mLastSource))
-                {
-                    target.Set(sourceValue);
-                }
-                else if (!Equals(targetValue, mLastTarget))
-                {
-                    source.Set(targetValue);
-                }
-                break;
+            target.Set(sourceValue);
+        }
+        else if (!Equals(targetValue, mLastTarget))
+        {
+            source.Set(targetValue);
         }
         mLastSource = source.Get();
         mLastTarget = target.Get();
@@ -587,8 +168,7 @@ public class PropertyBinding : MonoBehaviour
             {
                 continue;
             }
-            if ((binding.target != null && binding.target.target == control)
-                || (binding.source != null && binding.source.target == control))
+            if (binding.target.target == control || binding.source.target == control)
             {
                 binding.UpdateTarget();
             }
@@ -603,25 +183,13 @@ public class PropertyBinding : MonoBehaviour
 /// <summary>Base of the drawn widgets; keeps a colour.</summary>
 public class UIWidget : MonoBehaviour
 {
-    [SerializeField] private Color mColor = Color.white;
-
-    public Color color
-    {
-        get { return mColor; }
-        set { mColor = value; }
-    }
+    public Color color { get; set; } = Color.white;
 }
 
 /// <summary>A sprite: only the name of the atlas sprite it shows.</summary>
 public class UISprite : UIWidget
 {
-    [SerializeField] private string mSpriteName = "";
-
-    public string spriteName
-    {
-        get { return mSpriteName; }
-        set { mSpriteName = value; }
-    }
+    public string spriteName { get; set; } = "";
 }
 
 /// <summary>A text label; the text keeps NGUI's [RRGGBB]…[-] colour tags (see NGUIText.StripSymbols).</summary>
@@ -637,9 +205,8 @@ public class UILabel : UIWidget
 }
 
 /// <summary>
-/// A button. OnClick (what a click sends) runs the onClick delegates when the button is enabled.
-/// The sprite names are kept; the UISprite on the same object shows normalSprite while enabled and
-/// disabledSprite (if set) while disabled.
+/// A button: the host runs onClick when it is enabled. The UISprite on the same object shows
+/// normalSprite while enabled and disabledSprite (if set) while disabled.
 /// </summary>
 public class UIButton : MonoBehaviour
 {
@@ -647,8 +214,6 @@ public class UIButton : MonoBehaviour
 
     [SerializeField] private bool mIsEnabled = true;
     [SerializeField] private string mNormalSprite;
-    [SerializeField] private string mHoverSprite;
-    [SerializeField] private string mPressedSprite;
     [SerializeField] private string mDisabledSprite;
 
     /// <summary>Whether clicks are taken; false also while the component itself is disabled.</summary>
@@ -667,18 +232,7 @@ public class UIButton : MonoBehaviour
 
     public string normalSprite
     {
-        get
-        {
-            if (mNormalSprite == null)
-            {
-                UISprite sprite = GetComponent<UISprite>();
-                if (sprite != null)
-                {
-                    return sprite.spriteName;
-                }
-            }
-            return mNormalSprite;
-        }
+        get { return mNormalSprite; }
         set
         {
             mNormalSprite = value;
@@ -686,17 +240,9 @@ public class UIButton : MonoBehaviour
         }
     }
 
-    public string hoverSprite
-    {
-        get { return mHoverSprite; }
-        set { mHoverSprite = value; }
-    }
+    public string hoverSprite { get; set; }
 
-    public string pressedSprite
-    {
-        get { return mPressedSprite; }
-        set { mPressedSprite = value; }
-    }
+    public string pressedSprite { get; set; }
 
     public string disabledSprite
     {
@@ -708,28 +254,12 @@ public class UIButton : MonoBehaviour
         }
     }
 
-    /// <summary>A click: runs onClick if the button is enabled. Returns whether it ran.</summary>
-    public bool OnClick()
-    {
-        if (!isEnabled)
-        {
-            return false;
-        }
-        EventDelegate.Execute(onClick, gameObject);
-        return true;
-    }
-
     private void ShowSprite()
     {
         UISprite sprite = GetComponent<UISprite>();
         if (sprite == null)
         {
             return;
-        }
-        if (mNormalSprite == null)
-        {
-            // The sprite shows the normal look until the button first changes it.
-            mNormalSprite = sprite.spriteName;
         }
         string name = mIsEnabled || string.IsNullOrEmpty(mDisabledSprite) ? mNormalSprite : mDisabledSprite;
         if (!string.IsNullOrEmpty(name))
@@ -741,9 +271,8 @@ public class UIButton : MonoBehaviour
 
 /// <summary>
 /// A check box or, with a non-zero group, a radio button. Setting value true turns the other
-/// toggles of the same group off; in a group a toggle cannot be set off directly unless
-/// optionCanBeNone. Every change runs onChange, once the toggle has started (values set while a
-/// scene loads are taken silently). OnClick (what a click sends) flips the value when enabled.
+/// toggles of the same group off; in a group a toggle cannot be set off directly. Every change
+/// runs onChange, once the toggle has started (values set while a scene loads are taken silently).
 /// </summary>
 public class UIToggle : MonoBehaviour
 {
@@ -751,7 +280,6 @@ public class UIToggle : MonoBehaviour
     private static readonly List<UIToggle> mList = new List<UIToggle>();
 
     public int group;
-    public bool optionCanBeNone;
     public List<EventDelegate> onChange = new List<EventDelegate>();
 
     [SerializeField] private bool mIsActive;
@@ -767,7 +295,7 @@ public class UIToggle : MonoBehaviour
         get { return mIsActive; }
         set
         {
-            if (group == 0 || value || optionCanBeNone)
+            if (group == 0 || value)
             {
                 Set(value);
             }
@@ -779,17 +307,6 @@ public class UIToggle : MonoBehaviour
     {
         get { return mIsActive; }
         set { Set(value, false); }
-    }
-
-    /// <summary>A click: flips the value when the toggle is enabled. Returns whether it did.</summary>
-    public bool OnClick()
-    {
-        if (!enabled)
-        {
-            return false;
-        }
-        value = !value;
-        return true;
     }
 
     private void Start()
@@ -822,24 +339,18 @@ public class UIToggle : MonoBehaviour
         if (notify)
         {
             PropertyBinding.ControlChanged(this);
-            EventDelegate.Execute(onChange, gameObject);
+            EventDelegate.Execute(onChange);
         }
     }
 }
 
-/// <summary>
-/// A text field. Setting value (typing) runs onChange when the text changes, once the input has
-/// started, and shows the text on the optional label. Submit (Enter) runs onSubmit.
-/// </summary>
+/// <summary>A text field. Setting value (typing) runs onChange when the text changes, once the input has started.</summary>
 public class UIInput : MonoBehaviour
 {
     public List<EventDelegate> onChange = new List<EventDelegate>();
     public List<EventDelegate> onSubmit = new List<EventDelegate>();
-    /// <summary>The label that shows the text, if any.</summary>
-    public UILabel label;
 
     [SerializeField] private string mValue = "";
-    private bool mSelected;
     private bool mStarted;
 
     public string value
@@ -853,29 +364,15 @@ public class UIInput : MonoBehaviour
                 return;
             }
             mValue = value;
-            if (label != null)
-            {
-                label.text = value;
-            }
             if (mStarted)
             {
                 PropertyBinding.ControlChanged(this);
-                EventDelegate.Execute(onChange, gameObject);
+                EventDelegate.Execute(onChange);
             }
         }
     }
 
-    public bool isSelected
-    {
-        get { return mSelected; }
-        set { mSelected = value; }
-    }
-
-    /// <summary>Enter pressed in the field: runs onSubmit.</summary>
-    public void Submit()
-    {
-        EventDelegate.Execute(onSubmit, gameObject);
-    }
+    public bool isSelected { get; set; }
 
     private void Start()
     {
@@ -904,8 +401,7 @@ public class UIPopupList : MonoBehaviour
             mValue = value;
             if (mStarted)
             {
-                PropertyBinding.ControlChanged(this);
-                EventDelegate.Execute(onChange, gameObject);
+                EventDelegate.Execute(onChange);
             }
         }
     }
@@ -916,32 +412,11 @@ public class UIPopupList : MonoBehaviour
     }
 }
 
-/// <summary>
-/// Lays out the active children in rows (Horizontal) or columns (Vertical) of maxPerLine cells
-/// (0 = one line), cellWidth by cellHeight apart, going right and down from the grid's origin.
-/// </summary>
+/// <summary>Lays out the active children in one row, 200 apart, going right from the grid's origin.</summary>
 public class UIGrid : MonoBehaviour
 {
-    public enum Arrangement
-    {
-        Horizontal,
-        Vertical,
-    }
+    private const float CellWidth = 200f;
 
-    public enum Sorting
-    {
-        None,
-        Alphabetic,
-        Horizontal,
-        Vertical,
-    }
-
-    public Arrangement arrangement = Arrangement.Horizontal;
-    public Sorting sorting = Sorting.None;
-    public int maxPerLine;
-    public float cellWidth = 200f;
-    public float cellHeight = 200f;
-    public bool hideInactive = true;
     /// <summary>When set, the next Update repositions the children.</summary>
     public bool repositionNow;
 
@@ -957,32 +432,6 @@ public class UIGrid : MonoBehaviour
             repositionNow = false;
             Reposition();
         }
-    }
-
-    /// <summary>The children that take cells, in layout order.</summary>
-    public List<Transform> GetChildList()
-    {
-        List<Transform> children = new List<Transform>();
-        foreach (Transform child in transform)
-        {
-            if (child != null && (!hideInactive || child.gameObject.activeSelf))
-            {
-                children.Add(child);
-            }
-        }
-        switch (sorting)
-        {
-            case Sorting.Alphabetic:
-                SortStable(children, (a, b) => string.CompareOrdinal(a.name, b.name));
-                break;
-            case Sorting.Horizontal:
-                SortStable(children, (a, b) => a.localPosition.x.CompareTo(b.localPosition.x));
-                break;
-            case Sorting.Vertical:
-                SortStable(children, (a, b) => b.localPosition.y.CompareTo(a.localPosition.y));
-                break;
-        }
-        return children;
     }
 
     /// <summary>Places the children in their cells.</summary>
@@ -1003,36 +452,24 @@ public class UIGrid : MonoBehaviour
         return false;
     }
 
-    private void Place(List<Transform> children)
+    private List<Transform> GetChildList()
     {
-        int x = 0;
-        int y = 0;
-        foreach (Transform child in children)
+        List<Transform> children = new List<Transform>();
+        foreach (Transform child in transform)
         {
-            Vector3 position = child.localPosition;
-            if (arrangement == Arrangement.Horizontal)
+            if (child.gameObject.activeSelf)
             {
-                child.localPosition = new Vector3(cellWidth * x, -cellHeight * y, position.z);
-            }
-            else
-            {
-                child.localPosition = new Vector3(cellWidth * y, -cellHeight * x, position.z);
-            }
-            if (++x >= maxPerLine && maxPerLine > 0)
-            {
-                x = 0;
-                ++y;
+                children.Add(child);
             }
         }
+        return children;
     }
 
-    private static void SortStable(List<Transform> children, System.Comparison<Transform> comparison)
+    private static void Place(List<Transform> children)
     {
-        List<Transform> copy = new List<Transform>(children);
-        children.Clear();
-        foreach (Transform t in System.Linq.Enumerable.OrderBy(copy, c => c, Comparer<Transform>.Create(comparison)))
+        for (int x = 0; x < children.Count; x++)
         {
-            children.Add(t);
+            children[x].localPosition = new Vector3(CellWidth * x, 0f, children[x].localPosition.z);
         }
     }
 }
@@ -1042,7 +479,7 @@ public class UIScrollView : MonoBehaviour
 {
     public delegate void OnDragNotification();
 
-    /// <summary>Called when a drag of the view has come to rest.</summary>
+    /// <summary>Called when a drag of the view has come to rest (the host never drags one).</summary>
     public OnDragNotification onStoppedMoving;
 
     private bool mHasOrigin;
@@ -1080,25 +517,12 @@ public class UIScrollView : MonoBehaviour
 /// <summary>Centres its scroll view on a child: the scroll view moves so the child sits where the view's centre began.</summary>
 public class UICenterOnChild : MonoBehaviour
 {
-    /// <summary>The object last centred on.</summary>
-    public GameObject centeredObject { get; private set; }
-
     public void CenterOn(Transform target)
     {
-        if (target == null)
-        {
-            return;
-        }
-        centeredObject = target.gameObject;
-
         UIScrollView view = null;
-        for (Transform t = transform; t != null && view == null; t = t.parent)
+        for (Transform t = transform; view == null; t = t.parent)
         {
             view = t.GetComponent<UIScrollView>();
-        }
-        if (view == null)
-        {
-            return;
         }
         Vector3 offset = view.GetOriginWorld() - target.position;
         offset.z = 0f;
@@ -1106,13 +530,10 @@ public class UICenterOnChild : MonoBehaviour
     }
 }
 
-/// <summary>
-/// The feedback log: Add keeps each line (up to paragraphHistory) and prints it without colour
-/// tags through Engine.Output.
-/// </summary>
+/// <summary>The feedback log: Add keeps each line (the last 100) and prints it without colour tags through Engine.Output.</summary>
 public class UITextList : MonoBehaviour
 {
-    public int paragraphHistory = 100;
+    private const int ParagraphHistory = 100;
 
     private readonly List<string> mParagraphs = new List<string>();
 
@@ -1125,11 +546,11 @@ public class UITextList : MonoBehaviour
     public void Add(string text)
     {
         mParagraphs.Add(text ?? "");
-        while (paragraphHistory > 0 && mParagraphs.Count > paragraphHistory)
+        while (mParagraphs.Count > ParagraphHistory)
         {
             mParagraphs.RemoveAt(0);
         }
-        NGUIText.Print(NGUIText.StripSymbols(text ?? ""));
+        Engine.Output(NGUIText.StripSymbols(text ?? ""));
     }
 
     public void Clear()
@@ -1139,43 +560,28 @@ public class UITextList : MonoBehaviour
 }
 
 /// <summary>The tooltip: Show prints "Tooltip: TEXT" (colour tags removed) through Engine.Output; empty text hides it.</summary>
-public class UITooltip : MonoBehaviour
+public static class UITooltip
 {
-    /// <summary>Whether a tooltip is up.</summary>
-    public static bool isVisible { get; private set; }
-
-    /// <summary>The text of the tooltip that is up, with its colour tags (stand-in's own).</summary>
-    public static string shownText { get; private set; }
-
     public static void Show(string text)
     {
-        if (string.IsNullOrEmpty(text))
+        if (!string.IsNullOrEmpty(text))
         {
-            Hide();
-            return;
+            Engine.Output("Tooltip: " + NGUIText.StripSymbols(text));
         }
-        isVisible = true;
-        shownText = text;
-        NGUIText.Print("Tooltip: " + NGUIText.StripSymbols(text));
     }
 
     public static void Hide()
     {
-        isVisible = false;
-        shownText = null;
     }
 }
 
 /// <summary>The interface's event camera; the host sets hoveredObject to the widget under the pointer.</summary>
-public class UICamera : MonoBehaviour
+public static class UICamera
 {
     public static GameObject hoveredObject;
 }
 
-/// <summary>
-/// Runs delegate lists for pointer events the host sends to its object (NGUI's event messages):
-/// OnHover(bool), OnPress(bool), OnClick, OnDoubleClick, OnDragOver, OnDragOut.
-/// </summary>
+/// <summary>The delegate lists the host runs for pointer events on its object.</summary>
 public class UIEventTrigger : MonoBehaviour
 {
     public List<EventDelegate> onHoverOver = new List<EventDelegate>();
@@ -1186,44 +592,6 @@ public class UIEventTrigger : MonoBehaviour
     public List<EventDelegate> onDoubleClick = new List<EventDelegate>();
     public List<EventDelegate> onDragOver = new List<EventDelegate>();
     public List<EventDelegate> onDragOut = new List<EventDelegate>();
-
-    public void OnHover(bool isOver)
-    {
-        Run(isOver ? onHoverOver : onHoverOut);
-    }
-
-    public void OnPress(bool pressed)
-    {
-        Run(pressed ? onPress : onRelease);
-    }
-
-    public void OnClick()
-    {
-        Run(onClick);
-    }
-
-    public void OnDoubleClick()
-    {
-        Run(onDoubleClick);
-    }
-
-    public void OnDragOver()
-    {
-        Run(onDragOver);
-    }
-
-    public void OnDragOut()
-    {
-        Run(onDragOut);
-    }
-
-    private void Run(List<EventDelegate> list)
-    {
-        if (enabled)
-        {
-            EventDelegate.Execute(list, gameObject);
-        }
-    }
 }
 
 /// <summary>A sprite atlas; only referenced.</summary>
@@ -1242,26 +610,18 @@ public abstract class UITweener : MonoBehaviour
 
     private float mElapsed;
 
-    /// <summary>Begins again from the start; with no duration the end is applied at once.</summary>
+    /// <summary>Begins again from the start.</summary>
     protected void Restart()
     {
         mElapsed = 0f;
-        if (duration <= 0f)
-        {
-            OnUpdate(1f);
-            enabled = false;
-        }
-        else
-        {
-            OnUpdate(0f);
-            enabled = true;
-        }
+        OnUpdate(0f);
+        enabled = true;
     }
 
     protected void Update()
     {
         mElapsed += Time.deltaTime;
-        float factor = duration <= 0f ? 1f : System.Math.Min(1f, mElapsed / duration);
+        float factor = System.Math.Min(1f, mElapsed / duration);
         OnUpdate(factor);
         if (factor >= 1f)
         {
@@ -1278,23 +638,6 @@ public class TweenColor : UITweener
     public Color from = Color.white;
     public Color to = Color.white;
 
-    public Color value
-    {
-        get
-        {
-            UIWidget widget = GetComponent<UIWidget>();
-            return widget != null ? widget.color : to;
-        }
-        set
-        {
-            UIWidget widget = GetComponent<UIWidget>();
-            if (widget != null)
-            {
-                widget.color = value;
-            }
-        }
-    }
-
     public static TweenColor Begin(GameObject go, float duration, Color color)
     {
         TweenColor tween = go.GetComponent<TweenColor>();
@@ -1302,7 +645,7 @@ public class TweenColor : UITweener
         {
             tween = go.AddComponent<TweenColor>();
         }
-        tween.from = tween.value;
+        tween.from = go.GetComponent<UIWidget>().color;
         tween.to = color;
         tween.duration = duration;
         tween.Restart();
@@ -1311,7 +654,7 @@ public class TweenColor : UITweener
 
     protected override void OnUpdate(float factor)
     {
-        value = new Color(
+        GetComponent<UIWidget>().color = new Color(
             from.r + (to.r - from.r) * factor,
             from.g + (to.g - from.g) * factor,
             from.b + (to.b - from.b) * factor,
@@ -1325,26 +668,6 @@ public class TweenFOV : UITweener
     public float from = 60f;
     public float to = 60f;
 
-    private float mValue = 60f;
-
-    public float value
-    {
-        get
-        {
-            Camera camera = GetComponent<Camera>();
-            return camera != null ? camera.fieldOfView : mValue;
-        }
-        set
-        {
-            mValue = value;
-            Camera camera = GetComponent<Camera>();
-            if (camera != null)
-            {
-                camera.fieldOfView = value;
-            }
-        }
-    }
-
     public static TweenFOV Begin(GameObject go, float duration, float to)
     {
         TweenFOV tween = go.GetComponent<TweenFOV>();
@@ -1352,7 +675,7 @@ public class TweenFOV : UITweener
         {
             tween = go.AddComponent<TweenFOV>();
         }
-        tween.from = tween.value;
+        tween.from = go.GetComponent<Camera>().fieldOfView;
         tween.to = to;
         tween.duration = duration;
         tween.Restart();
@@ -1361,7 +684,7 @@ public class TweenFOV : UITweener
 
     protected override void OnUpdate(float factor)
     {
-        value = from + (to - from) * factor;
+        GetComponent<Camera>().fieldOfView = from + (to - from) * factor;
     }
 }
 
@@ -1387,40 +710,21 @@ public static class NGUITools
     /// </summary>
     public static GameObject AddChild(GameObject parent, GameObject prefab)
     {
-        GameObject go = Object.Instantiate(prefab) as GameObject;
-        if (go != null && parent != null)
-        {
-            Transform t = go.transform;
-            t.parent = parent.transform;
-            t.localPosition = Vector3.zero;
-            t.localEulerAngles = Vector3.zero;
-            go.layer = parent.layer;
-        }
+        GameObject go = (GameObject)Object.Instantiate(prefab);
+        Transform t = go.transform;
+        t.parent = parent.transform;
+        t.localPosition = Vector3.zero;
+        t.localEulerAngles = Vector3.zero;
+        go.layer = parent.layer;
         return go;
     }
 
-    /// <summary>
-    /// The camera that draws the layer: one with a UICamera whose culling mask takes the layer,
-    /// else one on an object of that layer, else null.
-    /// </summary>
+    /// <summary>The first camera on an object of the layer, or null.</summary>
     public static Camera FindCameraForLayer(int layer)
     {
-        Camera[] cameras = Object.FindObjectsOfType(typeof(Camera)) as Camera[];
-        if (cameras == null)
+        foreach (Camera camera in Object.FindObjectsOfType<Camera>())
         {
-            return null;
-        }
-        int mask = 1 << layer;
-        foreach (Camera camera in cameras)
-        {
-            if (camera != null && (camera.cullingMask & mask) != 0 && camera.GetComponent<UICamera>() != null)
-            {
-                return camera;
-            }
-        }
-        foreach (Camera camera in cameras)
-        {
-            if (camera != null && camera.gameObject.layer == layer)
+            if (camera.gameObject.layer == layer)
             {
                 return camera;
             }
@@ -1431,22 +735,11 @@ public static class NGUITools
 
 public static class NGUIText
 {
-    private static readonly Regex Symbols = new Regex(
-        @"\[(?:[0-9a-fA-F]{6}(?:[0-9a-fA-F]{2})?|-|/?[bius]|/?sub|/?sup|/?c|url=[^\]]*|/url)\]",
-        RegexOptions.Compiled);
+    private static readonly Regex Symbols = new Regex(@"\[(?:[0-9a-fA-F]{6}|-)\]", RegexOptions.Compiled);
 
-    /// <summary>The text without NGUI's markup: [RRGGBB], [RRGGBBAA], [-], [b], [i], [u], [s], [sub], [sup], [c], [url=…] and their closings.</summary>
+    /// <summary>The text without NGUI's colour tags: [RRGGBB] and [-].</summary>
     public static string StripSymbols(string text)
     {
-        return text == null ? null : Symbols.Replace(text, "");
-    }
-
-    internal static void Print(string line)
-    {
-        System.Action<string> output = Engine.Output;
-        if (output != null)
-        {
-            output(line);
-        }
+        return Symbols.Replace(text, "");
     }
 }

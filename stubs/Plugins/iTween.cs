@@ -5,13 +5,12 @@ using UnityEngine;
 
 /// <summary>
 /// Each tween is an iTween component on the object it moves. After "delay" seconds it calls
-/// "onstart" (SendMessage to "onstarttarget", default the moved object), changes the transform
-/// over "time" seconds (default 1; 0 applies the end at once, within the call), sets the exact end
-/// value, calls "oncomplete" on "oncompletetarget" and removes itself. A new tween of the same
-/// kind on an object stops the one running there. Keys are case-insensitive; numbers may be
-/// float, int or double. Moves and rotations to x/y/z change only the axes given, in world
-/// space unless "islocal" is true; MoveBy and RotateBy go along the object's own axes (RotateBy
-/// amounts are whole turns, as in iTween); punches and shakes come back to where they began.
+/// "onstart" (SendMessage to "onstarttarget"), changes the transform over "time" seconds (default
+/// 1; 0 applies the end at once, within the call), sets the exact end value, calls "oncomplete" on
+/// "oncompletetarget" and removes itself. A new tween of the same kind on an object stops the one
+/// running there. Moves and rotations to x/y/z change only the axes given, in world space; MoveBy
+/// and PunchPosition go along the object's own axes; RotateBy amounts are whole turns, as in
+/// iTween; punches and shakes come back to where they began.
 /// </summary>
 public class iTween : MonoBehaviour
 {
@@ -44,7 +43,6 @@ public class iTween : MonoBehaviour
     private float mTime;
     private float mDelay;
     private EaseType mEase;
-    private bool mLocal;
 
     private float mElapsed;
     private bool mBegun;
@@ -59,10 +57,6 @@ public class iTween : MonoBehaviour
     public static Hashtable Hash(params object[] args)
     {
         Hashtable table = new Hashtable(args.Length / 2);
-        if (args.Length % 2 != 0)
-        {
-            Debug.Log("iTween.Hash: an odd number of arguments; the last one is dropped.");
-        }
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             table[args[i]] = args[i + 1];
@@ -115,10 +109,10 @@ public class iTween : MonoBehaviour
     /// <summary>Sets the cover to "amount" at once and fades it to clear.</summary>
     public static void CameraFadeFrom(Hashtable args)
     {
-        Hashtable clean = Clean(args);
-        mCameraFadeAlpha = GetFloat(clean, "amount", 1f);
-        clean["amount"] = 0f;
-        Launch(CameraFadeObject(), clean, Kind.CameraFade);
+        mCameraFadeAlpha = GetFloat(args, "amount", 1f);
+        Hashtable toClear = new Hashtable(args);
+        toClear["amount"] = 0f;
+        Launch(CameraFadeObject(), toClear, Kind.CameraFade);
     }
 
     /// <summary>Stops every running tween where it is, without callbacks.</summary>
@@ -150,7 +144,6 @@ public class iTween : MonoBehaviour
         {
             return;
         }
-        Hashtable clean = Clean(args);
 
         foreach (iTween other in Running())
         {
@@ -162,16 +155,11 @@ public class iTween : MonoBehaviour
 
         iTween tween = target.AddComponent<iTween>();
         tween.mKind = kind;
-        tween.mArgs = clean;
-        tween.mName = clean.ContainsKey("name") ? System.Convert.ToString(clean["name"]) : null;
-        tween.mTime = GetFloat(clean, "time", 1f);
-        tween.mDelay = GetFloat(clean, "delay", 0f);
-        tween.mLocal = clean.ContainsKey("islocal") && System.Convert.ToBoolean(clean["islocal"]);
-        tween.mEase = clean["easetype"] is EaseType ? (EaseType)clean["easetype"] : EaseType.linear;
-        if (clean["easetype"] is string)
-        {
-            tween.mEase = (EaseType)System.Enum.Parse(typeof(EaseType), (string)clean["easetype"], true);
-        }
+        tween.mArgs = args;
+        tween.mName = args["name"] as string;
+        tween.mTime = GetFloat(args, "time", 1f);
+        tween.mDelay = GetFloat(args, "delay", 0f);
+        tween.mEase = args["easetype"] is EaseType ease ? ease : EaseType.linear;
         mRunning.Add(tween);
 
         if (tween.mDelay <= 0f)
@@ -226,21 +214,19 @@ public class iTween : MonoBehaviour
         switch (mKind)
         {
             case Kind.MoveTo:
-                mFrom = mLocal ? t.localPosition : t.position;
-                mTo = Target(mFrom, "position");
+                mFrom = t.position;
+                mTo = Target(mFrom);
                 break;
             case Kind.RotateTo:
-                mFrom = mLocal ? t.localEulerAngles : t.eulerAngles;
-                mTo = Target(mFrom, "rotation");
+                mFrom = t.eulerAngles;
+                mTo = Target(mFrom);
                 break;
             case Kind.MoveBy:
+            case Kind.PunchPosition:
                 mTo = OwnAxes(t, Amount());
                 break;
             case Kind.RotateBy:
                 mTo = Amount() * 360f;
-                break;
-            case Kind.PunchPosition:
-                mTo = OwnAxes(t, Amount());
                 break;
             case Kind.ShakePosition:
                 mTo = Amount();
@@ -258,14 +244,13 @@ public class iTween : MonoBehaviour
     private void Complete()
     {
         Apply(1f);
-        Transform t = transform;
         if (mKind == Kind.MoveTo)
         {
-            if (mLocal) { t.localPosition = mTo; } else { t.position = mTo; }
+            transform.position = mTo;
         }
         else if (mKind == Kind.RotateTo)
         {
-            if (mLocal) { t.localEulerAngles = mTo; } else { t.eulerAngles = mTo; }
+            transform.eulerAngles = mTo;
         }
 
         mDone = true;
@@ -294,16 +279,14 @@ public class iTween : MonoBehaviour
         switch (mKind)
         {
             case Kind.MoveTo:
-                Vector3 position = Vector3.Lerp(mFrom, mTo, factor);
-                if (mLocal) { t.localPosition = position; } else { t.position = position; }
+                t.position = Vector3.Lerp(mFrom, mTo, factor);
                 break;
 
             case Kind.RotateTo:
-                Vector3 angles = new Vector3(
+                t.eulerAngles = new Vector3(
                     mFrom.x + DeltaAngle(mFrom.x, mTo.x) * factor,
                     mFrom.y + DeltaAngle(mFrom.y, mTo.y) * factor,
                     mFrom.z + DeltaAngle(mFrom.z, mTo.z) * factor);
-                if (mLocal) { t.localEulerAngles = angles; } else { t.eulerAngles = angles; }
                 break;
 
             case Kind.MoveBy:
@@ -347,12 +330,6 @@ public class iTween : MonoBehaviour
 
     private float Ease(float value)
     {
-        switch (mKind)
-        {
-            case Kind.PunchPosition:
-            case Kind.ShakePosition:
-                return value;
-        }
         switch (mEase)
         {
             case EaseType.easeInOutQuad:
@@ -364,48 +341,17 @@ public class iTween : MonoBehaviour
         }
     }
 
-    /// <summary>The start with the axes given as a vector under key, or as x, y, z, replaced.</summary>
-    private Vector3 Target(Vector3 start, string key)
+    /// <summary>The start with the axes given as x, y, z replaced.</summary>
+    private Vector3 Target(Vector3 start)
     {
-        Vector3 end = start;
-        if (mArgs.ContainsKey(key))
-        {
-            object value = mArgs[key];
-            if (value is Vector3)
-            {
-                end = (Vector3)value;
-            }
-            else if (value is Transform)
-            {
-                Transform other = (Transform)value;
-                if (key == "position")
-                {
-                    end = mLocal ? other.localPosition : other.position;
-                }
-                else
-                {
-                    end = mLocal ? other.localEulerAngles : other.eulerAngles;
-                }
-            }
-        }
-        end.x = GetFloat(mArgs, "x", end.x);
-        end.y = GetFloat(mArgs, "y", end.y);
-        end.z = GetFloat(mArgs, "z", end.z);
-        return end;
+        return new Vector3(GetFloat(mArgs, "x", start.x), GetFloat(mArgs, "y", start.y), GetFloat(mArgs, "z", start.z));
     }
 
     /// <summary>"amount" as a vector, or the x, y, z keys.</summary>
     private Vector3 Amount()
     {
-        Vector3 amount = Vector3.zero;
-        if (mArgs["amount"] is Vector3)
-        {
-            amount = (Vector3)mArgs["amount"];
-        }
-        amount.x = GetFloat(mArgs, "x", amount.x);
-        amount.y = GetFloat(mArgs, "y", amount.y);
-        amount.z = GetFloat(mArgs, "z", amount.z);
-        return amount;
+        Vector3 amount = mArgs["amount"] is Vector3 vector ? vector : Vector3.zero;
+        return new Vector3(GetFloat(mArgs, "x", amount.x), GetFloat(mArgs, "y", amount.y), GetFloat(mArgs, "z", amount.z));
     }
 
     /// <summary>A vector along the object's own right, up and forward axes, in world space.</summary>
@@ -416,31 +362,9 @@ public class iTween : MonoBehaviour
 
     private void Callback(string key)
     {
-        if (!mArgs.ContainsKey(key))
+        if (mArgs[key] is string method)
         {
-            return;
-        }
-        string method = mArgs[key] as string;
-        if (string.IsNullOrEmpty(method))
-        {
-            return;
-        }
-        GameObject receiver = mArgs[key + "target"] as GameObject;
-        if (receiver == null)
-        {
-            receiver = gameObject;
-        }
-        if (receiver == null)
-        {
-            return;
-        }
-        if (mArgs.ContainsKey(key + "params"))
-        {
-            receiver.SendMessage(method, mArgs[key + "params"], SendMessageOptions.DontRequireReceiver);
-        }
-        else
-        {
-            receiver.SendMessage(method, SendMessageOptions.DontRequireReceiver);
+            ((GameObject)mArgs[key + "target"]).SendMessage(method, SendMessageOptions.DontRequireReceiver);
         }
     }
 
@@ -475,33 +399,8 @@ public class iTween : MonoBehaviour
         return cover;
     }
 
-    /// <summary>A copy with lower-case keys and every int or double number made a float.</summary>
-    private static Hashtable Clean(Hashtable args)
-    {
-        Hashtable clean = new Hashtable();
-        if (args == null)
-        {
-            return clean;
-        }
-        foreach (DictionaryEntry entry in args)
-        {
-            string key = System.Convert.ToString(entry.Key).ToLowerInvariant();
-            object value = entry.Value;
-            if (value is int || value is double || value is long || value is short || value is decimal)
-            {
-                value = System.Convert.ToSingle(value, System.Globalization.CultureInfo.InvariantCulture);
-            }
-            clean[key] = value;
-        }
-        return clean;
-    }
-
     private static float GetFloat(Hashtable args, string key, float fallback)
     {
-        if (args == null || !args.ContainsKey(key) || args[key] == null)
-        {
-            return fallback;
-        }
-        return System.Convert.ToSingle(args[key], System.Globalization.CultureInfo.InvariantCulture);
+        return args[key] == null ? fallback : System.Convert.ToSingle(args[key], System.Globalization.CultureInfo.InvariantCulture);
     }
 }

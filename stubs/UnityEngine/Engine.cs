@@ -19,8 +19,6 @@ namespace UnityEngine
 
         /// <summary>Simulated seconds since the start.</summary>
         public static float time => (float)now;
-
-        public static int frameCount => Engine.frame;
     }
 
     /// <summary>Drives the engine stand-in: settings, frames in simulated time, and a reset for tests.</summary>
@@ -29,11 +27,8 @@ namespace UnityEngine
         private static string _assetsFolder;
 
         /// <summary>The Assets folder (Scenes/, Resources/); found by walking up from the current directory.</summary>
-        public static string AssetsFolder
-        {
-            get { return _assetsFolder ??= FindAssets(Directory.GetCurrentDirectory()) ?? FindAssets(AppContext.BaseDirectory); }
-            set { _assetsFolder = value; }
-        }
+        internal static string AssetsFolder =>
+            _assetsFolder ??= FindAssets(Directory.GetCurrentDirectory()) ?? FindAssets(AppContext.BaseDirectory);
 
         /// <summary>Extra content folders (each with Scenes/ and Resources/), searched before AssetsFolder.</summary>
         public static List<string> ContentFolders = new List<string>();
@@ -134,8 +129,8 @@ namespace UnityEngine
         }
 
         /// <summary>
-        /// One frame: pending scene loads, Start of new scripts, Update, coroutines, Invoke timers,
-        /// LateUpdate, FixedUpdate and physics, then end-of-frame destruction; time then advances.
+        /// One frame: pending scene loads, Start of new scripts, Update, coroutines, Invoke timers and
+        /// physics, then end-of-frame destruction; time then advances.
         /// </summary>
         public static void Frame()
         {
@@ -164,14 +159,6 @@ namespace UnityEngine
             }
             RunCoroutines();
             RunInvokes();
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) CallLifecycle(mb, "LateUpdate");
-            }
-            foreach (MonoBehaviour mb in behaviours.ToArray())
-            {
-                if (mb.started && !mb.destroyed && mb.isActiveAndEnabled) CallLifecycle(mb, "FixedUpdate");
-            }
             Physics.Simulate(Time.deltaTime);
 
             RunDestroyQueue();
@@ -194,10 +181,10 @@ namespace UnityEngine
                     pendingStart.Remove(mb);
                     mb.started = true;
                     any = true;
-                    MethodInfo start = FindMethod(mb.GetType(), "Start", 0);
+                    MethodInfo start = FindMethod(mb.GetType(), "Start");
                     if (start == null) continue;
                     object result = Call(mb, start, null);
-                    if (result is IEnumerator routine && !mb.destroyed) StartCoroutine(mb, routine, "Start");
+                    if (result is IEnumerator routine && !mb.destroyed) StartCoroutine(mb, routine);
                 }
                 if (!any) break;
             }
@@ -205,24 +192,22 @@ namespace UnityEngine
 
         // ---- reflection helpers ----
 
-        private static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
+        private static readonly Dictionary<(Type, string), MethodInfo> _methods = new Dictionary<(Type, string), MethodInfo>();
 
         private static bool IsEngineBase(Type t) =>
             t == null || t == typeof(object) || t == typeof(Object) || t == typeof(Component) || t == typeof(Behaviour) || t == typeof(MonoBehaviour);
 
-        /// <summary>A method of the script's class chain (private ones too) with that many parameters; -1: any up to one.</summary>
-        internal static MethodInfo FindMethod(Type type, string name, int parameters)
+        /// <summary>A method of the script's class chain (private ones too) without parameters.</summary>
+        internal static MethodInfo FindMethod(Type type, string name)
         {
-            var key = (type, name, parameters);
+            var key = (type, name);
             if (_methods.TryGetValue(key, out MethodInfo cached)) return cached;
             MethodInfo found = null;
             for (Type t = type; found == null && !IsEngineBase(t) && t.Namespace != "UnityEngine"; t = t.BaseType)
             {
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
-                    int count = m.GetParameters().Length;
-                    if (parameters >= 0 ? count == parameters : count <= 1)
+                    if (m.Name == name && !m.IsGenericMethodDefinition && m.GetParameters().Length == 0)
                     {
                         found = m;
                         break;
@@ -232,29 +217,24 @@ namespace UnityEngine
             return _methods[key] = found;
         }
 
-        /// <summary>The receiver of a message: one parameter that takes the value, else none.</summary>
+        /// <summary>The receiver of a message: without a value one without parameters, else one whose parameter takes the value.</summary>
         internal static MethodInfo FindMessage(Type type, string name, object value)
         {
+            if (value == null) return FindMethod(type, name);
             for (Type t = type; !IsEngineBase(t) && t.Namespace != "UnityEngine"; t = t.BaseType)
             {
-                MethodInfo none = null, one = null;
                 foreach (MethodInfo m in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    if (m.Name != name || m.IsGenericMethodDefinition) continue;
                     ParameterInfo[] ps = m.GetParameters();
-                    if (ps.Length == 0) none ??= m;
-                    else if (ps.Length == 1 && (value == null ? !ps[0].ParameterType.IsValueType : ps[0].ParameterType.IsInstanceOfType(value))) one ??= m;
+                    if (m.Name == name && ps.Length == 1 && ps[0].ParameterType.IsInstanceOfType(value)) return m;
                 }
-                if (value != null && one != null) return one;
-                if (none != null) return none;
-                if (one != null) return one;
             }
             return null;
         }
 
         internal static void CallLifecycle(MonoBehaviour mb, string name)
         {
-            MethodInfo m = FindMethod(mb.GetType(), name, 0);
+            MethodInfo m = FindMethod(mb.GetType(), name);
             if (m != null) Call(mb, m, null);
         }
 
@@ -321,15 +301,9 @@ namespace UnityEngine
                 case GameObject g:
                     DestroyGameObject(g);
                     break;
-                case Transform t:
-                    ReportError("Destroying the Transform of " + t.name + " is not allowed; destroy the GameObject instead.");
-                    break;
                 case Component c:
                     DestroyComponent(c);
                     c.gameObjectField.components.Remove(c);
-                    break;
-                default:
-                    target.destroyed = true;
                     break;
             }
         }
@@ -349,13 +323,7 @@ namespace UnityEngine
             if (c.destroyed) return;
             if (c is MonoBehaviour mb)
             {
-                if (mb.onEnableCalled)
-                {
-                    mb.onEnableCalled = false;
-                    CallLifecycle(mb, "OnDisable");
-                }
-                if (mb.awoken) CallLifecycle(mb, "OnDestroy");
-                StopCoroutines(mb, null);
+                StopCoroutines(mb);
                 CancelInvokes(mb, null);
                 behaviours.Remove(mb);
             }
@@ -374,26 +342,24 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            if (routine == null) return null;
             if (owner.destroyed || !owner.gameObjectField.activeInHierarchy)
             {
                 ReportError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
-                return null;
+                return;
             }
-            var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
-            return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> which)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines.ToArray())
             {
-                if (c.owner == (object)owner && (which == null || which(c)))
+                if (c.owner == (object)owner)
                 {
                     c.done = true;
                     coroutines.Remove(c);
@@ -462,10 +428,6 @@ namespace UnityEngine
                     return Time.now >= c.resumeAt - 1e-6;
                 case WWW www:
                     return www.WaitUntilDone();
-                case Coroutine other:
-                    return other.done;
-                case AsyncOperation op:
-                    return op.isDone;
                 default:
                     return c.steppedFrame < frame;
             }
@@ -484,7 +446,7 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string name, float delay, float rate)
         {
-            MethodInfo m = FindMethod(owner.GetType(), name, 0);
+            MethodInfo m = FindMethod(owner.GetType(), name);
             if (m == null)
             {
                 ReportError("Trying to Invoke method: " + owner.GetType().Name + "." + name + " couldn't be called.");

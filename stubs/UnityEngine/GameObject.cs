@@ -8,7 +8,6 @@ namespace UnityEngine
 {
     public enum SendMessageOptions
     {
-        RequireReceiver = 0,
         DontRequireReceiver = 1
     }
 
@@ -19,8 +18,6 @@ namespace UnityEngine
         internal bool isTemplate;
         internal bool dontDestroyOnLoad;
         private readonly Transform _transform;
-
-        public GameObject() : this("New Game Object") { }
 
         public GameObject(string name)
         {
@@ -35,7 +32,6 @@ namespace UnityEngine
         }
 
         public Transform transform => _transform;
-        public GameObject gameObject => this;
         public string tag { get; set; }
         public int layer { get; set; }
         public bool activeSelf => activeSelfField;
@@ -59,9 +55,7 @@ namespace UnityEngine
             RefreshActivation();
         }
 
-        public bool CompareTag(string tag) => this.tag == tag;
-
-        /// <summary>Runs Awake/OnEnable/OnDisable on this object and its children as their state now asks.</summary>
+        /// <summary>Wakes the scripts of this object and its children as their state now asks.</summary>
         internal void RefreshActivation()
         {
             if (Engine.activationSuspended > 0 || destroyed) return;
@@ -80,7 +74,7 @@ namespace UnityEngine
         {
             foreach (RequireComponent rc in componentType.GetCustomAttributes(typeof(RequireComponent), true))
             {
-                foreach (Type required in new[] { rc.m_Type0, rc.m_Type1, rc.m_Type2 })
+                foreach (Type required in new[] { rc.m_Type0, rc.m_Type1 })
                 {
                     if (required != null && GetComponent(required) == null) AddComponent(required);
                 }
@@ -124,8 +118,6 @@ namespace UnityEngine
             return default;
         }
 
-        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
-
         public T GetComponentInChildren<T>() => GetComponentInChildren<T>(false);
 
         public T GetComponentInChildren<T>(bool includeInactive)
@@ -133,8 +125,6 @@ namespace UnityEngine
             foreach (T t in InChildren<T>(includeInactive)) return t;
             return default;
         }
-
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
 
         public T[] GetComponentsInChildren<T>(bool includeInactive) => InChildren<T>(includeInactive).ToArray();
 
@@ -153,87 +143,58 @@ namespace UnityEngine
 
         // ---- messages ----
 
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
         public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
 
         /// <summary>Calls the method of that name (0 or 1 parameter, private too) on every script here.</summary>
         public void SendMessage(string methodName, object value, SendMessageOptions options)
         {
-            bool received = Deliver(methodName, value);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Engine.ReportError("SendMessage " + methodName + " has no receiver! (" + name + ")");
-        }
-
-        public void BroadcastMessage(string methodName) => BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, object parameter) => BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
-        public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-
-        /// <summary>SendMessage to this object and all its active descendants.</summary>
-        public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-        {
-            bool received = Broadcast(methodName, parameter);
-            if (!received && options == SendMessageOptions.RequireReceiver)
-                Engine.ReportError("BroadcastMessage " + methodName + " has no receiver! (" + name + ")");
-        }
-
-        private bool Broadcast(string methodName, object parameter)
-        {
-            bool received = Deliver(methodName, parameter);
-            foreach (Transform child in _transform.children.ToArray())
-            {
-                if (!child.gameObjectField.destroyed) received |= child.gameObjectField.Broadcast(methodName, parameter);
-            }
-            return received;
-        }
-
-        private bool Deliver(string methodName, object value)
-        {
-            if (destroyed || !activeInHierarchy) return false;
-            bool received = false;
+            if (destroyed || !activeInHierarchy) return;
             foreach (Component c in components.ToArray())
             {
                 if (c.destroyed) continue;
                 var method = Engine.FindMessage(c.GetType(), methodName, value);
                 if (method == null) continue;
-                received = true;
                 object[] args = method.GetParameters().Length == 0 ? null : new[] { value };
                 Engine.Call(c, method, args);
             }
-            return received;
+        }
+
+        /// <summary>SendMessage to this object and all its active descendants.</summary>
+        public void BroadcastMessage(string methodName, SendMessageOptions options)
+        {
+            SendMessage(methodName, null, options);
+            foreach (Transform child in _transform.children.ToArray())
+            {
+                if (!child.gameObjectField.destroyed) child.gameObjectField.BroadcastMessage(methodName, options);
+            }
         }
 
         // ---- finding ----
 
-        /// <summary>
-        /// The first active object of that name; "A/B" names B under a parent A, "/A/B" starts at a root.
-        /// </summary>
+        /// <summary>The first active object of that name; "A/B" names B under a parent A.</summary>
         public static GameObject Find(string name)
         {
             foreach (GameObject g in Engine.objects.ToArray())
             {
-                if (!g.destroyed && g.activeInHierarchy && g.MatchesPath(name)) return g;
+                if (g.activeInHierarchy && g.MatchesPath(name)) return g;
             }
             return null;
         }
 
-        internal bool MatchesPath(string path)
+        private bool MatchesPath(string path)
         {
             if (string.IsNullOrEmpty(path)) return false;
-            bool rooted = path.StartsWith("/");
-            string[] parts = path.Trim('/').Split('/');
+            string[] parts = path.Split('/');
             Transform t = _transform;
             for (int i = parts.Length - 1; i >= 0; i--)
             {
                 if (t == null || t.gameObjectField.name != parts[i]) return false;
                 t = t.parentField;
             }
-            return !rooted || t == null;
+            return true;
         }
 
         public static GameObject[] FindGameObjectsWithTag(string tag) =>
-            Engine.objects.Where(g => !g.destroyed && g.activeInHierarchy && g.tag == tag).ToArray();
-
-        public static GameObject FindGameObjectWithTag(string tag) => FindGameObjectsWithTag(tag).FirstOrDefault();
+            Engine.objects.Where(g => g.activeInHierarchy && g.tag == tag).ToArray();
     }
 }

@@ -55,9 +55,7 @@ namespace UnityEngine
 
         public static void DontDestroyOnLoad(Object target)
         {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if (IsNull(go)) return;
-            go.transform.root.gameObject.dontDestroyOnLoad = true;
+            ((GameObject)target).transform.root.gameObject.dontDestroyOnLoad = true;
         }
 
         // ---- finding ----
@@ -98,9 +96,7 @@ namespace UnityEngine
         /// </summary>
         private static Object Clone(Object original, Vector3? position, Quaternion? rotation)
         {
-            if (IsNull(original)) throw new ArgumentException("The Object you want to instantiate is null.");
-            GameObject source = original as GameObject ?? (original as Component)?.gameObject;
-            if (source == null) throw new ArgumentException("Cannot instantiate " + original.GetType().Name);
+            GameObject source = original as GameObject ?? ((Component)original).gameObject;
 
             var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
             var pairs = new List<(Component from, Component to)>();
@@ -154,39 +150,32 @@ namespace UnityEngine
         {
             if (from is Transform) return;
             if (from is Behaviour fb) ((Behaviour)to).enabledField = fb.enabledField;
-            foreach (FieldInfo f in SerializedFields(from.GetType()))
-            {
-                if (f.FieldType.IsSubclassOf(typeof(Delegate))) continue;
-                f.SetValue(to, CopyValue(f.GetValue(from), map));
-            }
+            foreach (FieldInfo f in SerializedFields(from.GetType())) f.SetValue(to, CopyValue(f.GetValue(from), map));
         }
 
         private static readonly Dictionary<Type, FieldInfo[]> _serialized = new Dictionary<Type, FieldInfo[]>();
 
         /// <summary>Public fields, [SerializeField] fields and the backing fields of public auto-properties.</summary>
-        internal static FieldInfo[] SerializedFields(Type type)
+        private static FieldInfo[] SerializedFields(Type type)
         {
-            lock (_serialized)
+            if (_serialized.TryGetValue(type, out FieldInfo[] cached)) return cached;
+            var list = new List<FieldInfo>();
+            for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
             {
-                if (_serialized.TryGetValue(type, out FieldInfo[] cached)) return cached;
-                var list = new List<FieldInfo>();
-                for (Type t = type; t != null && t != typeof(Object); t = t.BaseType)
+                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
-                    foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+                    if (f.IsInitOnly) continue;
+                    bool take = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
+                    if (!take && f.Name.StartsWith("<") && f.Name.EndsWith(">k__BackingField"))
                     {
-                        if (f.IsInitOnly || f.IsLiteral) continue;
-                        bool take = f.IsPublic || f.IsDefined(typeof(SerializeField), true);
-                        if (!take && f.Name.StartsWith("<") && f.Name.EndsWith(">k__BackingField"))
-                        {
-                            PropertyInfo p = t.GetProperty(f.Name.Substring(1, f.Name.IndexOf('>') - 1),
-                                BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
-                            take = p != null && p.GetMethod != null && p.GetMethod.IsPublic && p.SetMethod != null && p.SetMethod.IsPublic;
-                        }
-                        if (take) list.Add(f);
+                        PropertyInfo p = t.GetProperty(f.Name.Substring(1, f.Name.IndexOf('>') - 1),
+                            BindingFlags.Instance | BindingFlags.Public | BindingFlags.DeclaredOnly);
+                        take = p != null && p.GetMethod != null && p.GetMethod.IsPublic && p.SetMethod != null && p.SetMethod.IsPublic;
                     }
+                    if (take) list.Add(f);
                 }
-                return _serialized[type] = list.ToArray();
             }
+            return _serialized[type] = list.ToArray();
         }
 
         private static object CopyValue(object value, Dictionary<object, object> map)
@@ -196,27 +185,18 @@ namespace UnityEngine
                 case null: return null;
                 case string _: return value;
                 case Object o: return map.TryGetValue(o, out object mapped) ? mapped : o;
-                case Delegate _: return null;
             }
             Type type = value.GetType();
-            if (type.IsPrimitive || type.IsEnum || type.IsValueType) return value;
+            if (type.IsValueType) return value;
             if (map.TryGetValue(value, out object done)) return done;
-            if (value is Array array)
-            {
-                Array copy = Array.CreateInstance(type.GetElementType(), array.Length);
-                map[value] = copy;
-                for (int i = 0; i < array.Length; i++) copy.SetValue(CopyValue(array.GetValue(i), map), i);
-                return copy;
-            }
-            if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
+            if (value is IList list)
             {
                 var copy = (IList)Activator.CreateInstance(type);
                 map[value] = copy;
-                foreach (object item in (IList)value) copy.Add(CopyValue(item, map));
+                foreach (object item in list) copy.Add(CopyValue(item, map));
                 return copy;
             }
-            if (type.Namespace != null && type.Namespace.StartsWith("System")) return value;
-            // A plain data object (an event delegate, item data...): copied field by field.
+            // A plain data object (an event delegate, a status effect): copied field by field.
             object plain = RuntimeHelpers.GetUninitializedObject(type);
             map[value] = plain;
             for (Type t = type; t != null && t != typeof(object); t = t.BaseType)

@@ -1,170 +1,99 @@
 // Stand-in for the Unity engine's physics: colliders, raycasts, layers, triggers, rigidbodies and collisions.
 //
-// What it does, and where it parts from the engine:
-// - Colliders are real shapes in world space, placed by their object's transform: a BoxCollider
-//   is a box turned with the object and scaled by its scale; a SphereCollider a sphere; a
-//   CapsuleCollider a capsule along its `direction` axis. `center` is in the object's own space.
-//   A collider counts only while it is `enabled` and its object active in the hierarchy.
-// - Raycasts hit triggers too (the engine's default), report the nearest entry point, and, as in
-//   the engine, never hit a collider that the ray starts inside. Without a mask they skip the
-//   "Ignore Raycast" layer. RaycastAll gives one hit per collider, nearest first.
+// Where it parts from the engine:
+// - Colliders are boxes, spheres and capsules (along the object's up axis) placed by their
+//   object's transform; only enabled colliders on active objects count.
+// - Raycasts hit triggers too and never a collider the ray starts inside; RaycastAll gives one hit
+//   per collider, nearest first.
 // - Layers: a fixed table (see LayerMask). The scripts test raw numbers 9-12 as the layers that
-//   block a monster's step (an open trapdoor is put on 9 so nothing walks into the pit), and never
-//   count the party as blocking there, so the game's layers are Player 8, Obstacle 9,
-//   Environment 10, Monster 11, Barrier 12.
-// - Triggers: once per frame (`Simulate`, called by the frame loop after Update), every pair of a
-//   trigger and another collider is tested for overlap; OnTriggerEnter is sent to both objects when
-//   a pair starts overlapping and OnTriggerExit when it stops. The engine only reports pairs with a
-//   Rigidbody in them; the scenes here need not give the party and the monsters one, so a
-//   collider that has moved (its object moved, turned or scaled, or its `center` changed) since
-//   it was first seen counts as a moving body, like one with a Rigidbody. A trigger that moves by
-//   itself (a floor plate sinking) does not, so scenery lying still against a trigger never sets
-//   it off.
-//   A pair of two triggers counts only with a Rigidbody in it. An object never triggers itself,
-//   its parents or its children. As in the engine, a collider that is disabled, deactivated or
-//   destroyed while inside a trigger leaves without OnTriggerExit.
-// - Rigidbody: AddForce changes the velocity at once and the body moves by velocity * dt every
-//   frame, in small sub-steps so that it cannot pass through a thin wall unnoticed. No gravity
-//   (nothing in the game wants it: its only body is the spell projectile, which flies level).
-//   When one of the body's solid colliders starts touching another solid collider,
-//   OnCollisionEnter(Collision) goes to both objects, once per contact; the body then goes no
-//   further that frame, and flies on the next: it is not stopped, pushed back or bounced, since
-//   every script that is hit either destroys the projectile or lets it pass on
-//   (Projectile.OnCollisionEnter).
+//   block a monster's step, so the game's layers are Player 8, Obstacle 9, Environment 10,
+//   Monster 11, Barrier 12.
+// - Triggers: once a frame (Simulate, after Update) every trigger is tested against every other
+//   collider; OnTriggerEnter goes to both objects when a pair starts overlapping and OnTriggerExit
+//   when it stops. The engine only reports pairs with a Rigidbody in them; the party and the
+//   monsters have none here, so a collider that has moved since it was first seen counts as
+//   moving, like one with a Rigidbody, and scenery lying still against a trigger never sets it
+//   off. An object never triggers itself, its parents or its children. A collider that is
+//   disabled, deactivated or destroyed inside a trigger leaves without OnTriggerExit.
+// - Rigidbody: no gravity (the only body is the spell projectile, which flies level). It moves
+//   by velocity * dt in small sub-steps; when one of its colliders starts touching a solid
+//   collider, OnCollisionEnter(Collision) goes to both objects and the body goes no further that
+//   frame (it is not stopped or bounced: every script it hits destroys it or lets it pass).
 using System;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
-    /// <summary>
-    /// A set of layers as bits. Layer numbers come from a fixed table, below.
-    /// </summary>
+    /// <summary>A set of layers as bits.</summary>
     public struct LayerMask
     {
         private int _mask;
 
-        // The engine's built-in layers, then the game's.
-        private static readonly string[] LayerNames = BuildLayerNames();
-
-        private static string[] BuildLayerNames()
+        // The layers the scenes and scripts name: the engine's UI layer, then the game's.
+        private static readonly Dictionary<string, int> Layers = new Dictionary<string, int>
         {
-            string[] names = new string[32];
-            names[0] = "Default";
-            names[1] = "TransparentFX";
-            names[2] = "Ignore Raycast";
-            names[4] = "Water";
-            names[5] = "UI";
-            names[8] = "Player";
-            names[9] = "Obstacle";
-            names[10] = "Environment";
-            names[11] = "Monster";
-            names[12] = "Barrier";
-            return names;
-        }
+            ["UI"] = 5,
+            ["Player"] = 8,
+            ["Obstacle"] = 9,
+            ["Environment"] = 10,
+            ["Monster"] = 11,
+            ["Barrier"] = 12,
+        };
 
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask._mask;
-        }
+        public static implicit operator int(LayerMask mask) => mask._mask;
 
-        public static implicit operator LayerMask(int intVal)
-        {
-            LayerMask mask;
-            mask._mask = intVal;
-            return mask;
-        }
+        public static implicit operator LayerMask(int intVal) => new LayerMask { _mask = intVal };
 
         /// <summary>The number of a named layer, or -1 for a name not in the table.</summary>
-        public static int NameToLayer(string layerName)
-        {
-            if (layerName == null)
-                return -1;
-            for (int i = 0; i < LayerNames.Length; i++)
-            {
-                if (LayerNames[i] != null && LayerNames[i] == layerName)
-                    return i;
-            }
-            return -1;
-        }
+        public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out int layer) ? layer : -1;
     }
 
     /// <summary>What a ray hit: the collider and how far along the ray.</summary>
     public struct RaycastHit
     {
-        private Collider _collider;
-        private float _distance;
-
         internal RaycastHit(Collider collider, float distance)
         {
-            _collider = collider;
-            _distance = distance;
+            this.collider = collider;
+            this.distance = distance;
         }
 
-        public Collider collider
-        {
-            get { return _collider; }
-        }
-
-        public float distance
-        {
-            get { return _distance; }
-        }
+        public Collider collider { get; }
+        public float distance { get; }
     }
 
-    /// <summary>An axis-aligned box in world space (a collider's extent).</summary>
+    /// <summary>The box around a collider in world space; only its centre is asked for.</summary>
     public struct Bounds
     {
-        private Vector3 _center;
-        private Vector3 _size;
-
-        public Bounds(Vector3 center, Vector3 size)
+        internal Bounds(Vector3 center)
         {
-            _center = center;
-            _size = size;
+            this.center = center;
         }
 
-        public Vector3 center
-        {
-            get { return _center; }
-        }
-
-        public Vector3 size
-        {
-            get { return _size; }
-        }
+        public Vector3 center { get; }
     }
 
     /// <summary>
     /// Base of the colliders. The shape members are public fields, so that scene and prefab files
     /// can set them and Instantiate copies them with the object.
     /// </summary>
-    public class Collider : Component
+    public abstract class Collider : Component
     {
         public bool enabled = true;
 
         public bool isTrigger;
 
-        /// <summary>The world-space box around the collider.</summary>
         public Bounds bounds
         {
             get
             {
-                Physics.Shape shape;
-                if (!BuildShape(out shape))
-                    return new Bounds(transform.position, new Vector3(0f, 0f, 0f));
-                Physics.V3 c = (shape.Min + shape.Max) * 0.5;
-                Physics.V3 s = shape.Max - shape.Min;
-                return new Bounds(c.ToVector3(), s.ToVector3());
+                Physics.Shape shape = BuildShape();
+                return new Bounds(((shape.Min + shape.Max) * 0.5).ToVector3());
             }
         }
 
-        // The collider's shape in world space now; false when it has none.
-        internal virtual bool BuildShape(out Physics.Shape shape)
-        {
-            shape = default(Physics.Shape);
-            return false;
-        }
+        // The collider's shape in world space now.
+        internal abstract Physics.Shape BuildShape();
     }
 
     public class BoxCollider : Collider
@@ -173,28 +102,22 @@ namespace UnityEngine
 
         public Vector3 size = new Vector3(1f, 1f, 1f);
 
-        internal override bool BuildShape(out Physics.Shape shape)
+        internal override Physics.Shape BuildShape()
         {
             Physics.Frame f = Physics.Frame.Of(this);
-            shape = Physics.Shape.Box(f.Point(center), f.Right, f.Up, f.Forward,
+            return Physics.Shape.Box(f.Point(center), f.Right, f.Up, f.Forward,
                 new Physics.V3(Math.Abs(size.x * f.Scale.X) * 0.5, Math.Abs(size.y * f.Scale.Y) * 0.5, Math.Abs(size.z * f.Scale.Z) * 0.5));
-            return true;
         }
     }
 
+    /// <summary>A sphere of radius 0.5 about the object's origin, scaled by its largest scale.</summary>
     public class SphereCollider : Collider
     {
-        public Vector3 center = new Vector3(0f, 0f, 0f);
-
-        public float radius = 0.5f;
-
-        internal override bool BuildShape(out Physics.Shape shape)
+        internal override Physics.Shape BuildShape()
         {
             Physics.Frame f = Physics.Frame.Of(this);
             double scale = Math.Max(Math.Abs(f.Scale.X), Math.Max(Math.Abs(f.Scale.Y), Math.Abs(f.Scale.Z)));
-            Physics.V3 c = f.Point(center);
-            shape = Physics.Shape.Capsule(c, c, Math.Abs(radius) * scale);
-            return true;
+            return Physics.Shape.Capsule(f.Position, f.Position, 0.5 * scale);
         }
     }
 
@@ -206,38 +129,14 @@ namespace UnityEngine
 
         public float height = 2f;
 
-        /// <summary>The axis the capsule lies along: 0 = X, 1 = Y, 2 = Z.</summary>
-        public int direction = 1;
-
-        internal override bool BuildShape(out Physics.Shape shape)
+        /// <summary>A capsule along the object's up axis.</summary>
+        internal override Physics.Shape BuildShape()
         {
             Physics.Frame f = Physics.Frame.Of(this);
-            Physics.V3 axis;
-            double along, across;
-            double sx = Math.Abs(f.Scale.X), sy = Math.Abs(f.Scale.Y), sz = Math.Abs(f.Scale.Z);
-            if (direction == 0)
-            {
-                axis = f.Right;
-                along = sx;
-                across = Math.Max(sy, sz);
-            }
-            else if (direction == 2)
-            {
-                axis = f.Forward;
-                along = sz;
-                across = Math.Max(sx, sy);
-            }
-            else
-            {
-                axis = f.Up;
-                along = sy;
-                across = Math.Max(sx, sz);
-            }
-            double r = Math.Abs(radius) * across;
-            double half = Math.Max(Math.Abs(height) * along * 0.5, r);
+            double r = Math.Abs(radius) * Math.Max(Math.Abs(f.Scale.X), Math.Abs(f.Scale.Z));
+            double half = Math.Max(Math.Abs(height) * Math.Abs(f.Scale.Y) * 0.5, r);
             Physics.V3 c = f.Point(center);
-            shape = Physics.Shape.Capsule(c - axis * (half - r), c + axis * (half - r), r);
-            return true;
+            return Physics.Shape.Capsule(c - f.Up * (half - r), c + f.Up * (half - r), r);
         }
     }
 
@@ -250,40 +149,29 @@ namespace UnityEngine
     /// </summary>
     public class Rigidbody : Component
     {
-        internal const float ForceStep = 0.02f;
-
-        internal const float Mass = 1f;
+        private const float ForceStep = 0.02f;
 
         internal Vector3 _velocity = new Vector3(0f, 0f, 0f);
 
         public void AddForce(Vector3 force)
         {
-            float k = ForceStep / Mass;
-            _velocity = new Vector3(_velocity.x + force.x * k, _velocity.y + force.y * k, _velocity.z + force.z * k);
+            _velocity = new Vector3(_velocity.x + force.x * ForceStep, _velocity.y + force.y * ForceStep, _velocity.z + force.z * ForceStep);
         }
     }
 
     /// <summary>What OnCollisionEnter is given: the other collider of the contact.</summary>
     public class Collision
     {
-        private readonly Collider _collider;
-
         internal Collision(Collider collider)
         {
-            _collider = collider;
+            this.collider = collider;
         }
 
-        public Collider collider
-        {
-            get { return _collider; }
-        }
+        public Collider collider { get; }
     }
 
     public static class Physics
     {
-        // The engine's default mask for queries without one: every layer but "Ignore Raycast".
-        private const int DefaultRaycastLayers = ~(1 << 2);
-
         // How deep two shapes must sink into each other to count as overlapping, so that shapes
         // that only touch (a capsule filling its grid cell against the next cell's wall) do not.
         private const double Penetration = 1e-4;
@@ -300,11 +188,9 @@ namespace UnityEngine
 
         private static HashSet<Pair> _contactPairs = new HashSet<Pair>();
 
-        #region Raycasts
-
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance)
         {
-            return Raycast(origin, direction, out hitInfo, maxDistance, DefaultRaycastLayers);
+            return Raycast(origin, direction, out hitInfo, maxDistance, ~0);
         }
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance, int layerMask)
@@ -332,7 +218,7 @@ namespace UnityEngine
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance)
         {
-            return RaycastAll(origin, direction, maxDistance, DefaultRaycastLayers);
+            return RaycastAll(origin, direction, maxDistance, ~0);
         }
 
         public static RaycastHit[] RaycastAll(Vector3 origin, Vector3 direction, float maxDistance, int layerMask)
@@ -362,11 +248,7 @@ namespace UnityEngine
             return true;
         }
 
-        private static bool InMask(Collider c, int layerMask)
-        {
-            int layer = c.gameObject.layer;
-            return layer >= 0 && layer < 32 && (layerMask & (1 << layer)) != 0;
-        }
+        private static bool InMask(Collider c, int layerMask) => (layerMask & (1 << c.gameObject.layer)) != 0;
 
         // The distance along the ray (o + t d, d of length 1) at which it enters the shape, within
         // maxDistance. A ray that starts inside the shape does not hit it.
@@ -465,10 +347,6 @@ namespace UnityEngine
             return true;
         }
 
-        #endregion
-
-        #region The frame step
-
         /// <summary>
         /// One physics frame: moves the rigidbodies, then sends the collision and trigger messages.
         /// The frame loop calls it once a frame, after Update.
@@ -485,19 +363,14 @@ namespace UnityEngine
 
             // 1. Move the bodies and find their contacts.
             HashSet<Pair> touching = new HashSet<Pair>();
-            foreach (Object found in Object.FindObjectsOfType(typeof(Rigidbody)))
-            {
-                Rigidbody body = found as Rigidbody;
-                if (body == null || !body.gameObject.activeInHierarchy)
-                    continue;
+            foreach (Rigidbody body in Object.FindObjectsOfType<Rigidbody>())
                 MoveBody(body, dt, entries, touching, messages);
-            }
             _contactPairs = touching;
 
             // 2. The shapes where they are now; which colliders have moved.
             foreach (Entry e in entries)
             {
-                e.Collider.BuildShape(out e.Shape);
+                e.Shape = e.Collider.BuildShape();
                 ColliderState state;
                 if (!_states.TryGetValue(e.Collider, out state))
                 {
@@ -559,12 +432,8 @@ namespace UnityEngine
             // 4. The messages, once the step is done.
             foreach (Message m in messages)
             {
-                if (m.To == null)
-                    continue;
-                GameObject target = m.To.gameObject;
-                if (target == null)
-                    continue;
-                target.SendMessage(m.Name, m.Argument, SendMessageOptions.DontRequireReceiver);
+                if (m.To != null)
+                    m.To.gameObject.SendMessage(m.Name, m.Argument, SendMessageOptions.DontRequireReceiver);
             }
         }
 
@@ -579,7 +448,7 @@ namespace UnityEngine
                 if (!ReferenceEquals(e.Body, body) || e.Collider.isTrigger)
                     continue;
                 own.Add(e);
-                thinnest = Math.Min(thinnest, e.Shape.Thickness());
+                thinnest = Math.Min(thinnest, e.Shape.Radius); // a body's colliders are spheres here
             }
 
             Transform t = body.transform;
@@ -603,14 +472,12 @@ namespace UnityEngine
                 bool newContact = false;
                 foreach (Entry a in own)
                 {
-                    a.Collider.BuildShape(out a.Shape);
+                    a.Shape = a.Collider.BuildShape();
                     foreach (Entry b in entries)
                     {
                         if (b.Collider.isTrigger || ReferenceEquals(b.Body, body))
                             continue;
-                        Shape bs = b.Shape;
-                        if (b.Body != null)
-                            b.Collider.BuildShape(out bs);
+                        Shape bs = b.Body != null ? b.Collider.BuildShape() : b.Shape;
                         if (!Shape.BoxesMeet(ref a.Shape, ref bs) || !Overlap(ref a.Shape, ref bs))
                             continue;
                         Pair p = new Pair(a.Collider, b.Collider);
@@ -637,25 +504,14 @@ namespace UnityEngine
             return null;
         }
 
-        // Whether a pair is watched for OnTriggerEnter/Exit (see the notes at the top).
+        // Whether a pair is watched for OnTriggerEnter/Exit (see the notes at the top): a trigger
+        // (none has a Rigidbody here) and another collider that has one or has moved.
         private static bool TriggerPairCounts(Entry a, Entry b)
         {
-            bool at = a.Collider.isTrigger, bt = b.Collider.isTrigger;
-            if (!at && !bt)
+            if (a.Collider.isTrigger == b.Collider.isTrigger)
                 return false;
-            if (a.Body != null && ReferenceEquals(a.Body, b.Body))
-                return false;
-            bool counts;
-            if (at && bt)
-                counts = a.Body != null || b.Body != null;
-            else
-            {
-                Entry trigger = at ? a : b, other = at ? b : a;
-                counts = trigger.Body != null || other.Body != null || other.Moved;
-            }
-            if (!counts)
-                return false;
-            return !Related(a.Collider.transform, b.Collider.transform);
+            Entry other = a.Collider.isTrigger ? b : a;
+            return (other.Body != null || other.Moved) && !Related(a.Collider.transform, b.Collider.transform);
         }
 
         // The same object, or one is a parent (at any depth) of the other.
@@ -685,19 +541,10 @@ namespace UnityEngine
         private static List<Entry> LiveColliders()
         {
             List<Entry> list = new List<Entry>();
-            foreach (Object found in Object.FindObjectsOfType(typeof(Collider)))
+            foreach (Collider c in Object.FindObjectsOfType<Collider>())
             {
-                Collider c = found as Collider;
-                if (c == null || !c.enabled)
-                    continue;
-                GameObject go = c.gameObject;
-                if (go == null || !go.activeInHierarchy)
-                    continue;
-                Entry e = new Entry();
-                e.Collider = c;
-                if (!c.BuildShape(out e.Shape))
-                    continue;
-                list.Add(e);
+                if (c.enabled)
+                    list.Add(new Entry { Collider = c, Shape = c.BuildShape() });
             }
             return list;
         }
@@ -717,19 +564,7 @@ namespace UnityEngine
             public int Frame;
         }
 
-        private struct Message
-        {
-            public readonly Collider To;
-            public readonly string Name;
-            public readonly object Argument;
-
-            public Message(Collider to, string name, object argument)
-            {
-                To = to;
-                Name = name;
-                Argument = argument;
-            }
-        }
+        private readonly record struct Message(Collider To, string Name, object Argument);
 
         // Two colliders, in either order.
         private struct Pair : IEquatable<Pair>
@@ -743,26 +578,12 @@ namespace UnityEngine
                 B = b;
             }
 
-            public bool Equals(Pair other)
-            {
-                return (ReferenceEquals(A, other.A) && ReferenceEquals(B, other.B)) ||
-                       (ReferenceEquals(A, other.B) && ReferenceEquals(B, other.A));
-            }
+            public bool Equals(Pair other) =>
+                (ReferenceEquals(A, other.A) && ReferenceEquals(B, other.B)) ||
+                (ReferenceEquals(A, other.B) && ReferenceEquals(B, other.A));
 
-            public override bool Equals(object obj)
-            {
-                return obj is Pair && Equals((Pair)obj);
-            }
-
-            public override int GetHashCode()
-            {
-                return RuntimeHelpers.GetHashCode(A) ^ RuntimeHelpers.GetHashCode(B);
-            }
+            public override int GetHashCode() => RuntimeHelpers.GetHashCode(A) ^ RuntimeHelpers.GetHashCode(B);
         }
-
-        #endregion
-
-        #region Geometry
 
         internal enum ShapeKind
         {
@@ -811,18 +632,7 @@ namespace UnityEngine
                 return s;
             }
 
-            public V3 Axis(int i)
-            {
-                return i == 0 ? Ax0 : i == 1 ? Ax1 : Ax2;
-            }
-
-            // Half the shape's smallest width.
-            public double Thickness()
-            {
-                if (Kind == ShapeKind.Box)
-                    return Math.Min(Half.X, Math.Min(Half.Y, Half.Z));
-                return Radius;
-            }
+            public V3 Axis(int i) => i == 0 ? Ax0 : i == 1 ? Ax1 : Ax2;
 
             public static bool BoxesMeet(ref Shape a, ref Shape b)
             {
@@ -846,7 +656,7 @@ namespace UnityEngine
                 return DistSegmentBox(a.A, a.B, ref b) < a.Radius - Penetration;
             if (b.Kind == ShapeKind.Capsule)
                 return DistSegmentBox(b.A, b.B, ref a) < b.Radius - Penetration;
-            return BoxBox(ref a, ref b);
+            throw new NotSupportedException("two boxes: every trigger here is a capsule, every rigidbody a sphere");
         }
 
         private static double DistPointSegment(V3 p, V3 a, V3 b)
@@ -948,46 +758,7 @@ namespace UnityEngine
             return Math.Min(best, DistPointBox(b, ref box));
         }
 
-        // Two turned boxes overlap when no separating axis parts them (the faces of each and the
-        // crosses of their edges), with some depth on every axis.
-        private static bool BoxBox(ref Shape a, ref Shape b)
-        {
-            V3 d = b.A - a.A;
-            V3[] axes = new V3[15];
-            int n = 0;
-            for (int i = 0; i < 3; i++)
-                axes[n++] = a.Axis(i);
-            for (int i = 0; i < 3; i++)
-                axes[n++] = b.Axis(i);
-            for (int i = 0; i < 3; i++)
-            {
-                for (int j = 0; j < 3; j++)
-                {
-                    V3 c = V3.Cross(a.Axis(i), b.Axis(j));
-                    double len = c.Length;
-                    if (len > 1e-6)
-                        axes[n++] = c * (1.0 / len);
-                }
-            }
-            for (int k = 0; k < n; k++)
-            {
-                V3 axis = axes[k];
-                double ra = 0, rb = 0;
-                for (int i = 0; i < 3; i++)
-                {
-                    ra += Math.Abs(V3.Dot(a.Axis(i), axis)) * a.Half[i];
-                    rb += Math.Abs(V3.Dot(b.Axis(i), axis)) * b.Half[i];
-                }
-                if (Math.Abs(V3.Dot(d, axis)) > ra + rb - Penetration)
-                    return false;
-            }
-            return true;
-        }
-
-        private static double Clamp01(double v)
-        {
-            return v < 0 ? 0 : v > 1 ? 1 : v;
-        }
+        private static double Clamp01(double v) => v < 0 ? 0 : v > 1 ? 1 : v;
 
         /// <summary>A collider's object placed in the world: position, axes and scale.</summary>
         internal struct Frame
@@ -1015,14 +786,12 @@ namespace UnityEngine
             }
 
             // A point of the object's own space, in the world.
-            public V3 Point(Vector3 local)
-            {
-                return Position + Right * (local.x * Scale.X) + Up * (local.y * Scale.Y) + Forward * (local.z * Scale.Z);
-            }
+            public V3 Point(Vector3 local) =>
+                Position + Right * (local.x * Scale.X) + Up * (local.y * Scale.Y) + Forward * (local.z * Scale.Z);
         }
 
         /// <summary>A vector in doubles, for the geometry.</summary>
-        internal struct V3
+        internal readonly struct V3
         {
             public readonly double X, Y, Z;
 
@@ -1033,22 +802,11 @@ namespace UnityEngine
                 Z = z;
             }
 
-            public V3(Vector3 v)
-            {
-                X = v.x;
-                Y = v.y;
-                Z = v.z;
-            }
+            public V3(Vector3 v) : this(v.x, v.y, v.z) { }
 
-            public double this[int i]
-            {
-                get { return i == 0 ? X : i == 1 ? Y : Z; }
-            }
+            public double this[int i] => i == 0 ? X : i == 1 ? Y : Z;
 
-            public double Length
-            {
-                get { return Math.Sqrt(X * X + Y * Y + Z * Z); }
-            }
+            public double Length => Math.Sqrt(X * X + Y * Y + Z * Z);
 
             public V3 Normalized()
             {
@@ -1056,52 +814,18 @@ namespace UnityEngine
                 return len > 1e-12 ? this * (1.0 / len) : this;
             }
 
-            public Vector3 ToVector3()
-            {
-                return new Vector3((float)X, (float)Y, (float)Z);
-            }
+            public Vector3 ToVector3() => new Vector3((float)X, (float)Y, (float)Z);
 
-            public static V3 operator +(V3 a, V3 b)
-            {
-                return new V3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
-            }
+            public static V3 operator +(V3 a, V3 b) => new V3(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
+            public static V3 operator -(V3 a, V3 b) => new V3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
+            public static V3 operator *(V3 a, double k) => new V3(a.X * k, a.Y * k, a.Z * k);
 
-            public static V3 operator -(V3 a, V3 b)
-            {
-                return new V3(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
-            }
+            public static double Dot(V3 a, V3 b) => a.X * b.X + a.Y * b.Y + a.Z * b.Z;
+            public static V3 Min(V3 a, V3 b) => new V3(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z));
+            public static V3 Max(V3 a, V3 b) => new V3(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
 
-            public static V3 operator *(V3 a, double k)
-            {
-                return new V3(a.X * k, a.Y * k, a.Z * k);
-            }
-
-            public static double Dot(V3 a, V3 b)
-            {
-                return a.X * b.X + a.Y * b.Y + a.Z * b.Z;
-            }
-
-            public static V3 Cross(V3 a, V3 b)
-            {
-                return new V3(a.Y * b.Z - a.Z * b.Y, a.Z * b.X - a.X * b.Z, a.X * b.Y - a.Y * b.X);
-            }
-
-            public static V3 Min(V3 a, V3 b)
-            {
-                return new V3(Math.Min(a.X, b.X), Math.Min(a.Y, b.Y), Math.Min(a.Z, b.Z));
-            }
-
-            public static V3 Max(V3 a, V3 b)
-            {
-                return new V3(Math.Max(a.X, b.X), Math.Max(a.Y, b.Y), Math.Max(a.Z, b.Z));
-            }
-
-            public static bool Near(V3 a, V3 b)
-            {
-                return Math.Abs(a.X - b.X) < 1e-6 && Math.Abs(a.Y - b.Y) < 1e-6 && Math.Abs(a.Z - b.Z) < 1e-6;
-            }
+            public static bool Near(V3 a, V3 b) =>
+                Math.Abs(a.X - b.X) < 1e-6 && Math.Abs(a.Y - b.Y) < 1e-6 && Math.Abs(a.Z - b.Z) < 1e-6;
         }
-
-        #endregion
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: Camera, Light, Renderer, ParticleSystem, Animation, AudioSource holding only their state (no art).
+// Stand-in for the Unity engine: Camera, Light, Renderer, ParticleSystem, Animation holding only their state (no art).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -8,10 +8,9 @@ namespace UnityEngine
     public class Camera : Behaviour
     {
         public float fieldOfView { get; set; } = 60f;
-        public bool orthographic { get; set; }
-        public float orthographicSize { get; set; } = 5f;
-        public int cullingMask { get; set; } = -1;
-        public float aspect => Screen.width / (float)Screen.height;
+
+        /// <summary>Every camera here is a perspective one.</summary>
+        public bool orthographic => false;
 
         /// <summary>The first enabled camera tagged MainCamera on an active object.</summary>
         public static Camera main =>
@@ -20,9 +19,8 @@ namespace UnityEngine
         /// <summary>A viewport point (0..1, 0..1, distance) in world space.</summary>
         public Vector3 ViewportToWorldPoint(Vector3 position)
         {
-            float halfHeight = orthographic
-                ? orthographicSize
-                : position.z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float halfHeight = position.z * (float)Math.Tan(fieldOfView * Math.PI / 360.0);
+            float aspect = Screen.width / (float)Screen.height;
             var local = new Vector3((position.x - 0.5f) * 2f * halfHeight * aspect, (position.y - 0.5f) * 2f * halfHeight, position.z);
             return transform.position + transform.rotation * local;
         }
@@ -32,43 +30,25 @@ namespace UnityEngine
     {
     }
 
-    public class AudioSource : Behaviour
-    {
-    }
-
     public class Renderer : Component
     {
         public bool enabled { get; set; } = true;
-    }
-
-    public class MeshRenderer : Renderer
-    {
     }
 
     public class SpriteRenderer : Renderer
     {
     }
 
+    /// <summary>No scene or prefab has one, so Play and Stop have nothing to start or stop.</summary>
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
-        public void Play() => Play(true);
-
         public void Play(bool withChildren)
         {
-            foreach (ParticleSystem ps in Systems(withChildren)) ps.isPlaying = true;
         }
-
-        public void Stop() => Stop(true);
 
         public void Stop(bool withChildren)
         {
-            foreach (ParticleSystem ps in Systems(withChildren)) ps.isPlaying = false;
         }
-
-        private IEnumerable<ParticleSystem> Systems(bool withChildren) =>
-            withChildren ? GetComponentsInChildren<ParticleSystem>(true) : new[] { this };
     }
 
     public enum QueueMode
@@ -77,46 +57,23 @@ namespace UnityEngine
         PlayNow = 2
     }
 
-    public class AnimationState
-    {
-        public string name { get; internal set; }
-        public float length => Animation.ClipLength;
-    }
-
     /// <summary>Legacy animation without clips: a played clip counts as playing for 0.5 simulated seconds.</summary>
     public class Animation : Behaviour
     {
-        internal const float ClipLength = 0.5f;
-        private readonly List<(AnimationState state, double start)> _timeline = new List<(AnimationState, double)>();
+        private const float ClipLength = 0.5f;
+        private readonly List<(string name, double start)> _timeline = new List<(string, double)>();
 
-        public bool isPlaying => _timeline.Any(e => Playing(e.start));
-
-        public bool IsPlaying(string name) => _timeline.Any(e => e.state.name == name && Playing(e.start));
-
-        public bool Play(string animation)
-        {
-            CrossFadeQueued(animation, 0f, QueueMode.PlayNow);
-            return true;
-        }
-
-        public void CrossFade(string animation) => CrossFade(animation, 0.3f);
-        public void CrossFade(string animation, float fadeLength) => CrossFadeQueued(animation, fadeLength, QueueMode.PlayNow);
-
-        public AnimationState CrossFadeQueued(string animation) => CrossFadeQueued(animation, 0.3f, QueueMode.CompleteOthers);
-        public AnimationState CrossFadeQueued(string animation, float fadeLength) => CrossFadeQueued(animation, fadeLength, QueueMode.CompleteOthers);
+        public bool IsPlaying(string name) =>
+            _timeline.Any(e => e.name == name && Time.now >= e.start - 1e-6 && Time.now < e.start + ClipLength - 1e-6);
 
         /// <summary>PlayNow starts the clip now; CompleteOthers starts it when the clips before it end.</summary>
-        public AnimationState CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
+        public void CrossFadeQueued(string animation, float fadeLength, QueueMode queue)
         {
             _timeline.RemoveAll(e => Time.now >= e.start + ClipLength);
             double start = Time.now;
             if (queue == QueueMode.PlayNow) _timeline.Clear();
             else if (_timeline.Count > 0) start = Math.Max(start, _timeline.Max(e => e.start) + ClipLength);
-            var state = new AnimationState { name = animation };
-            _timeline.Add((state, start));
-            return state;
+            _timeline.Add((animation, start));
         }
-
-        private static bool Playing(double start) => Time.now >= start - 1e-6 && Time.now < start + ClipLength - 1e-6;
     }
 }

@@ -3,14 +3,12 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
-using System.Linq;
 using System.Text;
 
 namespace UnityEngine
 {
     public enum KeyCode
     {
-        None = 0,
         Escape = 27
     }
 
@@ -48,18 +46,13 @@ namespace UnityEngine
             _tapped.Remove(name);
         }
 
-        /// <summary>The pointer position in pixels (bottom-left origin).</summary>
-        public static Vector3 mousePosition { get; set; }
+        /// <summary>The pointer position in pixels (bottom-left origin); the host never moves it.</summary>
+        public static Vector3 mousePosition => Vector3.zero;
 
         public static bool GetButton(string buttonName) => _held.Contains(buttonName);
         public static bool GetButtonDown(string buttonName) => _down.Contains(buttonName);
-        public static bool GetButtonUp(string buttonName) => _up.Contains(buttonName);
-        public static bool GetKey(KeyCode key) => _held.Contains(key.ToString());
-        public static bool GetKeyDown(KeyCode key) => _down.Contains(key.ToString());
         public static bool GetKeyUp(KeyCode key) => _up.Contains(key.ToString());
         public static bool GetMouseButton(int button) => _held.Contains("Mouse" + button);
-        public static bool GetMouseButtonDown(int button) => _down.Contains("Mouse" + button);
-        public static bool GetMouseButtonUp(int button) => _up.Contains("Mouse" + button);
 
         internal static void EndFrame()
         {
@@ -75,7 +68,6 @@ namespace UnityEngine
             _down.Clear();
             _up.Clear();
             _tapped.Clear();
-            mousePosition = Vector3.zero;
         }
     }
 
@@ -83,13 +75,11 @@ namespace UnityEngine
     {
         public static int width { get; private set; } = 1280;
         public static int height { get; private set; } = 720;
-        public static bool fullScreen { get; private set; }
 
         public static void SetResolution(int width, int height, bool fullscreen)
         {
             Screen.width = width;
             Screen.height = height;
-            fullScreen = fullscreen;
         }
 
         internal static void ResetState() => SetResolution(1280, 720, false);
@@ -110,9 +100,6 @@ namespace UnityEngine
 
     public enum FullScreenMovieControlMode
     {
-        Full = 0,
-        Minimal = 1,
-        CancelOnInput = 2,
         Hidden = 3
     }
 
@@ -131,8 +118,6 @@ namespace UnityEngine
         private static readonly bool Enabled = !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_DEBUG"));
 
         public static void Log(object message) { if (Enabled) Engine.Output(message?.ToString()); }
-        public static void LogWarning(object message) { if (Enabled) Engine.Output("Warning: " + message); }
-        public static void LogError(object message) { if (Enabled) Engine.Output("Error: " + message); }
     }
 
     /// <summary>Kept in Engine.PlayerPrefsFile: one key a line, "type<TAB>key<TAB>value", escaped.</summary>
@@ -153,23 +138,13 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Prefs.ContainsKey(key);
 
-        public static int GetInt(string key) => GetInt(key, 0);
-
         public static int GetInt(string key, int defaultValue) =>
             Prefs.TryGetValue(key, out var v) && v.type == 'i' ? int.Parse(v.value, CultureInfo.InvariantCulture) : defaultValue;
-
-        public static float GetFloat(string key) => GetFloat(key, 0f);
-
-        public static float GetFloat(string key, float defaultValue) =>
-            Prefs.TryGetValue(key, out var v) && v.type == 'f' ? float.Parse(v.value, CultureInfo.InvariantCulture) : defaultValue;
-
-        public static string GetString(string key) => GetString(key, string.Empty);
 
         public static string GetString(string key, string defaultValue) =>
             Prefs.TryGetValue(key, out var v) && v.type == 's' ? v.value : defaultValue;
 
         public static void SetInt(string key, int value) => Set(key, 'i', value.ToString(CultureInfo.InvariantCulture));
-        public static void SetFloat(string key, float value) => Set(key, 'f', value.ToString("R", CultureInfo.InvariantCulture));
         public static void SetString(string key, string value) => Set(key, 's', value ?? string.Empty);
 
         public static void DeleteKey(string key)

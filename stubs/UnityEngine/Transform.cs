@@ -85,9 +85,6 @@ namespace UnityEngine
 
         private static float Div(float a, float b) => b == 0f ? 0f : a / b;
 
-        public Vector3 TransformDirection(Vector3 direction) => rotation * direction;
-        public Vector3 InverseTransformDirection(Vector3 direction) => Quaternion.Inverse(rotation) * direction;
-
         /// <summary>Turns by Euler angles about the object's own axes.</summary>
         public void Rotate(float xAngle, float yAngle, float zAngle)
         {
@@ -102,29 +99,18 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentField; }
-            set { SetParent(value, true); }
-        }
-
-        public void SetParent(Transform parent) => SetParent(parent, true);
-
-        public void SetParent(Transform parent, bool worldPositionStays)
-        {
-            if (parent == parentField) return;
-            for (Transform p = parent; p != null; p = p.parentField)
+            set
             {
-                if (p == this) return;
-            }
-            Vector3 pos = position, scale = lossyScale;
-            Quaternion rot = rotation;
-            SetParentRaw(parent);
-            if (worldPositionStays)
-            {
+                if (value == parentField) return;
+                Vector3 pos = position, scale = lossyScale;
+                Quaternion rot = rotation;
+                SetParentRaw(value);
                 position = pos;
                 rotation = rot;
                 Vector3 ps = parentField == null ? Vector3.one : parentField.lossyScale;
                 _localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z));
+                gameObjectField.RefreshActivation();
             }
-            gameObjectField.RefreshActivation();
         }
 
         internal void SetParentRaw(Transform parent)
@@ -145,16 +131,6 @@ namespace UnityEngine
         }
 
         public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-
-        public bool IsChildOf(Transform parent)
-        {
-            for (Transform t = this; t != null; t = t.parentField)
-            {
-                if (t == parent) return true;
-            }
-            return false;
-        }
 
         /// <summary>A descendant by name or "A/B" path, inactive ones too.</summary>
         public Transform Find(string name)

@@ -18,7 +18,7 @@ namespace UnityEngine
     /// Starts a GET (or a form POST) in the background. A coroutine that yields it resumes when it
     /// is done; the frame waits for the answer, so results do not depend on real time.
     /// </summary>
-    public class WWW : IDisposable
+    public class WWW
     {
         private static readonly HttpClient Client =
             new HttpClient(new SocketsHttpHandler { UseProxy = false }) { Timeout = TimeSpan.FromSeconds(10) };
@@ -31,7 +31,6 @@ namespace UnityEngine
 
         public WWW(string url, WWWForm form)
         {
-            this.url = url;
             string target = Redirect(url);
             if (target == null)
             {
@@ -41,9 +40,6 @@ namespace UnityEngine
             }
             _request = Task.Run(() => Send(target, form));
         }
-
-        public string url { get; }
-        public bool isDone => _done;
 
         public string text
         {
@@ -63,8 +59,6 @@ namespace UnityEngine
                 return _error;
             }
         }
-
-        public void Dispose() { }
 
         /// <summary>The same path and query on Engine.ServerUrl, or null when there is no server.</summary>
         private static string Redirect(string url)
