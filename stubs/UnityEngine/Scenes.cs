@@ -187,7 +187,7 @@ namespace UnityEngine
                             }
                         }
                     }
-                    catch (Exception e) when (!(e is OutOfMemoryException))
+                    catch (Exception e)
                     {
                         Engine.Report(new FormatException(where + ": " + e.Message, e));
                     }
