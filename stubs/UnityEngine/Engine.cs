@@ -110,6 +110,8 @@ namespace UnityEngine
             SoundManager.MuteMusic(false);
             SoundManager.MuteSFX(false);
             PlayerPrefs.Reload();
+            // A new start draws a new seed, as the engine does.
+            Random.InitState(Guid.NewGuid().GetHashCode());
             QuitRequested = false;
             Errors.Clear();
         }
