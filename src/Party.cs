@@ -655,7 +655,6 @@ public class Party : MonoBehaviour
 		GoldCount = 0;
 		TotemCount = 0;
 		Playtime = 0;
-		Global.Instance.ConditionalTriggers.Clear();
 	}
 
 	#endregion
