@@ -14,7 +14,6 @@ public static class Host
 
     public static void Main(string[] args)
     {
-        string scene = "Boot";
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
             switch (args[i])
@@ -22,10 +21,9 @@ public static class Host
                 case "--content": Engine.ContentFolders.Add(args[i + 1]); break;
                 case "--prefs": Engine.PlayerPrefsFile = args[i + 1]; break;
                 case "--server": Engine.ServerUrl = args[i + 1]; break;
-                case "--scene": scene = args[i + 1]; break;
             }
         }
-        Engine.Boot(scene);
+        Engine.Boot("Boot");
         string line;
         while (!Engine.QuitRequested && (line = Console.ReadLine()) != null)
         {
@@ -101,11 +99,7 @@ public static class Host
         }
         // A disabled button takes no click and no drop (NGUI turns its collider off).
         UIButton button = target != null ? target.GetComponent<UIButton>() : null;
-        if (button != null && !button.isEnabled && (command == "click" || command == "drop"))
-        {
-            Engine.Output(name + " is disabled");
-            return true;
-        }
+        if (button != null && !button.isEnabled && (command == "click" || command == "drop")) return Disabled(name);
         switch (command)
         {
             case "click":
@@ -118,13 +112,16 @@ public static class Host
                 return true;
             case "toggle":
                 UIToggle toggle = target.GetComponentInChildren<UIToggle>();
+                if (!toggle.enabled) return Disabled(name);
                 toggle.value = toggle.group == 0 || !toggle.value ? !toggle.value : true;
                 return true;
             case "type":
-                target.GetComponentInChildren<UIInput>().value = value;
-                return true;
             case "submit":
-                EventDelegate.Execute(target.GetComponentInChildren<UIInput>().onSubmit);
+                // A field the interface turned off takes no typing and no submit.
+                UIInput input = target.GetComponentInChildren<UIInput>();
+                if (!input.enabled) return Disabled(name);
+                if (command == "type") input.value = value;
+                else EventDelegate.Execute(input.onSubmit);
                 return true;
             case "select":
                 target.GetComponentInChildren<UIPopupList>().value = value;
@@ -162,6 +159,12 @@ public static class Host
                 return true;
         }
         return false;
+    }
+
+    private static bool Disabled(string name)
+    {
+        Engine.Output(name + " is disabled");
+        return true;
     }
 
     /// <summary>
@@ -212,12 +215,14 @@ public static class Host
         UIToggle toggle = target.GetComponent<UIToggle>();
         UIInput input = target.GetComponent<UIInput>();
         UISprite sprite = target.GetComponent<UISprite>();
+        Light light = target.GetComponent<Light>();
         var parts = new List<string>();
         if (label != null && label.enabled && !string.IsNullOrEmpty(label.text)) parts.Add("\"" + NGUIText.StripSymbols(label.text).Replace("\n", " / ") + "\"");
-        if (input != null) parts.Add("value \"" + input.value + "\"");
-        if (toggle != null) parts.Add(toggle.value ? "on" : "off");
+        if (input != null) parts.Add("value \"" + input.value + "\"" + (input.enabled ? "" : ", disabled"));
+        if (toggle != null) parts.Add((toggle.value ? "on" : "off") + (toggle.enabled ? "" : ", disabled"));
         if (button != null) parts.Add(button.isEnabled ? "enabled" : "disabled");
         if (sprite != null && sprite.enabled && !string.IsNullOrEmpty(sprite.spriteName)) parts.Add("sprite " + sprite.spriteName);
+        if (light != null) parts.Add(light.enabled ? "light on" : "light off");
         return parts.Count == 0 ? null : Path(target) + ": " + string.Join(", ", parts);
     }
 

@@ -61,8 +61,11 @@ public class NewGameTests : GameTest
     public void HelpLocksTheBuilderUntilHiddenAndPreviousReturnsToTheMenu()
     {
         Play(ToPartyBuilder);
-        Play("click ButtonHelp", "wait 0.5", "show ButtonReroll");
+        Play("click ButtonHelp", "wait 0.5", "show ButtonReroll", "toggle ToggleProfessionMage", "type TextCharacterName Wren");
         Assert.True(Saw("ButtonReroll: disabled"));
+        Assert.True(Saw("ToggleProfessionMage is disabled") && Saw("TextCharacterName is disabled"));
+        Assert.False(GameObject.Find("ToggleProfessionMage").GetComponentInChildren<UIToggle>().value);
+        Assert.Equal("", GameObject.Find("TextCharacterName").GetComponentInChildren<UIInput>().value);
         Assert.NotNull(GameObject.Find("InterfacePartyBuilderHelp"));
         Play("click ButtonHelpClose", "show ButtonReroll", "click ButtonPrevious", "wait 0.5");
         Assert.True(Saw("ButtonReroll: enabled"));
