@@ -229,6 +229,7 @@ public class Chest : MonoBehaviour
                 {
                     InterfaceResponse.Instance.GridChestContent.RemoveChild(child);
                     DestroyImmediate(child.gameObject);
+                    break;
                 }
             }
 

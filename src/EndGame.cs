@@ -91,7 +91,7 @@ public class EndGame : MonoBehaviour
             }
 
             // Calculate average playtime: (Current + New) / 2.
-            averageplaytime = Mathf.CeilToInt((averageplaytime + Party.Instance.Playtime) / 2);
+            averageplaytime = Mathf.CeilToInt((averageplaytime + Party.Instance.Playtime) / 2f);
 
             // After the increment, completed is at least 0 here, so the figures are always shown.
             if (completed > -1)

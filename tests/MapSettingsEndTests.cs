@@ -6,11 +6,11 @@ public class MapSettingsEndTests : GameTest
 {
     private static float Zoom() => GameObject.Find("Map_Root_0").transform.localScale.x;
 
-    private static int Completed()
+    private static int[] Stats()
     {
         using (var client = new System.Net.Http.HttpClient(new System.Net.Http.SocketsHttpHandler { UseProxy = false }))
         {
-            return int.Parse(client.GetStringAsync(Engine.ServerUrl + "/php/tdp_getAllStats_ios.php").Result.Split(',')[0]);
+            return client.GetStringAsync(Engine.ServerUrl + "/php/tdp_getAllStats_ios.php").Result.Split(',').Select(int.Parse).ToArray();
         }
     }
 
@@ -108,13 +108,16 @@ public class MapSettingsEndTests : GameTest
     public void EndGameShowsThePlaytimeCountsThisGameOnTheServerAndReturnsToTheMenu()
     {
         UseServer();
-        int completed = Completed();
+        int[] before = Stats();
         Arrive("Save_Level");
+        // An odd sum of the average and this game's playtime: the new average is rounded up.
+        Party.Instance.Playtime = before[3] + 1;
         Play("key TDP Move Backward", "wait 3", "show LabelTotalPlaytime", "show LabelInfo");
         Assert.True(Saw("Scene loaded: EndGame"));
-        Assert.True(Saw("LabelTotalPlaytime: \"Your Play Time: 0h 00m\""));
-        Assert.True(Saw("LabelInfo: \"" + (completed + 1) + " Player(s) Completed The Game / "));
-        Assert.Equal(completed + 1, Completed());
+        Assert.True(Saw("LabelTotalPlaytime: \"Your Play Time: " + Party.Instance.GetPlaytimeAsStringByPlaytime(before[3] + 1) + "\""));
+        Assert.True(Saw("LabelInfo: \"" + (before[0] + 1) + " Player(s) Completed The Game / "));
+        Assert.True(Saw("Average Playtime " + Party.Instance.GetPlaytimeAsStringByPlaytime(before[3] + 1) + "\""));
+        Assert.Equal(new[] { before[0] + 1, before[3] + 1 }, new[] { Stats()[0], Stats()[3] });
         Play("click ButtonMainMenu", "wait 0.5");
         Assert.Equal("Scene loaded: MainMenu", Printed.Last(line => line.StartsWith("Scene loaded")));
         Assert.Empty(Engine.Errors);

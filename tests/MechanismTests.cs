@@ -231,10 +231,13 @@ public class MechanismTests : GameTest
         Assert.True(Saw("The Party cannot carry any more items!"));
         Assert.True(Saw("The Party cannot carry that many items!"));
         Party.Instance.Inventory.RemoveAll(i => i.PrefabName == "Itm_Mech_Gem");
+        // Of two like items, taking one leaves the other's row.
+        Play("click Itm_Potion_Health", "wait 0.3", "click ButtonChestContentTake", "wait 0.3");
+        Assert.NotNull(GameObject.Find("GridChestContent/Itm_Potion_Health"));
         Play("click ButtonChestContentTakeAll", "wait 1.5");
+        Assert.Equal(2, Party.Instance.Inventory.Count(i => i.PrefabName == "Itm_Potion_Health"));
         Assert.Equal(6, Party.Instance.ArrowCount);
         Assert.Equal(1, Party.Instance.TotemCount);
-        Assert.Contains(Party.Instance.Inventory, i => i.PrefabName == "Itm_Potion_Health");
         Assert.True(Saw("The Chest closed."));
         Play("tap Chest");
         Assert.True(Saw("This Chest has been emptied."));
