@@ -33,7 +33,8 @@ public class CombatTests : GameTest
         float mana = Member(0).MpRemaining;
 
         // The wand reaches the ogre three cells ahead and costs level 1 + 2 for a Fireball; the
-        // sword reaches one cell only.
+        // sword reaches one cell only. The spell flies over a potion lying one cell ahead.
+        (Object.Instantiate(Resources.Load("Items/Itm_Potion_Mana", typeof(Transform))) as Transform).position = new Vector3(0f, 0f, -1f);
         Play("click ButtonCharacter0Primary", "wait 0.5", "key TDP Combat Shortcut 2", "wait 1.5");
         Assert.Equal(mana - 3, Member(0).MpRemaining);
         Assert.Equal(40 - Damage("Fireball", "Ogre"), Ogre("Mon_Ogre_Front").HpRemaining);

@@ -110,14 +110,16 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A sphere of radius 0.5 about the object's origin, scaled by its largest scale.</summary>
+    /// <summary>A sphere of the radius about the object's origin, scaled by its largest scale.</summary>
     public class SphereCollider : Collider
     {
+        public float radius = 0.5f;
+
         internal override Physics.Shape BuildShape()
         {
             Physics.Frame f = Physics.Frame.Of(this);
             double scale = Math.Max(Math.Abs(f.Scale.X), Math.Max(Math.Abs(f.Scale.Y), Math.Abs(f.Scale.Z)));
-            return Physics.Shape.Capsule(f.Position, f.Position, 0.5 * scale);
+            return Physics.Shape.Capsule(f.Position, f.Position, radius * scale);
         }
     }
 
