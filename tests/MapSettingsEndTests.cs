@@ -117,7 +117,8 @@ public class MapSettingsEndTests : GameTest
         Assert.True(Saw("LabelTotalPlaytime: \"Your Play Time: " + Party.Instance.GetPlaytimeAsStringByPlaytime(before[3] + 1) + "\""));
         Assert.True(Saw("LabelInfo: \"" + (before[0] + 1) + " Player(s) Completed The Game / "));
         Assert.True(Saw("Average Playtime " + Party.Instance.GetPlaytimeAsStringByPlaytime(before[3] + 1) + "\""));
-        Assert.Equal(new[] { before[0] + 1, before[3] + 1 }, new[] { Stats()[0], Stats()[3] });
+        int[] after = Stats();
+        Assert.Equal(new[] { before[0] + 1, before[3] + 1 }, new[] { after[0], after[3] });
         Play("click ButtonMainMenu", "wait 0.5");
         Assert.Equal("Scene loaded: MainMenu", Printed.Last(line => line.StartsWith("Scene loaded")));
         Assert.Empty(Engine.Errors);
