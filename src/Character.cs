@@ -231,7 +231,7 @@ public class Character {
 		}
 
 		// Attacks Per Round && Tac0
-		Thaco = Profession == "Fighter" ? 3 - Mathf.CeilToInt(Level / 2) : 5 - Mathf.CeilToInt(Level / 2);
+		Thaco = Profession == "Fighter" ? 3 - Mathf.CeilToInt(Level / 2f) : 5 - Mathf.CeilToInt(Level / 2f);
 		EffectiveThaco = Thaco;
 	}
 

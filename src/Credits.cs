@@ -6,19 +6,19 @@ public class Credits : MonoBehaviour
     #region Variables
 
     private bool _pressedPrevious;
-    private static Story _privateInstance = null;
+    private static Credits _privateInstance = null;
 
     #endregion Variables
 
     #region Properties
 
-    public static Story Instance
+    public static Credits Instance
     {
         get
         {
             if (_privateInstance == null)
             {
-                _privateInstance = (Story)FindObjectOfType(typeof(Story));
+                _privateInstance = (Credits)FindObjectOfType(typeof(Credits));
             }
             return _privateInstance;
         }

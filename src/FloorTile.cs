@@ -44,7 +44,7 @@ public class FloorTile : MonoBehaviour {
 				}
 			
 				item.position = new Vector3(MyTransform.position.x + startX, 0, MyTransform.position.z + startZ);
-				item.eulerAngles = new Vector3(MyTransform.eulerAngles.z, UnityEngine.Random.Range(0f, 360f), MyTransform.eulerAngles.z);
+				item.eulerAngles = new Vector3(MyTransform.eulerAngles.x, UnityEngine.Random.Range(0f, 360f), MyTransform.eulerAngles.z);
 				
 				SoundManager.PlaySFX("PutDown", false, 0.0f, 1.0f, 1.0f, MyTransform.position);
 				

@@ -141,7 +141,7 @@ public class GoldSpawner : MonoBehaviour
 				}
 
 				// Only the yaw is randomised; the spawner's z tilt is copied into both x and z.
-				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.z, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
+				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
 				// Parenting is what lets Gold report SpawnTaken back to this spawner.
 				instantiator.parent = MyTransform;
 			}

@@ -418,7 +418,7 @@ public class InterfaceResponse : MonoBehaviour
                                 // The damage roll is made here, at cast time, so a character
                                 // weakened after firing still does full damage.
                                 int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2) : fireballDamage;
+                                projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
                                 projectileScript2.Effect = "Fireball";
                                 projectileScript2.Begin(Player.Instance.MyTransform);
                                 break;
@@ -426,7 +426,7 @@ public class InterfaceResponse : MonoBehaviour
                                 Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
                                 Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
                                 int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2) : iceballDamage;
+                                projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
                                 projectileScript3.Effect = "Iceball";
                                 projectileScript3.Begin(Player.Instance.MyTransform);
                                 break;
@@ -489,18 +489,18 @@ public class InterfaceResponse : MonoBehaviour
                             // A fist never does 0 from strength. A modifier of 0 becomes 1, but a
                             // negative modifier is kept as it is. Half the level is then added.
                             damage = Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveStrength, true) == 0 ? 1 : Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveStrength, true);
-                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                         }
                         else
                         {
                             damage = Utility.DiceRoll(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.DamageDice, 1);
                             damage += Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveStrength, true);
-                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                         }
 
                         if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened)
                         {
-                            damage = Mathf.CeilToInt(damage / 2);
+                            damage = Mathf.CeilToInt(damage / 2f);
                         }
 
                         // The last argument marks a critical, and it is only passed for Fighters.
@@ -549,7 +549,7 @@ public class InterfaceResponse : MonoBehaviour
         {
             Party.Instance.Characters[0].IsCoolingDown = true;
             // After 5 seconds CompleteAttack0 clears the cooldown. CompleteAllAttacks can clear it
-            // sooner, and the pending Invoke then still fires later.
+            // sooner, and cancels the pending Invoke.
             Invoke("CompleteAttack0", 5.0f);
         }
         if (Party.Instance.ActiveCharacterIndex == 1)
@@ -700,7 +700,7 @@ public class InterfaceResponse : MonoBehaviour
                                     // Secondary-slot status wands add half the caster level
                                     // instead of the full level used in the primary slot. They
                                     // also set ProjectileForce to 200.
-                                    projectileScript.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                                    projectileScript.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScript.Effect = "Blindness";
                                     projectileScript.ProjectileForce = 200;
                                     projectileScript.Begin(Player.Instance.MyTransform);
@@ -709,7 +709,7 @@ public class InterfaceResponse : MonoBehaviour
                                     Transform projectileFireball = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
                                     Projectile projectileScript2 = projectileFireball.GetComponent<Projectile>();
                                     int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2) : fireballDamage;
+                                    projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
                                     projectileScript2.Effect = "Fireball";
                                     projectileScript2.ProjectileForce = 200;
                                     projectileScript2.Begin(Player.Instance.MyTransform);
@@ -718,7 +718,7 @@ public class InterfaceResponse : MonoBehaviour
                                     Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
                                     Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
                                     int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2) : iceballDamage;
+                                    projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
                                     projectileScript3.Effect = "Iceball";
                                     projectileScript3.ProjectileForce = 200;
                                     projectileScript3.Begin(Player.Instance.MyTransform);
@@ -726,7 +726,7 @@ public class InterfaceResponse : MonoBehaviour
                                 case "Itm_Wand_Poison":
                                     Transform projectilePoison = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
                                     Projectile projectileScript4 = projectilePoison.GetComponent<Projectile>();
-                                    projectileScript4.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                                    projectileScript4.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScript4.Effect = "Poison";
                                     projectileScript4.ProjectileForce = 200;
                                     projectileScript4.Begin(Player.Instance.MyTransform);
@@ -734,7 +734,7 @@ public class InterfaceResponse : MonoBehaviour
                                 case "Itm_Wand_Weakness":
                                     Transform projectileWeakness = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
                                     Projectile projectileScript5 = projectileWeakness.GetComponent<Projectile>();
-                                    projectileScript5.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                                    projectileScript5.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScript5.Effect = "Weakness";
                                     projectileScript5.ProjectileForce = 200;
                                     projectileScript5.Begin(Player.Instance.MyTransform);
@@ -759,11 +759,11 @@ public class InterfaceResponse : MonoBehaviour
                             // Bow damage uses the dexterity modifier with false as the second
                             // argument, while melee uses strength with true.
                             damage += Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveDexterity, false);
-                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2);
+                            damage += Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
 
                             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened)
                             {
-                                damage = Mathf.CeilToInt(damage / 2);
+                                damage = Mathf.CeilToInt(damage / 2f);
                             }
 
                             monster.LoseHP(damage, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, false, true, true, backstab, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Profession == "Fighter" && hitResult.critical);
@@ -1849,6 +1849,10 @@ public class InterfaceResponse : MonoBehaviour
         Party.Instance.Characters[1].IsCoolingDown = false;
         Party.Instance.Characters[2].IsCoolingDown = false;
         Party.Instance.Characters[3].IsCoolingDown = false;
+        CancelInvoke("CompleteAttack0");
+        CancelInvoke("CompleteAttack1");
+        CancelInvoke("CompleteAttack2");
+        CancelInvoke("CompleteAttack3");
         SetStateCombatIcons();
     }
 

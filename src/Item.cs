@@ -151,6 +151,8 @@ public class Item : MonoBehaviour
 
 								Destroy(gameObject);
 							}
+							else
+								_myRenderer.enabled = true; // Dropped on an absent party member.
 						}			
 					}
 					// Runs for every drag end that had started, including failures.

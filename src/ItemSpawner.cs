@@ -110,7 +110,7 @@ public class ItemSpawner : MonoBehaviour
 				}
 
 				instantiator.position = new Vector3(MyTransform.position.x + midpoint1, 0.0f, MyTransform.position.z + midpoint2);
-				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.z, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
+				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
 				// Parenting lets Item report SpawnTaken back to this spawner.
 				instantiator.parent = MyTransform;
 			}

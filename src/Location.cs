@@ -239,7 +239,7 @@ public class Location : MonoBehaviour
 					// float.Parse uses the current culture, matching how positions were turned
 					// into text on save.
 					_newItem.position = new Vector3(float.Parse(_locationItemsParams[1]), float.Parse(_locationItemsParams[2]), float.Parse(_locationItemsParams[3]));
-					_newItem.eulerAngles = new Vector3(_newItem.eulerAngles.z, UnityEngine.Random.Range(0f, 360f), _newItem.eulerAngles.z);
+					_newItem.eulerAngles = new Vector3(_newItem.eulerAngles.x, UnityEngine.Random.Range(0f, 360f), _newItem.eulerAngles.z);
 				}
 			}
 		}

@@ -471,7 +471,7 @@ public class Monster : MonoBehaviour
                 Transform blood = Instantiate(Resources.Load("Effects/Effect_Blood", typeof(Transform))) as Transform;
                 blood.name = "Effect_Blood";
                 blood.position = new Vector3(MyTransform.position.x, BloodHeight, MyTransform.position.z);
-                blood.eulerAngles = new Vector3(MyTransform.eulerAngles.z, Random.Range(0f, 360f), MyTransform.eulerAngles.z);
+                blood.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0f, 360f), MyTransform.eulerAngles.z);
             }
 
             // The multipliers stack. Critical and backstab each double, so together they give 4x.
@@ -701,7 +701,7 @@ public class Monster : MonoBehaviour
                             // effect power as the first argument, and divides the result by 5.
                             // LoseHP may kill the monster during this loop, and the remaining
                             // effects are still walked after that.
-                            LoseHP(Mathf.CeilToInt((InterfaceResponse.Instance.GetFireballDamage(effect.PowerLevel * 2, Location.Instance.LocationPowerLevel) / 5)), "Poison", false, false, false, false);
+                            LoseHP(Mathf.CeilToInt((InterfaceResponse.Instance.GetFireballDamage(effect.PowerLevel * 2, Location.Instance.LocationPowerLevel) / 5f)), "Poison", false, false, false, false);
                             if (effect.IsExpired)
                             {
                                 Location.Instance.Feedback.Add("The [" + Global.Instance.ColorSecondary + "]Poison[-] effect expired on [" + Global.Instance.ColorSecondary + "]" + Caption + "[-]!");
@@ -1354,9 +1354,11 @@ public class Monster : MonoBehaviour
 
             Party.Instance.AwardXp(Party.Instance.CalculateXPBasedOnCR(ChallengeRating));
 
-            // MyMonsterSpawner is checked for null elsewhere but not here. A monster with no
-            // spawner would throw at this point, after XP has already been awarded.
-            MyMonsterSpawner.UpdateMonsterDied();
+            // A monster placed in the level has no spawner to tell.
+            if (MyMonsterSpawner != null)
+            {
+                MyMonsterSpawner.UpdateMonsterDied();
+            }
             SoundManager.PlaySFX(Caption + "_Die", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
 
             if (destroyed)
@@ -1508,13 +1510,12 @@ public class Monster : MonoBehaviour
 
                     if (result.hit)
                     {
-                        // Area attacks deal half of the dice plus power. Integer division floors
-                        // the result before CeilToInt runs: 7+2 = 9 gives 4.
-                        int damage = Mathf.CeilToInt(((float)((Utility.DiceRoll(DamageDice, 1) + Location.Instance.LocationPowerLevel) / 2)));
+                        // Area attacks deal half of the dice plus power, rounded up: 7+2 = 9 gives 5.
+                        int damage = Mathf.CeilToInt(((float)(Utility.DiceRoll(DamageDice, 1) + Location.Instance.LocationPowerLevel) / 2));
                         if (IsWeakened)
                         {
-                            // damage / 2 is integer division, so the halving floors: 9 becomes 4.
-                            damage = Mathf.CeilToInt(damage / 2);
+                            // The halving rounds up: 9 becomes 5.
+                            damage = Mathf.CeilToInt(damage / 2f);
                         }
                         Party.Instance.LoseHP(damage, Caption, q);
                     }
@@ -1584,7 +1585,7 @@ public class Monster : MonoBehaviour
                         int damage = Utility.DiceRoll(DamageDice, 1) + Location.Instance.LocationPowerLevel;
                         if (IsWeakened)
                         {
-                            damage = Mathf.CeilToInt(damage / 2);
+                            damage = Mathf.CeilToInt(damage / 2f);
                         }
                         if (Utility.RollD100() <= 25)
                         {
@@ -1707,7 +1708,7 @@ public class Monster : MonoBehaviour
                     float randomX = (Utility.FiftyFifty() ? Random.Range(0f, 0.1f) : Random.Range(-0f, -0.1f));
                     float randomZ = (Utility.FiftyFifty() ? Random.Range(0f, 0.1f) : Random.Range(-0f, -0.1f));
                     reed.position = new Vector3(MyTransform.position.x + randomX, 0f, MyTransform.position.z + randomZ);
-                    reed.eulerAngles = new Vector3(MyTransform.eulerAngles.z, Random.Range(0f, 360f), MyTransform.eulerAngles.z);
+                    reed.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0f, 360f), MyTransform.eulerAngles.z);
                     Instantiate(Resources.Load("Effects/Effect_ReedCreation", typeof(Transform)), reed.position, Quaternion.identity);
                 }
 

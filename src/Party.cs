@@ -324,7 +324,7 @@ public class Party : MonoBehaviour
 				if (effect.StatusType == Global.Statuses.Poisoned)
 				{
 					// Same tick as a poisoned monster takes.
-					LoseHP(Mathf.CeilToInt((InterfaceResponse.Instance.GetFireballDamage(effect.PowerLevel * 2, Location.Instance.LocationPowerLevel) / 5)), "Poison", effect.CharacterIndex);
+					LoseHP(Mathf.CeilToInt((InterfaceResponse.Instance.GetFireballDamage(effect.PowerLevel * 2, Location.Instance.LocationPowerLevel) / 5f)), "Poison", effect.CharacterIndex);
 				}
 				if (expiresNow)
 				{

@@ -170,13 +170,12 @@ public class Player : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The heading is set here at once, but Turn and AboutFace also change Facing when they run. If
-	/// they run, they turn it again from this value, so the new heading is only right when they are
-	/// skipped.
+	/// Turn and AboutFace change Facing when they run; the heading set here after them is the same.
+	/// Nothing turns, and the heading stays, while the party moves or may only move forward.
 	/// </summary>
 	public void FaceEast()
 	{
-		if(Facing != "E")
+		if(Facing != "E" && IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			switch(Facing)
 			{
@@ -197,7 +196,7 @@ public class Player : MonoBehaviour
 	
 	public void FaceNorth()
 	{
-		if(Facing != "N")
+		if(Facing != "N" && IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			switch(Facing)
 			{
@@ -218,7 +217,7 @@ public class Player : MonoBehaviour
 	
 	public void FaceSouth()
 	{
-		if(Facing != "S")
+		if(Facing != "S" && IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			switch(Facing)
 			{
@@ -239,7 +238,7 @@ public class Player : MonoBehaviour
 	
 	public void FaceWest()
 	{
-		if(Facing != "W")
+		if(Facing != "W" && IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			switch(Facing)
 			{
@@ -382,6 +381,8 @@ public class Player : MonoBehaviour
 						IsMoving = false;
 						StartCoroutine(Instance.AboutFace());
 						hit.collider.gameObject.GetComponent<Stairs>().Action();
+						// The turn clears IsMoving when it ends.
+						yield break;
 					}
 				}
 			}
@@ -424,6 +425,8 @@ public class Player : MonoBehaviour
 						IsMoving = false;
 						StartCoroutine(Instance.Turn("Left"));
 						hit.collider.gameObject.GetComponent<Stairs>().Action();
+						// The turn clears IsMoving when it ends.
+						yield break;
 					}
 				}
 			}
@@ -464,6 +467,8 @@ public class Player : MonoBehaviour
 						IsMoving = false;
 						StartCoroutine(Instance.Turn("Right"));
 						hit.collider.gameObject.GetComponent<Stairs>().Action();
+						// The turn clears IsMoving when it ends.
+						yield break;
 					}
 				}
 			}

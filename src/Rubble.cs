@@ -184,7 +184,7 @@ public class Rubble : MonoBehaviour
 		
 		// The item is placed at height 0 regardless of the rubble's height.
 		prefabItem.position = new Vector3(MyTransform.position.x + x, 0.0f, MyTransform.position.z + z);
-		prefabItem.eulerAngles = new Vector3(MyTransform.eulerAngles.z, Random.Range(0, 360.0f), MyTransform.eulerAngles.z);
+		prefabItem.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0, 360.0f), MyTransform.eulerAngles.z);
 	
 		if (StartingItem == "Itm_Arrows")
 			Location.Instance.Feedback.Add(string.Format("Destroying the [{0}]Rubble[-] revealed [{1}]Arrows[-].", Global.Instance.ColorSecondary, Global.Instance.ColorSecondary));

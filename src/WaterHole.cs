@@ -60,7 +60,7 @@ public class WaterHole : MonoBehaviour
 
             reed.position = new Vector3(_myTransform.position.x + x, 0, _myTransform.position.z + z);
             // The reed is parented to the hole so it moves with it, and its height is fixed at 0.
-            reed.eulerAngles = new Vector3(_myTransform.eulerAngles.z, Random.Range(0f, 360f), _myTransform.eulerAngles.z);
+            reed.eulerAngles = new Vector3(_myTransform.eulerAngles.x, Random.Range(0f, 360f), _myTransform.eulerAngles.z);
             reed.parent = _myTransform;
 
             Instantiate(Resources.Load("Effects/Effect_ReedCreation", typeof(Transform)), reed.position, Quaternion.identity);

@@ -51,6 +51,23 @@ public class CombatTests : GameTest
         Play("key TDP Combat Shortcut 2", "wait 0.5");
         Assert.True(Saw("Critical Backstab damage on Ogre!"));
         Assert.Equal(40 - Damage(Member(1).Caption, "Ogre"), Ogre("Mon_Ogre_Back").HpRemaining);
+
+        // Weakened, the blow is halved, rounded up: 2 from the die, no strength bonus and half of
+        // level 1 rounded up make 3, so 2, and the backstab doubles it.
+        Member(1).EffectiveStrength = 10;
+        Member(1).EquipmentPrimary.DamageDice = "1d1+1";
+        Party.Instance.AddStatusEffect(Global.Statuses.Weakened, 1, 1);
+        Play("wait 5");
+        Random.InitState(2);
+        Play("key TDP Combat Shortcut 2", "wait 0.5");
+        Assert.Equal(4, Damage(Member(1).Caption, "Ogre"));
+
+        // The ogre was placed in the level, with no spawner to tell: it dies all the same.
+        Ogre("Mon_Ogre_Back").HpRemaining = 1;
+        Play("wait 5");
+        Random.InitState(2);
+        Play("key TDP Combat Shortcut 2", "wait 0.5");
+        Assert.True(Saw("Sound: Ogre_Die"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -119,9 +136,10 @@ public class CombatTests : GameTest
 
         // The shade's own spells burst on the party: damage to every member, or a status.
         Play("wait 12");
-        Assert.Equal(3, Printed.Count(l => l == "Poison inflicted 1 damage on Shade!"));
+        // Each tick is a fifth of a fireball's damage, rounded up.
+        Assert.Equal(3, Printed.Count(l => l == "Poison inflicted 2 damage on Shade!"));
         Assert.True(Saw("The Poison effect expired on Shade!"));
-        Assert.Equal(shade.TrueHpTotal - 3, shade.HpRemaining);
+        Assert.Equal(shade.TrueHpTotal - 6, shade.HpRemaining);
         Assert.All(Party.Instance.Characters, c => Assert.True(Saw("Spell inflicted 5 damage on " + c.Caption + "!")));
         Play("wait 6");
         Assert.All(Party.Instance.Characters, c => Assert.True(Saw(c.Caption + " has been Weakened (3 turns)!")));

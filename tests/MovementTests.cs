@@ -117,6 +117,21 @@ public class MovementTests : GameTest
     }
 
     [Fact]
+    public void BackingIntoStairsTurnsThePartyToThemAndTheTurnHoldsOtherMoves()
+    {
+        Arrive("Mech_Travel");
+        Play("click ButtonAboutFace", "wait 1", "key TDP Move Backward", "wait 0.1");
+        Assert.True(Player.Instance.IsMoving);
+        Play("wait 0.5");
+        Assert.False(Player.Instance.IsMoving);
+        Assert.Equal("N", Player.Instance.Facing);
+        Assert.Equal(Vector3.up * 0.5f, Position);
+        Play("wait 1");
+        Assert.Equal("AutoSave - Mech Travel", SaveLoad.Instance.SaveGames.Single().Caption);
+        Assert.Empty(Engine.Errors);
+    }
+
+    [Fact]
     public void ALadderTurnsThePartyAutosavesClimbsAndLoads()
     {
         Arrive("Mech_Travel");

@@ -34,6 +34,8 @@ public class PartyRuleTests : GameTest
         Assert.True(Saw(fighter.Caption + " has reached Level 3!"));
         Assert.Equal(3, fighter.Level);
         Assert.Equal(2, fighter.PointPool);
+        // A Fighter's THAC0 is 3 less half the level, rounded up.
+        Assert.Equal(1, fighter.Thaco);
         Assert.True(fighter.EffectiveHpTotal > hpTotal);
         Assert.Equal(fighter.EffectiveHpTotal - 5, fighter.HpRemaining);
         Assert.Empty(Engine.Errors);
