@@ -92,8 +92,9 @@ public class Bullseye : MonoBehaviour
 	/// <param name="gesture">Gesture.</param>
 	private void OnTap(TapGesture gesture)
 	{
-		// The player must be standing still and within 1 unit of the bullseye for a tap to count.
-		if ( !Player.Instance.IsMoving && Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= 1.0f)
+		// A tap counts only while the bullseye has not fired or been deactivated, and the player
+		// is standing still within 1 unit of it.
+		if ( !_isDeactivated && !Player.Instance.IsMoving && Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= 1.0f)
 		{
 			// Feedback
 			Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] manually triggered the [{1}]Bullseye[-].", Global.Instance.ColorPrimary, Global.Instance.ColorSecondary));

@@ -127,8 +127,8 @@ public class Chest : MonoBehaviour
                 return;
             }
 
-            // The pick fails when every Rogue is blinded, or when every Rogue is dead.
-            if (Party.Instance.AllCharactersOfProfessionBlinded("Rogue") == true || Party.Instance.AllCharactersOfProfessionDead("Rogue") == true)
+            // The pick fails when every Rogue is blinded or dead.
+            if (Party.Instance.Characters.Where(x => x.Profession == "Rogue").All(x => x.IsBlinded || x.IsDead) == true)
             {
                 SoundManager.PlaySFX("Negative", false, 0, 1, 1, Player.Instance.MyTransform.position);
                 Location.Instance.Feedback.Add(string.Format("All [{0}]Party[-] members capable of that are currently [{1}]Blinded[-] or incapacitated.", Global.Instance.ColorPrimary, Global.Instance.ColorSecondary));
@@ -212,7 +212,8 @@ public class Chest : MonoBehaviour
         // With an empty name, every grid entry and every list entry is removed.
         if (itemName.Length == 0)
         {
-            foreach (Transform child in panel.transform)
+            // A copy of the children is walked, because destroying a child shifts the rest.
+            foreach (Transform child in panel.transform.Cast<Transform>().ToList())
             {
                 InterfaceResponse.Instance.GridChestContent.RemoveChild(child);
                 DestroyImmediate(child.gameObject);

@@ -27,6 +27,13 @@ public class ChestEntry : MonoBehaviour
     // **************************************************************
     private void OnTooltip(bool show)
     {
-        UITooltip.Show(string.Format("[{0}]{1}[-]", Global.Instance.ColorSecondary, Caption));
+        if (show)
+        {
+            UITooltip.Show(string.Format("[{0}]{1}[-]", Global.Instance.ColorSecondary, Caption));
+        }
+        else
+        {
+            UITooltip.Hide();
+        }
     }
 }

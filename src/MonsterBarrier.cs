@@ -33,7 +33,10 @@ public class MonsterBarrier : MonoBehaviour
 
   public void Action()
   {
+    if (!_isDeactivated)
+    {
       Deactivate();
+    }
   }
 
   // Deactivate the barrier

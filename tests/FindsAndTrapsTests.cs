@@ -161,6 +161,10 @@ public class FindsAndTrapsTests : GameTest
         Assert.True(Saw(archer + "'s attack hit the Bullseye!"));
         Assert.True(Saw(archer + " gained 25 XP."));
         Assert.True(Saw("The target fired."));
+        // Once fired, a tap no longer sets it off, until a second deactivation turns it back on.
+        Play("tap Prop_Bullseye", "wait 0.5");
+        Assert.False(Saw("The Party manually triggered the Bullseye."));
+        GameObject.Find("Prop_Bullseye").GetComponent<Bullseye>().Deactivate();
         Play("tap Prop_Bullseye", "wait 0.5");
         Assert.True(Saw("The Party manually triggered the Bullseye."));
         Assert.Equal(Count("hit the Bullseye!") + 1, Count("Sound: Bullseye"));

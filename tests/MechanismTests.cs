@@ -218,8 +218,10 @@ public class MechanismTests : GameTest
         Assert.True(Saw("The Chest lock has been picked"));
         Assert.Equal(new[] { 0, 0, 15, 0 }, Xp);
 
-        Play("tap Chest", "wait 1.2", "show");
+        Play("tap Chest", "wait 1.2", "show", "hover Itm_Totem", "hover");
         Assert.True(Saw("The Chest opened."));
+        // Leaving an entry hides its tooltip rather than showing it again.
+        Assert.Equal(1, Count("Tooltip: Totem"));
         Assert.All(new[] { "Itm_Gold_Small", "Itm_Arrows", "Itm_Totem", "Itm_Potion_Health" },
             item => Assert.True(Saw("GridChestContent/" + item + ": enabled, sprite " + item)));
         Play("click Itm_Gold_Small", "wait 0.3", "click ButtonChestContentTake", "wait 0.3");
