@@ -228,10 +228,10 @@ public class Bookshelf : MonoBehaviour
 		// Quantity
 		if ( SaveLoad.Instance.KeyExistsInt(string.Format("{0}:Quantity", MyRecordable.GlobalId)))
 		{
-			// A loaded Quantity keeps the earlier amount, but the gold prefab size below still
-			// comes from this run's roll, so size and amount can disagree after a reload unless
-			// MaxGold is set.
+			// A loaded Quantity keeps the earlier amount, and the gold prefab size below follows
+			// it: 8 to 12 is tier 1, 18 to 22 tier 2, 28 to 32 tier 3.
 			Quantity = SaveLoad.Instance.LoadInt(string.Format("{0}:Quantity", MyRecordable.GlobalId));
+			quantity = (Quantity + 2) / 10;
 		} 
 		else
 		{

@@ -145,9 +145,9 @@ public class CoinSlot : MonoBehaviour
 
     public void Save()
     {
-        // Only the jammed state is written. An unjammed slot leaves any earlier saved true in
-        // place.
-        if (_isDeactivated == true)
+        // A jammed slot writes its state, and so does one that wrote it before, so an unjammed
+        // slot overwrites the earlier saved true.
+        if (_isDeactivated == true || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)) == true)
         {
             SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated);
         }

@@ -25,9 +25,9 @@ public class Keyhole : MonoBehaviour
 
 	public void Save()
 	{
-		// Only the unlocked state is written; a relocked keyhole leaves any earlier saved true in
-		// place.
-		if (_isDeactivated)
+		// An unlocked keyhole writes its state, and so does one that wrote it before, so a relocked
+		// keyhole overwrites the earlier saved true.
+		if (_isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)))
 			SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated, string.Empty);
 	}
 

@@ -39,12 +39,12 @@ public class Lever : MonoBehaviour
 			}
 			else if (_state == "turningon")
 			{
-				iTween.Stop();
+				iTween.Stop(LeverActual);
 				TurnOff(false);
 			}
 			else
 			{
-				iTween.Stop();
+				iTween.Stop(LeverActual);
 				TurnOn(false);
 			}
 		}
@@ -60,9 +60,9 @@ public class Lever : MonoBehaviour
 	{
 		SaveLoad.Instance.SaveBool(string.Format("{0}:_isOn", MyRecordable.GlobalId), _isOn, string.Empty);
 
-		// Only a locked lever writes the flag; unlocking later leaves any earlier saved true in
-		// place.
-		if (_isDeactivated)
+		// A locked lever writes the flag, and so does one that wrote it before, so unlocking later
+		// overwrites the earlier saved true.
+		if (_isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)))
 			SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated, string.Empty);
 	}
 

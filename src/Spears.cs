@@ -86,6 +86,11 @@ public class Spears : MonoBehaviour
 
     private void RaiseSpears()
     {
+        // A monster's raise comes a second late, so the trap may have been deactivated or set off
+        // by the party meanwhile.
+        if (_isDeactivated || MyRecordable.IsBusy)
+            return;
+
         // The sound plays only when the player is within 5 units of the trap.
         if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
             SoundManager.PlaySFX("SpearsRaise", newDuckingSetting: SoundDuckingSetting.DoNotDuck, position: MyTransform.position);

@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Requires a Recordable, whose GlobalId keys the saved state and names the tween stopped in
-/// Action. The capsule collider drives the creak trigger.
+/// Requires a Recordable, whose GlobalId keys the saved state. The capsule collider drives the
+/// creak trigger.
 /// </summary>
 [RequireComponent(typeof(Recordable), typeof(CapsuleCollider))]
 public class Trapdoor : MonoBehaviour
@@ -34,12 +34,12 @@ public class Trapdoor : MonoBehaviour
     #region Methods
 
     /// <summary>
-    /// Toggles the trapdoor with sound and feedback. Any tween named after this object's GlobalId
-    /// is stopped first, so a running animation does not fight the new state.
+    /// Toggles the trapdoor with sound and feedback. Any tween on this object or its leaves is
+    /// stopped first, so a running animation does not fight the new state.
     /// </summary>
     public void Action()
     {
-        iTween.StopByName(_myGameObject, MyRecordable.GlobalId);
+        iTween.Stop(_myGameObject, true);
         if (_isOpen)
         {
             Close(false);
@@ -76,8 +76,8 @@ public class Trapdoor : MonoBehaviour
     /// <summary>
     /// Runs from InvokeRepeating when AutoInterval is nonzero. When AutoInterval is 0 it
     /// reschedules itself every 2 to 5 seconds, because the int Random.Range excludes 6. A tick
-    /// that lands while paused neither toggles nor reschedules, so in the zero-interval mode the
-    /// chain ends there.
+    /// that lands while paused does not toggle, but still reschedules, so the cycle goes on after
+    /// the pause.
     /// </summary>
     private void Auto()
     {
@@ -91,11 +91,11 @@ public class Trapdoor : MonoBehaviour
             {
                 Open(false);
             }
+        }
 
-            if (AutoInterval == 0)
-            {
-                Invoke("Auto", Random.Range(2, 6));
-            }
+        if (AutoInterval == 0)
+        {
+            Invoke("Auto", Random.Range(2, 6));
         }
     }
 

@@ -144,6 +144,15 @@ public class FindsAndTrapsTests : GameTest
         Assert.True(Saw("The target fired."));
         Assert.True(Saw("The Coin Slot is jammed."));
         Assert.Equal(gold - 20, Party.Instance.GoldCount);
+
+        // Saved jammed, then un-jammed by a linked deactivation: the next save keeps it free.
+        SaveLoad.Instance.ExecuteSaveGame("Jammed");
+        GameObject.Find("Prop_CoinSlot").GetComponent<Recordable>().CallDeactivation();
+        SaveLoad.Instance.ExecuteSaveGame("Free");
+        SaveLoad.Instance.ExecuteLoadGame(SaveLoad.Instance.SaveGames.Single(s => s.Caption == "Free").Id);
+        Printed.Clear();
+        Play("wait 7", "tap Prop_CoinSlot");
+        Assert.True(Saw("The Party does not have 20 Gold."));
         Assert.Empty(Engine.Errors);
     }
 
@@ -208,6 +217,11 @@ public class FindsAndTrapsTests : GameTest
     public void TrapdoorsOpenAndCloseWhenTargetedAndWhatStandsOnThemFalls()
     {
         Arrive("Find_Trapdoor");
+        // Auto trapdoor C goes on ticking after a pause (the settings open) longer than its longest wait.
+        Play("key Escape", "wait 6", "click ButtonSettingsClose", "wait 0.5");
+        int ticks = Count("Sound: Trapdoor_");
+        Play("wait 6");
+        Assert.True(Count("Sound: Trapdoor_") > ticks);
         Monster rat = Object.FindObjectOfType<Monster>();
         Assert.Equal(new Vector3(0, 0, -8), rat.transform.position);
         Play("tap Env_Ornament_B", "wait 2", "tap Env_Ornament_B", "wait 1");

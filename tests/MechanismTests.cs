@@ -29,10 +29,10 @@ public class MechanismTests : GameTest
 
     private static void Give(string prefab) => Party.Instance.Inventory.Add(Global.Instance.CreateItemDataFromPrefab(prefab));
 
-    private void SaveAndLoad()
+    private void SaveAndLoad(string caption = "Mech")
     {
-        SaveLoad.Instance.ExecuteSaveGame("Mech");
-        SaveLoad.Instance.ExecuteLoadGame(SaveLoad.Instance.SaveGames.Single(s => s.Caption == "Mech").Id);
+        SaveLoad.Instance.ExecuteSaveGame(caption);
+        SaveLoad.Instance.ExecuteLoadGame(SaveLoad.Instance.SaveGames.Single(s => s.Caption == caption).Id);
         Printed.Clear();
         Play("wait 7");
         Assert.True(Saw("Scene loaded: Loader"));
@@ -91,6 +91,12 @@ public class MechanismTests : GameTest
         Assert.Equal(2, Count("The Lever won't budge!") + Count("The Lever won't budge! It is rusted."));
         Assert.Equal(25f, GameObject.Find("Lever_G1/Prop_Lever_Actual").transform.eulerAngles.x);
         Assert.True(IsOpen("Door_4"));
+
+        // A second deactivation frees Lever_Doors, and the next save keeps it free.
+        GameObject.Find("Lever_Doors").GetComponent<Recordable>().CallDeactivation();
+        SaveAndLoad("Mech 2");
+        Play("tap Lever_Doors", "wait 4");
+        Assert.True(IsOpen("Door_1"));
         Assert.Empty(Engine.Errors);
     }
 
@@ -203,6 +209,12 @@ public class MechanismTests : GameTest
         Play("tap Keyhole");
         Assert.True(Saw("The Keyhole is unlocked."));
         Assert.True(IsOpen("Door_K"));
+
+        // A linked deactivation relocks it, and the next save keeps it locked.
+        GameObject.Find("Keyhole").GetComponent<Recordable>().CallDeactivation();
+        SaveAndLoad("Mech 2");
+        Play("tap Keyhole");
+        Assert.True(Saw("The Keyhole is locked."));
         Assert.Empty(Engine.Errors);
     }
 

@@ -124,6 +124,31 @@ public class iTween : MonoBehaviour
         }
     }
 
+    /// <summary>Stops the tweens on the object.</summary>
+    public static void Stop(GameObject target)
+    {
+        Stop(target, false);
+    }
+
+    /// <summary>Stops the tweens on the object and, with includechildren, on all below it.</summary>
+    public static void Stop(GameObject target, bool includechildren)
+    {
+        foreach (iTween tween in Running())
+        {
+            if (tween.gameObject == target)
+            {
+                tween.Dispose();
+            }
+        }
+        if (includechildren)
+        {
+            foreach (Transform child in target.transform)
+            {
+                Stop(child.gameObject, true);
+            }
+        }
+    }
+
     /// <summary>Stops the tweens on the object that were given this "name".</summary>
     public static void StopByName(GameObject target, string name)
     {
