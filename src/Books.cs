@@ -37,8 +37,8 @@ public class Books : MonoBehaviour
             _isDeactivated = true;
         }
 
-		// Tapping mid-animation stops all tweens and reverses direction; _state tracks which way
-		// it was heading.
+		// Tapping mid-animation stops the books' tweens and reverses direction; _state tracks which
+		// way it was heading.
 		if (_state == "idle")
 		{            
             if (_isOn)
@@ -52,14 +52,12 @@ public class Books : MonoBehaviour
         }
 		else if (_state == "turningon")
 		{
-			// iTween.Stop with no arguments stops every tween in the scene, not only this
-			// object's.
-			iTween.Stop();
+			iTween.Stop(MyGameObject);
 			TurnOff(false);
 		}
 		else
 		{
-			iTween.Stop();
+			iTween.Stop(MyGameObject);
 			TurnOn(false);
 		}
 	}

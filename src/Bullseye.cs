@@ -76,10 +76,9 @@ public class Bullseye : MonoBehaviour
 	public void Save()
 	{
 		// Deactivated
-		if ( _isDeactivated )
+		if ( _isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)) )
 		{
-			// Only true is written; once saved true, later false states are never saved, so the
-			// key stays true.
+			// Written once true, and from then on also when false, so a later false replaces it.
 			SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated, string.Empty);
 		}
 	}

@@ -101,9 +101,10 @@ public class Chain : MonoBehaviour
 	public void Save()
 	{
 		// Deactivated
-		if ( _isDeactivated )
+		if ( _isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)) )
 		{
-			// Only true is saved; a chain later toggled back on still loads as deactivated.
+			// Written once true, and from then on also when false, so a chain later toggled back
+			// on loads as active.
 			SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated, string.Empty);
 		}
 	}

@@ -77,9 +77,10 @@ public class ChainTimed : MonoBehaviour
 	public void Save()
 	{
 		// Deactivated
-		if ( _isDeactivated )
+		if ( _isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId)) )
 		{
-			// Only a true state is saved; a reactivated chain still loads deactivated.
+			// Written once true, and from then on also when false, so a reactivated chain loads
+			// active.
 			SaveLoad.Instance.SaveBool(string.Format("{0}:_isDeactivated", MyRecordable.GlobalId), _isDeactivated, string.Empty);
 		}
 	}

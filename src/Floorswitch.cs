@@ -72,7 +72,7 @@ public class Floorswitch : MonoBehaviour {
 	public void Save() {
 		SaveLoad.Instance.SaveBool(string.Format("{0}:{1}", MyRecordable.GlobalId, "_isOn"), _isOn, string.Empty);
 
-		if (_isDeactivated) {
+		if (_isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}:{1}", MyRecordable.GlobalId, "_isDeactivated"))) {
 			SaveLoad.Instance.SaveBool(string.Format("{0}:{1}", MyRecordable.GlobalId, "_isDeactivated"), _isDeactivated, string.Empty);
 		}
 	}

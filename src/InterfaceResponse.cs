@@ -3446,7 +3446,7 @@ public class InterfaceResponse : MonoBehaviour
                 // randomly chosen Mage.
                 if (Party.Instance.HasProfession("Mage"))
                 {
-                    if (Party.Instance.AllCharactersOfProfessionPoisoned("Mage") || Party.Instance.AllCharactersOfProfessionDead("Mage"))
+                    if (Party.Instance.Characters.Where(x => x.Profession == "Mage").All(x => x.IsPoisoned || x.IsDead))
                     {
                         SoundManager.PlaySFX("Negative", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 

@@ -36,14 +36,13 @@ public class LeverGroupMember : MonoBehaviour
 		}
 		else if (_state == "turningon")
 		{
-			// iTween.Stop with no target stops every running tween, so a reversal here also halts
-			// tweens on other objects.
-			iTween.Stop();
+			// Only the lever's own swing is stopped before it reverses.
+			iTween.Stop(LeverActual);
 			TurnOff(false);
 		}
 		else
 		{
-			iTween.Stop();
+			iTween.Stop(LeverActual);
 			TurnOn(false);
 		}
 	}

@@ -122,26 +122,6 @@ public class Party : MonoBehaviour
 		return candidates.Count > 0 ? candidates[Random.Range(0, candidates.Count)] : -1;
 	}
 
-	public bool AllCharactersOfProfessionDead(string profession)
-	{
-		return Characters.Where(x => x.Profession == profession).All(x => x.IsDead);
-	}
-
-	public bool AllCharactersOfProfessionBlinded(string profession)
-	{
-		return Characters.Where(x => x.Profession == profession).All(x => x.IsBlinded);
-	}
-
-	public bool AllCharactersOfProfessionPoisoned(string profession)
-	{
-		return Characters.Where(x => x.Profession == profession).All(x => x.IsPoisoned);
-	}
-
-	public bool AllCharactersOfProfessionWeakened(string profession)
-	{
-		return Characters.Where(x => x.Profession == profession).All(x => x.IsWeakened);
-	}
-
 	// Gender 1 is male, 0 is female.
 	public bool IsAllMale()
 	{

@@ -64,9 +64,9 @@ public class PushButton : MonoBehaviour
 	
 	public void Save ()
 	{	
-		// Only a locked state is written; an unlocked button leaves no key and Start falls back to
-		// false.
-		if (_isDeactivated)
+		// A locked state is written, and so is an unlocked one once a key was written; a button
+		// never locked leaves no key and Start falls back to false.
+		if (_isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}{1}", MyRecordable.GlobalId, ":_isDeactivated")))
 			SaveLoad.Instance.SaveBool(string.Format("{0}{1}", MyRecordable.GlobalId, ":_isDeactivated"), _isDeactivated, string.Empty);
 	}
 	

@@ -46,7 +46,7 @@ public class PushButtonTimed : MonoBehaviour
 	
 	public void Save ()
 	{
-		if (_isDeactivated)
+		if (_isDeactivated || SaveLoad.Instance.KeyExistsBool(string.Format("{0}{1}", MyRecordable.GlobalId, ":_isDeactivated")))
 			SaveLoad.Instance.SaveBool(string.Format("{0}{1}", MyRecordable.GlobalId, ":_isDeactivated"), _isDeactivated, string.Empty);
 	}
 

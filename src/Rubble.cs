@@ -1,3 +1,4 @@
+using System.Linq;
 using UnityEngine;
 
 [RequireComponent(typeof(Recordable))]
@@ -103,7 +104,7 @@ public class Rubble : MonoBehaviour
 					if (Party.Instance.HasProfession("Fighter"))
 					{
 						// Clearing needs at least one Fighter who is neither weakened nor dead.
-						if (Party.Instance.AllCharactersOfProfessionWeakened("Fighter") || Party.Instance.AllCharactersOfProfessionDead("Fighter"))
+						if (Party.Instance.Characters.Where(x => x.Profession == "Fighter").All(x => x.IsWeakened || x.IsDead))
 						{
 							SoundManager.PlaySFX("Negative", false, 0, 1.0f, 1.0f, Player.Instance.MyTransform.position);
 							Location.Instance.Feedback.Add(string.Format("All [{0}]Party[-] members capable of that are currently [{1}]Weakened[-] or incapacitated.", Global.Instance.ColorPrimary, Global.Instance.ColorSecondary));

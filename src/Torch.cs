@@ -40,13 +40,12 @@ public class Torch : MonoBehaviour
         }
         else if (_state == "turningon")
         {
-            // iTween.Stop() with no arguments stops every running tween, not only this torch's.
-            iTween.Stop();
+            iTween.Stop(MyGameObject);
             TurnOff(false);
         }
         else
         {
-            iTween.Stop();
+            iTween.Stop(MyGameObject);
             TurnOn(false);
         }
     }

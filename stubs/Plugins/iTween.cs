@@ -115,15 +115,6 @@ public class iTween : MonoBehaviour
         Launch(CameraFadeObject(), toClear, Kind.CameraFade);
     }
 
-    /// <summary>Stops every running tween where it is, without callbacks.</summary>
-    public static void Stop()
-    {
-        foreach (iTween tween in Running())
-        {
-            tween.Dispose();
-        }
-    }
-
     /// <summary>Stops the tweens on the object.</summary>
     public static void Stop(GameObject target)
     {
