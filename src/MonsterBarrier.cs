@@ -33,15 +33,17 @@ public class MonsterBarrier : MonoBehaviour
 
   public void Action()
   {
-    if (!_isDeactivated)
-    {
       Deactivate();
-    }
   }
 
-  // Deactivate the barrier
+  // Deactivate the barrier, once
   public void Deactivate()
   {
+    if (_isDeactivated)
+    {
+      return;
+    }
+
     // React to the barrier's deactivation
     StartCoroutine(Location.Instance.ActionTargets(Targets, 0f));
     StartCoroutine(Location.Instance.DeactivateTargets(DeactivationTargets, 0f));
