@@ -140,7 +140,7 @@ public class GoldSpawner : MonoBehaviour
 					instantiator.position = new Vector3(MyTransform.position.x + midpoint1, 0.0f, MyTransform.position.z + midpoint2);
 				}
 
-				// Only the yaw is randomised; the spawner's z tilt is copied into both x and z.
+				// Only the yaw is randomised; the spawner's x and z tilt are kept.
 				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
 				// Parenting is what lets Gold report SpawnTaken back to this spawner.
 				instantiator.parent = MyTransform;
