@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Fights between the party and the monsters (jobs 44-49), in the levels Fight_Range (ogres that
+/// Fights between the party and the monsters, in the levels Fight_Range (ogres that
 /// stand still and a bullseye), Fight_Melee (a rat next to the party) and Fight_Lair (a spell
 /// caster down a corridor). Rolls are made repeatable with Random.InitState: in Fight_Range nothing
 /// but the attack rolls between the seed and the roll, elsewhere the seed comes before the party

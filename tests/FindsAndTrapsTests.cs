@@ -3,7 +3,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Finds, traps and triggers in a location (jobs 28-43), each on a small level of tests/Content
+/// Finds, traps and triggers in a location, each on a small level of tests/Content
 /// (Find_*.scene) where the party arrives facing N.
 /// </summary>
 public class FindsAndTrapsTests : GameTest
