@@ -91,7 +91,7 @@ public class CombatTests : GameTest
         Assert.Equal(mana - 2, Member(0).MpRemaining);
         Assert.Equal(40 - shot - Damage("Iceball", "Ogre"), Ogre("Mon_Ogre_Front").HpRemaining);
 
-        // Blinded, the same roll misses: blindness adds 6 to her THAC0.
+        // Blinded, the same roll misses: blindness adds 6 to his THAC0.
         Party.Instance.AddStatusEffect(Global.Statuses.Blind, 3, 2);
         Play("wait 3.5");
         Random.InitState(5);
