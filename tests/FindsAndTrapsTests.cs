@@ -272,7 +272,7 @@ public class FindsAndTrapsTests : GameTest
         Assert.True(Saw("The Party picked up 25 Gold. Now carrying 25."));
         Assert.Equal(1, Count("The Party added 6 Arrows to their supply."));
         Assert.Equal(6, Party.Instance.ArrowCount);
-        for (int i = 0; i < 14; i++) Play("tap Itm_Totem");
+        for (int i = 0; i < Global.TotemMaximum; i++) Play("tap Itm_Totem");
         Assert.True(Saw("The Party found a Statue Of Andokost! Party XP bonus is now 1%."));
         Assert.True(Saw("The Party found a Statue Of Andokost! Party XP bonus is now 14%."));
         Assert.Equal(1, Count("Sound: FoundAllStatues"));

@@ -14,7 +14,7 @@ public class InventoryTests : GameTest
     private static bool Enabled(string name) => GameObject.Find(name).GetComponent<UIButton>().isEnabled;
 
     /// <summary>The inventory slot that shows the item (a stack shows once).</summary>
-    private static string Slot(string prefabName) => "ButtonInventoryItem_" + Enumerable.Range(0, 40).First(i => GameObject.Find("ButtonInventoryItem_" + i).GetComponent<UIButton>().normalSprite == prefabName);
+    private static string Slot(string prefabName) => "ButtonInventoryItem_" + Enumerable.Range(0, Global.InventoryLimit).First(i => GameObject.Find("ButtonInventoryItem_" + i).GetComponent<UIButton>().normalSprite == prefabName);
 
     /// <summary>Two clicks in a row on the item's slot: a double click, which grabs (or uses) it.</summary>
     private static string[] Grab(string prefabName) => new[] { "click " + Slot(prefabName), "click " + Slot(prefabName) };

@@ -240,7 +240,7 @@ public class MechanismTests : GameTest
         Assert.True(Party.Instance.GoldCount >= 5);
 
         // A full inventory refuses an item, and Take All, but not gold, arrows or statues.
-        while (Party.Instance.Inventory.Count < 40) Give("Itm_Mech_Gem");
+        while (Party.Instance.Inventory.Count < Global.InventoryLimit) Give("Itm_Mech_Gem");
         Play("click Itm_Potion_Health", "wait 0.3", "click ButtonChestContentTake", "wait 0.3", "click ButtonChestContentTakeAll", "wait 0.3");
         Assert.True(Saw("The Party cannot carry any more items!"));
         Assert.True(Saw("The Party cannot carry that many items!"));

@@ -95,7 +95,7 @@ public class PartyRuleTests : GameTest
         Assert.Equal(1f, mage.HpRemaining);
 
         // Back at full health she gets up again.
-        Play("wait " + (5 * mage.EffectiveHpTotal), "show ButtonCharacter0Primary");
+        Play("wait " + (TurnManager.TurnDuration * mage.EffectiveHpTotal), "show ButtonCharacter0Primary");
         Assert.True(Saw("Alda has recovered!"));
         Assert.False(mage.IsDead);
         Assert.Equal(mage.EffectiveHpTotal, mage.HpRemaining);
