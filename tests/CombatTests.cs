@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// Fights between the party and the monsters (jobs 44-49), in the levels Fight_Range (ogres that
+/// Fights between the party and the monsters, in the levels Fight_Range (ogres that
 /// stand still and a bullseye), Fight_Melee (a rat next to the party) and Fight_Lair (a spell
 /// caster down a corridor). Rolls are made repeatable with Random.InitState: in Fight_Range nothing
 /// but the attack rolls between the seed and the roll, elsewhere the seed comes before the party
@@ -91,7 +91,7 @@ public class CombatTests : GameTest
         Assert.Equal(mana - 2, Member(0).MpRemaining);
         Assert.Equal(40 - shot - Damage("Iceball", "Ogre"), Ogre("Mon_Ogre_Front").HpRemaining);
 
-        // Blinded, the same roll misses: blindness adds 6 to her THAC0.
+        // Blinded, the same roll misses: blindness adds 6 to his THAC0.
         Party.Instance.AddStatusEffect(Global.Statuses.Blind, 3, 2);
         Play("wait 3.5");
         Random.InitState(5);
