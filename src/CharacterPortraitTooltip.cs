@@ -8,20 +8,20 @@ public class CharacterPortraitTooltip : MonoBehaviour {
 	{
 		// Maps party slots 0 to 3 to the attack hotkeys. Any other index leaves the key label
 		// empty.
-		string k = string.Empty;
+		string attackKey = string.Empty;
 		
 		switch(CharacterIndex){
 			case 0:
-				k = "Z";
+				attackKey = "Z";
 				break;
 			case 1:
-				k = "X";
+				attackKey = "X";
 				break;
 			case 2:
-				k = "C";
+				attackKey = "C";
 				break;
 			case 3:
-				k = "V";
+				attackKey = "V";
 				break;
 		}
 		// Only Mages show an MP readout, because other professions always have zero MP.
@@ -30,13 +30,13 @@ public class CharacterPortraitTooltip : MonoBehaviour {
 				"[" + Global.Instance.ColorPrimary + "]" + Party.Instance.Characters[CharacterIndex].Caption + "[-]\n" + 
 				"[" + Global.Instance.ColorNegative + "]" + Mathf.FloorToInt(Party.Instance.Characters[CharacterIndex].HpRemaining) + "/" + Party.Instance.Characters[CharacterIndex].EffectiveHpTotal + "[-]" + " ~ " + 
 				"[" + Global.Instance.ColorNarration + "]" + Mathf.FloorToInt(Party.Instance.Characters[CharacterIndex].MpRemaining) + "/" + Party.Instance.Characters[CharacterIndex].EffectiveMpTotal + "[-]\n" + 
-				"View (" + (CharacterIndex + 1) + ")\nAttack (" + k + ")");
+				"View (" + (CharacterIndex + 1) + ")\nAttack (" + attackKey + ")");
 		}
 		else{
 			UITooltip.Show(
 				"[" + Global.Instance.ColorPrimary + "]" + Party.Instance.Characters[CharacterIndex].Caption + "[-]\n" + 
 				"[" + Global.Instance.ColorNegative + "]" + Mathf.FloorToInt(Party.Instance.Characters[CharacterIndex].HpRemaining) + "/" + Party.Instance.Characters[CharacterIndex].EffectiveHpTotal + "[-]" + "[-]\n" + 
-				"View (" + (CharacterIndex + 1) + ")\nAttack (" + k + ")");
+				"View (" + (CharacterIndex + 1) + ")\nAttack (" + attackKey + ")");
 		}
 	}
 }

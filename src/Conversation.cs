@@ -202,11 +202,11 @@ public class Conversation : MonoBehaviour {
 	/// the last part.
 	/// </summary>
 	private void PrepareConversation() {
-		string[] data = conversationText.Split(new string[] { "\n" }, StringSplitOptions.None);
+		string[] lines = conversationText.Split(new string[] { "\n" }, StringSplitOptions.None);
 
-		if (data.Length > 0) {
-			for (int i = 0; i < data.Length; i++) {
-				if (data[i] == "...") {
+		if (lines.Length > 0) {
+			for (int i = 0; i < lines.Length; i++) {
+				if (lines[i] == "...") {
 					ConversationLine cl = new ConversationLine();
 					cl.Dialog = string.Empty;
 					cl.Speaker = "...";
@@ -214,7 +214,7 @@ public class Conversation : MonoBehaviour {
 					_conversationLines.Add(cl);
 				}
 				else {
-					string[] parts = data[i].Split(new string[] { "|" }, StringSplitOptions.None);
+					string[] parts = lines[i].Split(new string[] { "|" }, StringSplitOptions.None);
 					string parsedDialog = parts[2];
 
 					// The lazy "<.*?>" pattern matches each tag on its own. In "<0:he:she> and
@@ -231,9 +231,9 @@ public class Conversation : MonoBehaviour {
 						// The tag is "index:form-for-gender-0:other-form". For example,
 						// "<2:he:she>" uses "he" when Characters[2].Gender is 0, and "she"
 						// otherwise.
-						string[] gender = tag.Split(new string[] { ":" }, StringSplitOptions.None);
+						string[] tagParts = tag.Split(new string[] { ":" }, StringSplitOptions.None);
 
-						string replaceWith = Party.Instance.Characters[int.Parse(gender[0])].Gender == 0 ? gender[1] : gender[2];
+						string replaceWith = Party.Instance.Characters[int.Parse(tagParts[0])].Gender == 0 ? tagParts[1] : tagParts[2];
 						parsedDialog = parsedDialog.Replace(o.ToString(), replaceWith);
 					}
 

@@ -232,10 +232,10 @@ public class Global : MonoBehaviour
             }
         }
         // check the parent
-        Light nestedLight = rootTransform.GetComponent<Light>();
-        if (nestedLight)
+        Light rootLight = rootTransform.GetComponent<Light>();
+        if (rootLight)
         {
-            nestedLight.enabled = false;
+            rootLight.enabled = false;
         }
     }
     // Activates all lights in the parent and children
@@ -251,10 +251,10 @@ public class Global : MonoBehaviour
             }
         }
         // check the parent
-        Light nestedLight = rootTransform.GetComponent<Light>();
-        if (nestedLight)
+        Light rootLight = rootTransform.GetComponent<Light>();
+        if (rootLight)
         {
-            nestedLight.enabled = true;
+            rootLight.enabled = true;
         }
     }
 
@@ -300,10 +300,10 @@ public class Global : MonoBehaviour
         }
 
         // check the parent
-        ParticleSystem nestedPs = rootTransform.GetComponent<ParticleSystem>();
-        if (nestedPs)
+        ParticleSystem rootPs = rootTransform.GetComponent<ParticleSystem>();
+        if (rootPs)
         {
-            nestedPs.Stop(false);
+            rootPs.Stop(false);
         }
     }
 
@@ -322,10 +322,10 @@ public class Global : MonoBehaviour
         }
 
         // check the parent
-        ParticleSystem nestedPs = rootTransform.GetComponent<ParticleSystem>();
-        if (nestedPs)
+        ParticleSystem rootPs = rootTransform.GetComponent<ParticleSystem>();
+        if (rootPs)
         {
-            nestedPs.Play(false);
+            rootPs.Play(false);
         }
     }
 
@@ -342,10 +342,10 @@ public class Global : MonoBehaviour
             }
         }
         // check the parent
-        Renderer nestedRenderer = rootTransform.GetComponent<Renderer>();
-        if (nestedRenderer)
+        Renderer rootRenderer = rootTransform.GetComponent<Renderer>();
+        if (rootRenderer)
         {
-            nestedRenderer.enabled = false;
+            rootRenderer.enabled = false;
         }
     }
     // Activates all renderers in the parent and children
@@ -362,10 +362,10 @@ public class Global : MonoBehaviour
         }
 
         // check the parent
-        Renderer nestedRenderer = rootTransform.GetComponent<Renderer>();
-        if (nestedRenderer)
+        Renderer rootRenderer = rootTransform.GetComponent<Renderer>();
+        if (rootRenderer)
         {
-            nestedRenderer.enabled = true;
+            rootRenderer.enabled = true;
         }
     }
 
