@@ -77,7 +77,7 @@ public class EndGame : MonoBehaviour
             completed++;
 
             /* Statues! */
-            if (Party.Instance.TotemCount == 14)
+            if (Party.Instance.TotemCount == Global.TotemMaximum)
             {
                 // Add one to the current value to account for a [new] completed game where the party found ALL statues.
                 allstatues++;
@@ -96,7 +96,7 @@ public class EndGame : MonoBehaviour
             // After the increment, completed is at least 0 here, so the figures are always shown.
             if (completed > -1)
             {
-                GameObject.Find("LabelInfo").GetComponent<UILabel>().text = string.Format("[{0}]{1}[-] Player(s) Completed The Game\n[{2}]{3}[-] Player(s) Found All [{4}]{5}[-] [{6}]Statues[-]\n[{7}]{8}[-] Player(s) Found All [{9}]6[-] [{10}]Xorbs[-]\nAverage Playtime [{11}]{12}[-]", Global.Instance.ColorPositive, completed, Global.Instance.ColorPositive, allstatues, Global.Instance.ColorPositive, 14, Global.Instance.ColorSecondary, Global.Instance.ColorPositive, allorbs, Global.Instance.ColorPositive, Global.Instance.ColorSecondary, Global.Instance.ColorSecondary, Party.Instance.GetPlaytimeAsStringByPlaytime(averageplaytime));
+                GameObject.Find("LabelInfo").GetComponent<UILabel>().text = string.Format("[{0}]{1}[-] Player(s) Completed The Game\n[{2}]{3}[-] Player(s) Found All [{4}]{5}[-] [{6}]Statues[-]\n[{7}]{8}[-] Player(s) Found All [{9}]6[-] [{10}]Xorbs[-]\nAverage Playtime [{11}]{12}[-]", Global.Instance.ColorPositive, completed, Global.Instance.ColorPositive, allstatues, Global.Instance.ColorPositive, Global.TotemMaximum, Global.Instance.ColorSecondary, Global.Instance.ColorPositive, allorbs, Global.Instance.ColorPositive, Global.Instance.ColorSecondary, Global.Instance.ColorSecondary, Party.Instance.GetPlaytimeAsStringByPlaytime(averageplaytime));
             }
 
 
@@ -111,7 +111,7 @@ public class EndGame : MonoBehaviour
         }
         else
         {
-            GameObject.Find("LabelInfo").GetComponent<UILabel>().text = string.Format("[{0}]{1}[-] Player(s) Completed The Game\n[{2}]{3}[-] Player(s) Found All [{4}]{5}[-] [{6}]Statues[-]\n[{7}]{8}[-] Player(s) Found All [{9}]6[-] [{10}]Xorbs[-]\nAverage Playtime [{11}]{12}[-]", Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, 14, Global.Instance.ColorSecondary, Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, Global.Instance.ColorSecondary, Global.Instance.ColorSecondary, "Unknown");
+            GameObject.Find("LabelInfo").GetComponent<UILabel>().text = string.Format("[{0}]{1}[-] Player(s) Completed The Game\n[{2}]{3}[-] Player(s) Found All [{4}]{5}[-] [{6}]Statues[-]\n[{7}]{8}[-] Player(s) Found All [{9}]6[-] [{10}]Xorbs[-]\nAverage Playtime [{11}]{12}[-]", Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, Global.TotemMaximum, Global.Instance.ColorSecondary, Global.Instance.ColorPositive, "Unknown", Global.Instance.ColorPositive, Global.Instance.ColorSecondary, Global.Instance.ColorSecondary, "Unknown");
         }
     }
 

@@ -46,7 +46,7 @@ public class Item : MonoBehaviour
 		if (!IsDeactivated)
 		{
 			ScreenRaycastData rcd = gesture.Raycast; // Get raycast direction
-			if (rcd.Hit3D.distance <= 1.0f && Global.Instance.IsInteractionEnabled())
+			if (rcd.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")	// Only if we're not tapping the UI.
 				{
@@ -120,10 +120,10 @@ public class Item : MonoBehaviour
 								// If the item is a Xorb, briefly spawn a particle effect on the Player and recalculate the party's stats.
 								if (Caption.Contains("Xorb"))
 								{
-									Transform instantiator = Instantiate(Resources.Load(string.Format("Effects/Effect_Stone_{0}", Stat), typeof(Transform)), Player.Instance.MyTransform.position, Quaternion.identity) as Transform;
-									instantiator.eulerAngles = new Vector3(-90.0f, 0.0f, 0.0f);
-									instantiator.position = new Vector3(Player.Instance.MyTransform.position.x, 0.01f, Player.Instance.MyTransform.position.z); // Anything other than a really tiny number though, and it messes up the Player's reflection on the ground.
-									instantiator.parent = Player.Instance.MyTransform;
+									Transform stoneEffect = Instantiate(Resources.Load(string.Format("Effects/Effect_Stone_{0}", Stat), typeof(Transform)), Player.Instance.MyTransform.position, Quaternion.identity) as Transform;
+									stoneEffect.eulerAngles = new Vector3(-90.0f, 0.0f, 0.0f);
+									stoneEffect.position = new Vector3(Player.Instance.MyTransform.position.x, 0.01f, Player.Instance.MyTransform.position.z); // Anything other than a really tiny number though, and it messes up the Player's reflection on the ground.
+									stoneEffect.parent = Player.Instance.MyTransform;
 									SoundManager.PlaySFX("Stone", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position);
 									// Stat bonuses of carried stones apply at once, so stats are
 									// recalculated after the inventory change.
@@ -168,7 +168,7 @@ public class Item : MonoBehaviour
 		if (!Player.Instance.IsMoving)
 		{
 			ScreenRaycastData rcd = gesture.Raycast; // Get raycast direction
-			if (rcd.Hit3D.distance <= 1.0f && Global.Instance.IsInteractionEnabled())
+			if (rcd.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")	// Only if we're not tapping the UI.
 				{

@@ -50,8 +50,8 @@ public class Map : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			ScreenRaycastData _raycast = gesture.Raycast;
-			if (_raycast.Hit3D.distance <= 1)
+			ScreenRaycastData raycast = gesture.Raycast;
+			if (raycast.Hit3D.distance <= Global.TouchDistance)
 			{
 				if (Global.Instance.IsInteractionEnabled())
 				{
