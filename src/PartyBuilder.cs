@@ -351,26 +351,26 @@ public class PartyBuilder : MonoBehaviour
             rolls.Add(Utility.StatRoll());
         }
 
-        Int32 discardIndex = 0;
-        Int32 discardValue = 0;
+        Int32 highestIndex = 0;
+        Int32 highestValue = 0;
         // Strict > keeps the first of tied maxima. Example: rolls 12,17,9,17,14 pick index 1 (17);
         // after removal the list is 12,9,17,14 and the capped others are 12, 9 and 16.
         for (Int32 i = 0; i < 5; i++ )
         {
-            if (rolls[i] > rolls[discardIndex])
+            if (rolls[i] > rolls[highestIndex])
             {
-                discardIndex = i;
+                highestIndex = i;
             }
         }
 
             // The main stat is not capped, so it alone can go above 16; any value over 16 in the
             // other three is lowered to 16.
-            discardValue = rolls[discardIndex];
-            rolls.RemoveAt(discardIndex);
+            highestValue = rolls[highestIndex];
+            rolls.RemoveAt(highestIndex);
             // Indexes 0-2 exist because exactly one of the five rolls was removed.
-            if (rolls[0] > 16) {rolls[0] = 16;}
-            if (rolls[1] > 16) {rolls[1] = 16;}
-            if (rolls[2] > 16) {rolls[2] = 16;}
+            if (rolls[0] > Global.NonPrimaryStatCap) {rolls[0] = Global.NonPrimaryStatCap;}
+            if (rolls[1] > Global.NonPrimaryStatCap) {rolls[1] = Global.NonPrimaryStatCap;}
+            if (rolls[2] > Global.NonPrimaryStatCap) {rolls[2] = Global.NonPrimaryStatCap;}
 
         if (_toggleFighter.value == true)
         {
@@ -378,12 +378,12 @@ public class PartyBuilder : MonoBehaviour
             // for positive modifiers, since negative ones carry their own sign.
             Strength = String.Format(
                 "{0} [{1}]({2}{3})[-]",
-                discardValue,                                                                                       // 0
-                Utility.GetAbilityModifier(discardValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
-                Utility.GetAbilityModifier(discardValue, false) > 0 ? "+" : String.Empty,                           // 2
-                Utility.GetAbilityModifier(discardValue, false)                                                     // 3
+                highestValue,                                                                                       // 0
+                Utility.GetAbilityModifier(highestValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
+                Utility.GetAbilityModifier(highestValue, false) > 0 ? "+" : String.Empty,                           // 2
+                Utility.GetAbilityModifier(highestValue, false)                                                     // 3
                 );
-            _strengthInt = discardValue;
+            _strengthInt = highestValue;
 
             Dexterity = String.Format(
                 "{0} [{1}]({2}{3})[-]",
@@ -417,12 +417,12 @@ public class PartyBuilder : MonoBehaviour
         {
             Dexterity = String.Format(
                 "{0} [{1}]({2}{3})[-]",
-                discardValue,                                                                                       // 0
-                Utility.GetAbilityModifier(discardValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
-                Utility.GetAbilityModifier(discardValue, false) > 0 ? "+" : String.Empty,                           // 2
-                Utility.GetAbilityModifier(discardValue, false)                                                     // 3
+                highestValue,                                                                                       // 0
+                Utility.GetAbilityModifier(highestValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
+                Utility.GetAbilityModifier(highestValue, false) > 0 ? "+" : String.Empty,                           // 2
+                Utility.GetAbilityModifier(highestValue, false)                                                     // 3
                 );
-            _dexterityInt = discardValue;
+            _dexterityInt = highestValue;
 
             Strength = String.Format(
                 "{0} [{1}]({2}{3})[-]",
@@ -456,12 +456,12 @@ public class PartyBuilder : MonoBehaviour
         {
             Intellect = String.Format(
                 "{0} [{1}]({2}{3})[-]",
-                discardValue,                                                                                       // 0
-                Utility.GetAbilityModifier(discardValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
-                Utility.GetAbilityModifier(discardValue, false) > 0 ? "+" : String.Empty,                           // 2
-                Utility.GetAbilityModifier(discardValue, false)                                                     // 3
+                highestValue,                                                                                       // 0
+                Utility.GetAbilityModifier(highestValue, false) < 0 ? Global.Instance.ColorNegative : Global.Instance.ColorPositive, // 1
+                Utility.GetAbilityModifier(highestValue, false) > 0 ? "+" : String.Empty,                           // 2
+                Utility.GetAbilityModifier(highestValue, false)                                                     // 3
                 );
-            _intellectInt = discardValue;
+            _intellectInt = highestValue;
 
             Dexterity = String.Format(
                 "{0} [{1}]({2}{3})[-]",
@@ -614,32 +614,32 @@ public class PartyBuilder : MonoBehaviour
         if (IsRogue == true) {profession = "Rogue";}
         if (IsMage == true) {profession = "Mage";}
 
-        Character character0 = new Character();
-        character0.Caption = CharacterName;
-        character0.Gender = gender;
-        character0.Profession = profession;
-        character0.BoundPrimary = true;
-        character0.Status = "Active";
-        character0.IsPresentInParty = true;
-        character0.Level = 1;
-        character0.Xp = 0;
-        character0.PointPool = 0;
-        character0.BaseAc = 5;
-        character0.BaseStrength = _strengthInt;
-        character0.BaseDexterity = _dexterityInt;
-        character0.BaseVitality = _vitalityInt;
-        character0.BaseIntellect = _intellectInt;
+        Character newCharacter = new Character();
+        newCharacter.Caption = CharacterName;
+        newCharacter.Gender = gender;
+        newCharacter.Profession = profession;
+        newCharacter.BoundPrimary = true;
+        newCharacter.Status = "Active";
+        newCharacter.IsPresentInParty = true;
+        newCharacter.Level = 1;
+        newCharacter.Xp = 0;
+        newCharacter.PointPool = 0;
+        newCharacter.BaseAc = 5;
+        newCharacter.BaseStrength = _strengthInt;
+        newCharacter.BaseDexterity = _dexterityInt;
+        newCharacter.BaseVitality = _vitalityInt;
+        newCharacter.BaseIntellect = _intellectInt;
         // The portrait index is stored alone; gender decides at display time whether the m or f
         // sprite set is used.
-        character0.PortraitIndex = _spriteIndex;
-        character0.CalculateEffectiveStats();
-        character0.HpRemaining = character0.EffectiveHpTotal;
-        character0.MpRemaining = character0.EffectiveMpTotal;
+        newCharacter.PortraitIndex = _spriteIndex;
+        newCharacter.CalculateEffectiveStats();
+        newCharacter.HpRemaining = newCharacter.EffectiveHpTotal;
+        newCharacter.MpRemaining = newCharacter.EffectiveMpTotal;
 
-        if (characterIndex == 0) { _character0 = character0; }
-        if (characterIndex == 1) { _character1 = character0; }
-        if (characterIndex == 2) { _character2 = character0; }
-        if (characterIndex == 3) { _character3 = character0; }
+        if (characterIndex == 0) { _character0 = newCharacter; }
+        if (characterIndex == 1) { _character1 = newCharacter; }
+        if (characterIndex == 2) { _character2 = newCharacter; }
+        if (characterIndex == 3) { _character3 = newCharacter; }
 
         String portrait = String.Empty;
         if (gender == 1) { portrait = String.Format("m{0}", _spriteIndex); } else { portrait = String.Format("f{0}", _spriteIndex); }
@@ -652,13 +652,13 @@ public class PartyBuilder : MonoBehaviour
         String stats = String.Format(
             "[{0}]S[-]{1} [{2}]D[-]{3} [{4}]I[-]{5} [{6}]V[-]{7} [{8}]",
             Global.Instance.ColorPrimary,       // 0
-            character0.BaseStrength,            // 1
+            newCharacter.BaseStrength,            // 1
             Global.Instance.ColorPrimary,       // 2
-            character0.BaseDexterity,           // 3
+            newCharacter.BaseDexterity,           // 3
             Global.Instance.ColorPrimary,       // 4
-            character0.BaseIntellect,           // 5
+            newCharacter.BaseIntellect,           // 5
             Global.Instance.ColorPrimary,       // 6
-            character0.BaseVitality,            // 7
+            newCharacter.BaseVitality,            // 7
             Global.Instance.ColorPrimary        // 8
             );
         GameObject.Find(String.Format("LabelCharacter{0}Stats", characterIndex)).GetComponent<UILabel>().text = stats;
