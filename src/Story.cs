@@ -52,7 +52,7 @@ public class Story : MonoBehaviour
     void Awake()
     {
         // The debug field is hidden at once; _showingDebugLevelControl is never set true here, so
-        // its value is not read in this class.
+        // Next_Action never reads the debug field.
         _debugLevelControl = GameObject.Find("TextDebugLevel");
         _debugLevelControl.SetActive(false);
     }
