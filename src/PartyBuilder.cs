@@ -578,7 +578,7 @@ public class PartyBuilder : MonoBehaviour
 
     /// <summary>
     /// Builds a level-1 character from the current form values and stores it in the given slot
-    /// (0-3), replacing whatever was there. Other indexes only update the slot labels.
+    /// (0-3), replacing whatever was there. Any other index stores nothing and finds no slot labels.
     /// </summary>
     private void CreateCharacter(Int32 characterIndex)
     {
