@@ -95,7 +95,7 @@ public class LeverGroupMember : MonoBehaviour
 			ScreenRaycastData _raycast = gesture.Raycast;
 			// Only taps whose hit lies within one unit of the camera count, which keeps
 			// interaction to adjacent props.
-			if (_raycast.Hit3D.distance <= 1)
+			if (_raycast.Hit3D.distance <= Global.TouchDistance)
 			{
 				if (Global.Instance.IsInteractionEnabled())
 				{

@@ -38,7 +38,7 @@ public class LeverGroupParent : MonoBehaviour
 		
 		if (_allOn)
 		{
-			Party.Instance.AwardXp(75, true, -1);
+			Party.Instance.AwardXp(Global.XpAward_Puzzle, true, -1);
 			StartCoroutine(Location.Instance.ActionTargets(Targets, 0.5f));
 			StartCoroutine(Location.Instance.DeactivateTargets(DeactivationTargets, .0f));
 			// Locking all members stops a resolved puzzle from being undone or re-rewarded by

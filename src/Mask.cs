@@ -96,7 +96,7 @@ public class Mask : MonoBehaviour
 		if (!Player.Instance.IsMoving)
 		{
 			// Distance here is measured to the player, not the tap ray, unlike Lever and Map.
-			if (Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= 1)
+			if (Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= Global.TouchDistance)
 			{
 				Location.Instance.Feedback.Add("The [" + Global.Instance.ColorSecondary + "]Sentry[-] looks extremely threatening.");
 			}

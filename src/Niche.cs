@@ -84,7 +84,7 @@ public class Niche : MonoBehaviour
       {
         if (IsSecret)
         {
-          Party.Instance.AwardXp(50, true);
+          Party.Instance.AwardXp(Global.XpAward_Secret, true);
         }
         if (Targets.Count > 0)
         {
@@ -126,7 +126,7 @@ public class Niche : MonoBehaviour
       // This will ensure we tapped closely to this collider, rather than through it or somewhere near it
       ScreenRaycastData screenRaycastData = gesture.Raycast;
       // Hits farther than 1 unit away are ignored, so taps through or near the niche do nothing.
-      if (screenRaycastData.Hit3D.distance <= 1f && Global.Instance.IsInteractionEnabled())
+      if (screenRaycastData.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
       {
         // Ignores taps that land on NGUI widgets other than the root.
         if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
@@ -149,7 +149,7 @@ public class Niche : MonoBehaviour
                     _isDeactivated = true;
                     if (IsSecret)
                     {
-                      Party.Instance.AwardXp(50, true);
+                      Party.Instance.AwardXp(Global.XpAward_Secret, true);
                     }
                     // Only Targets run here; DeactivationTargets fire only on taking.
                     StartCoroutine(Location.Instance.ActionTargets(Targets, 0f));
@@ -166,7 +166,7 @@ public class Niche : MonoBehaviour
                       _isDeactivated = true;
                       if (IsSecret)
                       {
-                        Party.Instance.AwardXp(50, true);
+                        Party.Instance.AwardXp(Global.XpAward_Secret, true);
                       }
                       StartCoroutine(Location.Instance.ActionTargets(Targets, 0f));
                       isTriggerMatch = true;
@@ -180,7 +180,7 @@ public class Niche : MonoBehaviour
                       _isDeactivated = true;
                       if (IsSecret)
                       {
-                        Party.Instance.AwardXp(50, true);
+                        Party.Instance.AwardXp(Global.XpAward_Secret, true);
                       }
                       StartCoroutine(Location.Instance.ActionTargets(Targets, 0f));
                       isTriggerMatch = true;
@@ -256,15 +256,15 @@ public class Niche : MonoBehaviour
       switch (lootIndex)
       {
         case 1:
-        Quantity = Random.Range(8, 13);
+        Quantity = Random.Range(Global.GoldMinimumSmall, Global.GoldMaximumSmall);
         break;
         
         case 2:
-        Quantity = Random.Range(18, 23);
+        Quantity = Random.Range(Global.GoldMinimumMedium, Global.GoldMaximumMedium);
         break;
         
         case 3:
-        Quantity = Random.Range(28, 33);
+        Quantity = Random.Range(Global.GoldMinimumLarge, Global.GoldMaximumLarge);
         break;
       }
     }

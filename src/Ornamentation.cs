@@ -27,7 +27,7 @@ public class Ornamentation : MonoBehaviour
       ScreenRaycastData screenRaycastData = gesture.Raycast;
       // Hits farther than 1 unit away are ignored, so taps through or near the decoration do
       // nothing.
-      if (screenRaycastData.Hit3D.distance <= 1f && Global.Instance.IsInteractionEnabled())
+      if (screenRaycastData.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
       {
         if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
         {

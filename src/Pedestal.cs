@@ -102,13 +102,13 @@ public class Pedestal : MonoBehaviour
 			switch(tempQuantity)
 			{
 				case 1:
-					Quantity = Random.Range(8, 13);
+					Quantity = Random.Range(Global.GoldMinimumSmall, Global.GoldMaximumSmall);
 					break;
 				case 2:
-					Quantity = Random.Range(18, 23);
+					Quantity = Random.Range(Global.GoldMinimumMedium, Global.GoldMaximumMedium);
 					break;
 				case 3:
-					Quantity = Random.Range(28, 33);
+					Quantity = Random.Range(Global.GoldMinimumLarge, Global.GoldMaximumLarge);
 					break;
 			}
 		}

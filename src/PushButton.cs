@@ -94,7 +94,7 @@ public class PushButton : MonoBehaviour
 		
 		ScreenRaycastData data = gesture.Raycast;
 		// Taps only count within 1 unit of the hit point.
-		if (data.Hit3D.distance <= 1.0f)
+		if (data.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;

@@ -85,7 +85,7 @@ public class PushButtonGroupMember : MonoBehaviour
 			return;
 		
 		ScreenRaycastData data = gesture.Raycast;
-		if (data.Hit3D.distance <= 1.0f)
+		if (data.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;

@@ -35,7 +35,7 @@ public class PushButtonGroupParent : MonoBehaviour
 		// An empty CorrectString matches on the first press.
 		if (_currentString.Contains(CorrectString) == true)
 		{
-			Party.Instance.AwardXp(75, true);
+			Party.Instance.AwardXp(Global.XpAward_Puzzle, true);
 			StartCoroutine(Location.Instance.ActionTargets(Targets, 0.5f));
 			// Locks every member so the sequence cannot be solved again.
 			GroupDeactivate();

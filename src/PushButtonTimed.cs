@@ -77,7 +77,7 @@ public class PushButtonTimed : MonoBehaviour
 			return;
 		
 		ScreenRaycastData data = gesture.Raycast;
-		if (data.Hit3D.distance <= 1.0f)
+		if (data.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;

@@ -86,7 +86,7 @@ public class Rubble : MonoBehaviour
 			return;
 		
 		ScreenRaycastData data = gesture.Raycast;
-		if (data.Hit3D.distance <= 1.0f)
+		if (data.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;
@@ -112,14 +112,14 @@ public class Rubble : MonoBehaviour
 						else			
 						{
 							SoundManager.PlaySFX("RubblePick", false, 0, 1.0f, 1.0f, Player.Instance.MyTransform.position);
-							Party.Instance.AwardXp(15, false, Party.Instance.RandomCharacterOfProfession("Fighter"));
+							Party.Instance.AwardXp(Global.XpAward_SkillUse, false, Party.Instance.RandomCharacterOfProfession("Fighter"));
 							
 							// Set before mining completes so a repeat tap cannot clear it twice.
 							_isDeactivated = true;
 							
 							// A roll of 40 or lower on d100 breaks the pickaxe, a 40% chance
 							// unless PreservesTool is set.
-							if (Utility.RollD100() <= 40 && !PreservesTool)
+							if (Utility.RollD100() <= Global.ConsumableBreakChancePickaxe && !PreservesTool)
 							{
 								Location.Instance.Feedback.Add(string.Format("The [{0}]Rubble[-] has been cleared, but the [{1}]Pickaxe[-] broke!", Global.Instance.ColorSecondary, Global.Instance.ColorSecondary));
 								SoundManager.PlaySFX("BreakLarge", false, 0.5f, 1.0f, 1.0f, Player.Instance.MyTransform.position);

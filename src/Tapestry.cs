@@ -46,7 +46,7 @@ public class Tapestry : MonoBehaviour {
 
             // The tap must hit within one unit of the player, and only while interaction is
             // enabled.
-            if(raycast.Hit3D.distance <= 1f && Global.Instance.IsInteractionEnabled()) {
+            if(raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled()) {
                 // Ignores taps that land on an NGUI widget other than the UI root.
                 if(UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
                     Action();

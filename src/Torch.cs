@@ -87,7 +87,7 @@ public class Torch : MonoBehaviour
         {
             ScreenRaycastData raycast = gesture.Raycast;
 
-            if (raycast.Hit3D.distance <= 1f && Global.Instance.IsInteractionEnabled())
+            if (raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
             {
                 if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
                 {

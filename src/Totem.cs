@@ -26,7 +26,7 @@ public class Totem : MonoBehaviour
                                                      Party.Instance.TotemCount));
         // The fanfare plays only when the count lands on exactly 14; counts beyond that stay
         // silent.
-        if (Party.Instance.TotemCount == 14)
+        if (Party.Instance.TotemCount == Global.TotemMaximum)
             SoundManager.PlaySFX("FoundAllStatues", delay: 1.5f, position: Player.Instance.MyTransform.position);
 
         // Tells a spawner parent the item was taken; having no receiver is allowed.
@@ -47,7 +47,7 @@ public class Totem : MonoBehaviour
         {
             ScreenRaycastData raycast = gesture.Raycast;
 
-            if (raycast.Hit3D.distance <= 1f && Global.Instance.IsInteractionEnabled())
+            if (raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
             {
                 if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
                 {

@@ -30,7 +30,7 @@ public class WaterHole : MonoBehaviour
         Transform reed = null;
 
         // Create random Red/Blue reed stalk!
-        if (Utility.RollD100() <= 60)
+        if (Utility.RollD100() <= Global.RedReedRatio)
         {
             reed = Instantiate(Resources.Load("Items/Itm_Reed_Red", typeof(Transform))) as Transform;
             reed.name = "Itm_Reed_Red";
@@ -76,7 +76,7 @@ public class WaterHole : MonoBehaviour
     private void Spawner()
     {
         // 40% chance every call to spawn a reed up to the spawn limit.
-        if (Utility.RollD100() <= 40)
+        if (Utility.RollD100() <= Global.WaterHoleSpawnChance)
         {
             PerformSpawn();
         }
