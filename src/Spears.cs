@@ -92,7 +92,7 @@ public class Spears : MonoBehaviour
             return;
 
         // The sound plays only when the player is within 5 units of the trap.
-        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
+        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionMedium)
             SoundManager.PlaySFX("SpearsRaise", newDuckingSetting: SoundDuckingSetting.DoNotDuck, position: MyTransform.position);
 
         foreach (Transform child in MyTransform)
@@ -131,7 +131,7 @@ public class Spears : MonoBehaviour
 
     private void RetractSpears()
     {
-        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
+        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionMedium)
             SoundManager.PlaySFX("SpearsRetract", newDuckingSetting: SoundDuckingSetting.DoNotDuck, position: MyTransform.position);
 
         foreach (Transform child in MyTransform)

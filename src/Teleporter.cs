@@ -181,7 +181,7 @@ public class Teleporter : MonoBehaviour
         if (!silent)
         {
             // The sound is heard within 7 units; the feedback line is always added.
-            if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 7f)
+            if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionLong)
                 SoundManager.PlaySFX("TeleporterOff", newDuckingSetting: SoundDuckingSetting.DoNotDuck, position: MyTransform.position);
 
             Location.Instance.Feedback.Add(string.Format("A [{0}]Teleporter[-] deactivated.", Global.Instance.ColorSecondary));
@@ -197,7 +197,7 @@ public class Teleporter : MonoBehaviour
 
         if (!silent)
         {
-            if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 7f)
+            if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionLong)
                 SoundManager.PlaySFX("TeleporterOn", newDuckingSetting: SoundDuckingSetting.DoNotDuck, position: MyTransform.position);
 
             Location.Instance.Feedback.Add(string.Format("A [{0}]Teleporter[-] activated.", Global.Instance.ColorSecondary));

@@ -117,7 +117,7 @@ public class Trapdoor : MonoBehaviour
         {
             if (!silent)
             {
-                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
                 {
                     SoundManager.PlaySFX("Trapdoor_Close", false, 0, 0.5f, 1, _myTransform.position);
                 }
@@ -155,7 +155,7 @@ public class Trapdoor : MonoBehaviour
     {
         if (_isOpen)
         {
-            if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+            if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
             {
                 SoundManager.PlaySFX("Trapdoor_Close", false, 0, 0.5f, 1, _myTransform.position);
             }
@@ -207,7 +207,7 @@ public class Trapdoor : MonoBehaviour
         {
             if (!silent)
             {
-                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
                 {
                     SoundManager.PlaySFX("Trapdoor_Open", false, 0, 0.5f, 1, _myTransform.position);
                 }
