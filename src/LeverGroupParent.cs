@@ -24,19 +24,19 @@ public class LeverGroupParent : MonoBehaviour
 	/// </summary>
 	public void IsGroupResolved()
 	{
-		bool _allOn = true;
+		bool _allResolved = true;
 		
 		LeverGroupMember[] _members = MyTransform.GetComponentsInChildren<LeverGroupMember>();
 		foreach (LeverGroupMember _member in _members)
 		{
 			if (!_member.IsResolved())
 			{
-				_allOn = false;
+				_allResolved = false;
 				break;
 			}
 		}
 		
-		if (_allOn)
+		if (_allResolved)
 		{
 			Party.Instance.AwardXp(Global.XpAward_Puzzle, true, -1);
 			StartCoroutine(Location.Instance.ActionTargets(Targets, 0.5f));

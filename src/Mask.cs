@@ -52,40 +52,40 @@ public class Mask : MonoBehaviour
 			{
 			case 1:
 				_newMagicSpell = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-				Projectile _newMagicSpellP1 = _newMagicSpell.GetComponent<Projectile>();
+				Projectile _blindnessProjectile = _newMagicSpell.GetComponent<Projectile>();
 				// Blindness, Poison and Weakness damage is a fixed base plus LocationPowerLevel;
 				// at level 3 Blindness gets 10003.
-				_newMagicSpellP1.Damage = 10000 + Location.Instance.LocationPowerLevel;
-				_newMagicSpellP1.Effect = "Blindness";
-				_newMagicSpellP1.Begin(MyTransform);
+				_blindnessProjectile.Damage = 10000 + Location.Instance.LocationPowerLevel;
+				_blindnessProjectile.Effect = "Blindness";
+				_blindnessProjectile.Begin(MyTransform);
 				break;
 			case 2:
 				_newMagicSpell = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-				Projectile _newMagicSpellP2 = _newMagicSpell.GetComponent<Projectile>();
-				_newMagicSpellP2.Damage = InterfaceResponse.Instance.GetFireballDamage(Location.Instance.LocationPowerLevel, Location.Instance.LocationPowerLevel);
-				_newMagicSpellP2.Effect = "Fireball";
-				_newMagicSpellP2.Begin(MyTransform);
+				Projectile _fireballProjectile = _newMagicSpell.GetComponent<Projectile>();
+				_fireballProjectile.Damage = InterfaceResponse.Instance.GetFireballDamage(Location.Instance.LocationPowerLevel, Location.Instance.LocationPowerLevel);
+				_fireballProjectile.Effect = "Fireball";
+				_fireballProjectile.Begin(MyTransform);
 				break;
 			case 3:
 				_newMagicSpell = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-				Projectile _newMagicSpellP3 = _newMagicSpell.GetComponent<Projectile>();
-				_newMagicSpellP3.Damage = InterfaceResponse.Instance.GetIceballDamage(Location.Instance.LocationPowerLevel, Location.Instance.LocationPowerLevel);
-				_newMagicSpellP3.Effect = "Iceball";
-				_newMagicSpellP3.Begin(MyTransform);
+				Projectile _iceballProjectile = _newMagicSpell.GetComponent<Projectile>();
+				_iceballProjectile.Damage = InterfaceResponse.Instance.GetIceballDamage(Location.Instance.LocationPowerLevel, Location.Instance.LocationPowerLevel);
+				_iceballProjectile.Effect = "Iceball";
+				_iceballProjectile.Begin(MyTransform);
 				break;
 			case 4:
 				_newMagicSpell = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-				Projectile _newMagicSpellP4 = _newMagicSpell.GetComponent<Projectile>();
-				_newMagicSpellP4.Damage = 11000 + Location.Instance.LocationPowerLevel;
-				_newMagicSpellP4.Effect = "Poison";
-				_newMagicSpellP4.Begin(MyTransform);
+				Projectile _poisonProjectile = _newMagicSpell.GetComponent<Projectile>();
+				_poisonProjectile.Damage = 11000 + Location.Instance.LocationPowerLevel;
+				_poisonProjectile.Effect = "Poison";
+				_poisonProjectile.Begin(MyTransform);
 				break;
 			case 5:
 				_newMagicSpell = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-				Projectile _newMagicSpellP5 = _newMagicSpell.GetComponent<Projectile>();
-				_newMagicSpellP5.Damage = 12000 + Location.Instance.LocationPowerLevel;
-				_newMagicSpellP5.Effect = "Weakness";
-				_newMagicSpellP5.Begin(MyTransform);
+				Projectile _weaknessProjectile = _newMagicSpell.GetComponent<Projectile>();
+				_weaknessProjectile.Damage = 12000 + Location.Instance.LocationPowerLevel;
+				_weaknessProjectile.Effect = "Weakness";
+				_weaknessProjectile.Begin(MyTransform);
 				break;
 			}
 		}

@@ -84,7 +84,7 @@ public class Pedestal : MonoBehaviour
 	{
 		// Random.Range with int arguments excludes the upper bound, so this picks a tier of 1, 2
 		// or 3; MaxGold always picks tier 3.
-		int tempQuantity = (MaxGold) ? 3 : Random.Range(1, 4);
+		int lootIndex = (MaxGold) ? 3 : Random.Range(1, 4);
 
 		if(SaveLoad.Instance.KeyExistsBool(string.Format("{0}:IsTaken", MyRecordable.GlobalId)))
 		{
@@ -99,7 +99,7 @@ public class Pedestal : MonoBehaviour
 		{
 			// Only a fresh pedestal rolls an amount. Tier 1 gives 8 to 12, tier 2 gives 18 to 22,
 			// tier 3 gives 28 to 32, since the upper bound is exclusive.
-			switch(tempQuantity)
+			switch(lootIndex)
 			{
 				case 1:
 					Quantity = Random.Range(Global.GoldMinimumSmall, Global.GoldMaximumSmall);
@@ -122,7 +122,7 @@ public class Pedestal : MonoBehaviour
 			{
 				// The prefab size comes from the tier rolled on this run, while Quantity may come
 				// from the save, so a loaded 30 can sit in a small gold prefab.
-				switch(tempQuantity)
+				switch(lootIndex)
 				{
 					case 1:
 						treasure = Instantiate(Resources.Load("Items/Itm_Gold_Small", typeof(Transform))) as Transform;
