@@ -229,8 +229,7 @@ public class Location : MonoBehaviour
 			string _databaseString = SaveLoad.Instance.LoadString(Caption + ":itemDatabase");
 			if (_databaseString.Length > 0)
 			{
-				System.Collections.Generic.List<string> _locationItemsList = new System.Collections.Generic.List<string>();
-				_locationItemsList = _databaseString.Split(new string[] {"&"}, System.StringSplitOptions.None).Cast<string>().ToList();
+				System.Collections.Generic.List<string> _locationItemsList = _databaseString.Split(new string[] {"&"}, System.StringSplitOptions.None).ToList();
 				foreach (string _locationItemString in _locationItemsList)
 				{
 					string[] _locationItemsParams = _locationItemString.Split(new string[] {"|"}, System.StringSplitOptions.None);

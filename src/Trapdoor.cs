@@ -132,7 +132,7 @@ public class Trapdoor : MonoBehaviour
             {
                 if (child.name.Contains("Trapdoor_"))
                 {
-                    iTween.RotateTo(child.gameObject, iTween.Hash(new object[] { "x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad }));
+                    iTween.RotateTo(child.gameObject, iTween.Hash("x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
                 }
             }
 
@@ -165,7 +165,7 @@ public class Trapdoor : MonoBehaviour
             {
                 if (child.name.Contains("Trapdoor_"))
                 {
-                    iTween.RotateTo(child.gameObject, iTween.Hash(new object[] { "x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad }));
+                    iTween.RotateTo(child.gameObject, iTween.Hash("x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
                 }
             }
 
