@@ -81,7 +81,7 @@ public class WaterHole : MonoBehaviour
             PerformSpawn();
         }
 
-        // We've not created the max reed yet, schedule a new possible spawn in 45-60 seconds.
+        // We've not created the max reed yet, schedule a new possible spawn in 45-59 seconds.
         if (_spawns < WaterHoleSpawnLimit)
         {
             Invoke("Spawner", Random.Range(45, 60));
