@@ -24,21 +24,21 @@ public class LeverGroupParent : MonoBehaviour
 	/// </summary>
 	public void IsGroupResolved()
 	{
-		bool _allOn = true;
+		bool _allResolved = true;
 		
 		LeverGroupMember[] _members = MyTransform.GetComponentsInChildren<LeverGroupMember>();
 		foreach (LeverGroupMember _member in _members)
 		{
 			if (!_member.IsResolved())
 			{
-				_allOn = false;
+				_allResolved = false;
 				break;
 			}
 		}
 		
-		if (_allOn)
+		if (_allResolved)
 		{
-			Party.Instance.AwardXp(75, true, -1);
+			Party.Instance.AwardXp(Global.XpAward_Puzzle, true, -1);
 			StartCoroutine(Location.Instance.ActionTargets(Targets, 0.5f));
 			StartCoroutine(Location.Instance.DeactivateTargets(DeactivationTargets, .0f));
 			// Locking all members stops a resolved puzzle from being undone or re-rewarded by

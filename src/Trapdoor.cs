@@ -117,7 +117,7 @@ public class Trapdoor : MonoBehaviour
         {
             if (!silent)
             {
-                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
                 {
                     SoundManager.PlaySFX("Trapdoor_Close", false, 0, 0.5f, 1, _myTransform.position);
                 }
@@ -132,7 +132,7 @@ public class Trapdoor : MonoBehaviour
             {
                 if (child.name.Contains("Trapdoor_"))
                 {
-                    iTween.RotateTo(child.gameObject, iTween.Hash(new object[] { "x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad }));
+                    iTween.RotateTo(child.gameObject, iTween.Hash("x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
                 }
             }
 
@@ -155,7 +155,7 @@ public class Trapdoor : MonoBehaviour
     {
         if (_isOpen)
         {
-            if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+            if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
             {
                 SoundManager.PlaySFX("Trapdoor_Close", false, 0, 0.5f, 1, _myTransform.position);
             }
@@ -165,7 +165,7 @@ public class Trapdoor : MonoBehaviour
             {
                 if (child.name.Contains("Trapdoor_"))
                 {
-                    iTween.RotateTo(child.gameObject, iTween.Hash(new object[] { "x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad }));
+                    iTween.RotateTo(child.gameObject, iTween.Hash("x", 0, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
                 }
             }
 
@@ -207,7 +207,7 @@ public class Trapdoor : MonoBehaviour
         {
             if (!silent)
             {
-                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5)
+                if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
                 {
                     SoundManager.PlaySFX("Trapdoor_Open", false, 0, 0.5f, 1, _myTransform.position);
                 }

@@ -30,7 +30,7 @@ public class WaterHole : MonoBehaviour
         Transform reed = null;
 
         // Create random Red/Blue reed stalk!
-        if (Utility.RollD100() <= 60)
+        if (Utility.RollD100() <= Global.RedReedRatio)
         {
             reed = Instantiate(Resources.Load("Items/Itm_Reed_Red", typeof(Transform))) as Transform;
             reed.name = "Itm_Reed_Red";
@@ -76,12 +76,12 @@ public class WaterHole : MonoBehaviour
     private void Spawner()
     {
         // 40% chance every call to spawn a reed up to the spawn limit.
-        if (Utility.RollD100() <= 40)
+        if (Utility.RollD100() <= Global.WaterHoleSpawnChance)
         {
             PerformSpawn();
         }
 
-        // We've not created the max reed yet, schedule a new possible spawn in 45-60 seconds.
+        // We've not created the max reed yet, schedule a new possible spawn in 45-59 seconds.
         if (_spawns < WaterHoleSpawnLimit)
         {
             Invoke("Spawner", Random.Range(45, 60));
