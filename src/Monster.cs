@@ -151,63 +151,63 @@ public class Monster : MonoBehaviour
         {
             MyAnimation.CrossFadeQueued("AttackAlt", 0f, QueueMode.PlayNow);
 
-            Transform p = null;
+            Transform projectileTransform = null;
 
             // Random.Range with int arguments excludes the upper bound, so this picks from 1 to 5,
             // one value per spell.
             switch (Random.Range(1, 6))
             {
                 case 1:
-                    p = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-                    Projectile p1 = p.GetComponent<Projectile>();
+                    projectileTransform = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
+                    Projectile blindnessProjectile = projectileTransform.GetComponent<Projectile>();
                     // The encoded damage is 10000 plus the location power level. OnCollisionEnter
                     // on the target decodes it back into a Blindness effect at that power level,
                     // so no hit points are taken.
-                    p1.Damage = 10000 + Location.Instance.LocationPowerLevel;
-                    p1.Effect = "Blindness";
-                    p1.ProjectileForce = 200;
-                    p1.Begin(MyTransform);
+                    blindnessProjectile.Damage = 10000 + Location.Instance.LocationPowerLevel;
+                    blindnessProjectile.Effect = "Blindness";
+                    blindnessProjectile.ProjectileForce = 200;
+                    blindnessProjectile.Begin(MyTransform);
                     break;
 
                 case 2:
-                    p = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-                    Projectile p2 = p.GetComponent<Projectile>();
-                    p2.Damage = InterfaceResponse.Instance.GetFireballDamage(Location.Instance.LocationPowerLevel, 0);
-                    p2.Effect = "Fireball";
-                    p2.ProjectileForce = 200;
-                    p2.Begin(MyTransform);
+                    projectileTransform = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
+                    Projectile fireballProjectile = projectileTransform.GetComponent<Projectile>();
+                    fireballProjectile.Damage = InterfaceResponse.Instance.GetFireballDamage(Location.Instance.LocationPowerLevel, 0);
+                    fireballProjectile.Effect = "Fireball";
+                    fireballProjectile.ProjectileForce = 200;
+                    fireballProjectile.Begin(MyTransform);
                     break;
 
                 case 3:
-                    p = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-                    Projectile p3 = p.GetComponent<Projectile>();
-                    p3.Damage = InterfaceResponse.Instance.GetIceballDamage(Location.Instance.LocationPowerLevel, 0);
-                    p3.Effect = "Iceball";
-                    p3.ProjectileForce = 200;
-                    p3.Begin(MyTransform);
+                    projectileTransform = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
+                    Projectile iceballProjectile = projectileTransform.GetComponent<Projectile>();
+                    iceballProjectile.Damage = InterfaceResponse.Instance.GetIceballDamage(Location.Instance.LocationPowerLevel, 0);
+                    iceballProjectile.Effect = "Iceball";
+                    iceballProjectile.ProjectileForce = 200;
+                    iceballProjectile.Begin(MyTransform);
                     break;
 
                 case 4:
-                    p = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-                    Projectile p4 = p.GetComponent<Projectile>();
+                    projectileTransform = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
+                    Projectile poisonProjectile = projectileTransform.GetComponent<Projectile>();
                     // The 11000 base marks this as Poison to the receiving OnCollisionEnter. A
                     // power level of 1000 or more would spill into the 12000 range and be read as
                     // Weakness.
-                    p4.Damage = 11000 + Location.Instance.LocationPowerLevel;
-                    p4.Effect = "Poison";
-                    p4.ProjectileForce = 200;
-                    p4.Begin(MyTransform);
+                    poisonProjectile.Damage = 11000 + Location.Instance.LocationPowerLevel;
+                    poisonProjectile.Effect = "Poison";
+                    poisonProjectile.ProjectileForce = 200;
+                    poisonProjectile.Begin(MyTransform);
                     break;
 
                 case 5:
-                    p = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
-                    Projectile p5 = p.GetComponent<Projectile>();
+                    projectileTransform = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), _projectileSpawnPoint.position, Quaternion.identity) as Transform;
+                    Projectile weaknessProjectile = projectileTransform.GetComponent<Projectile>();
                     // The 12000 base marks this as Weakness. The receiving side has no upper bound
                     // for this range, so every value from 12000 up decodes as Weakness.
-                    p5.Damage = 12000 + Location.Instance.LocationPowerLevel;
-	                p5.Effect = "Weakness";
-                    p5.ProjectileForce = 200;
-                    p5.Begin(MyTransform);
+                    weaknessProjectile.Damage = 12000 + Location.Instance.LocationPowerLevel;
+	                weaknessProjectile.Effect = "Weakness";
+                    weaknessProjectile.ProjectileForce = 200;
+                    weaknessProjectile.Begin(MyTransform);
                     break;
             }
         }
@@ -370,11 +370,11 @@ public class Monster : MonoBehaviour
             bool immune = ((statusType == Global.Statuses.Blind && ImmuneToBlind) || (statusType == Global.Statuses.Poisoned && ImmuneToPoison) || (statusType == Global.Statuses.Weakened && ImmuneToWeaken) ? true : false);
             if (!immune)
             {
-                var resisted = Utility.RollD20();
+                var resistRoll = Utility.RollD20();
                 // A natural 20 always lands the effect, and so does being weakened, whatever
                 // MagicResistance is. Otherwise the roll must meet or beat MagicResistance, so a
                 // resistance of 1 or less never resists.
-                if (resisted >= MagicResistance || resisted == 20 || IsWeakened)
+                if (resistRoll >= MagicResistance || resistRoll == 20 || IsWeakened)
                 {
                     // CharacterIndex -1 marks the effect as belonging to a monster rather than to
                     // a party member.
@@ -1372,7 +1372,6 @@ public class Monster : MonoBehaviour
             }
 
             // Check if the monster is hovering over a shaft
-            bool destructFlying = false;
             if (IsFlying)
             {
                 // A flying monster with nothing below it within 1.5 is over a shaft, so its corpse
@@ -1381,7 +1380,6 @@ public class Monster : MonoBehaviour
                 if (hits.Length == 0)
                 {
                     iTween.MoveTo(gameObject, iTween.Hash("y", -1f, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
-                    destructFlying = true;
                 }
             }
         }
@@ -1403,17 +1401,17 @@ public class Monster : MonoBehaviour
                 {
                     if (Utility.RollD100() <= 10)
                     {
-                        GameObject[] array = GameObject.FindGameObjectsWithTag("MonsterTeleportPoint");
+                        GameObject[] teleportPoints = GameObject.FindGameObjectsWithTag("MonsterTeleportPoint");
                         // This loop keeps the point with the largest distance, so the monster
                         // teleports to the farthest teleport point, not the nearest.
-                        float closestDistance = 0f;
+                        float farthestDistance = 0f;
                         GameObject teleportPoint = null;
 
-                        foreach (GameObject go in array)
+                        foreach (GameObject go in teleportPoints)
                         {
-                            if (Vector3.Distance(go.transform.position, MyTransform.position) > closestDistance)
+                            if (Vector3.Distance(go.transform.position, MyTransform.position) > farthestDistance)
                             {
-                                closestDistance = Vector3.Distance(go.transform.position, MyTransform.position);
+                                farthestDistance = Vector3.Distance(go.transform.position, MyTransform.position);
                                 teleportPoint = go;
                             }
                         }
@@ -1486,27 +1484,27 @@ public class Monster : MonoBehaviour
     private void DetermineAttackResult()
     {
         int target = -1;
-        List<int> charactersInParty = new List<int>();
+        List<int> livingCharacters = new List<int>();
 
         for (int i = 0; i < Party.Instance.Characters.Count; i++)
         {
             if (!Party.Instance.Characters[i].IsDead)
             {
-                charactersInParty.Add(i);
+                livingCharacters.Add(i);
             }
         }
 
-        if (charactersInParty.Count > 0)
+        if (livingCharacters.Count > 0)
         {
             if (_attackIsAoe)
             {
                 Player.Instance.ShakeCamera();
 
-                foreach (var q in charactersInParty)
+                foreach (var characterIndex in livingCharacters)
                 {
                     // Blindness on the monster raises its THAC0 by 6, making it miss more often. A
                     // blinded target has its AC lowered by 6, making it easier to hit.
-                    HitResult result = Utility.Hits((IsBlinded ? _effectiveThaco + 6 : _effectiveThaco), (Party.Instance.Characters[q].IsBlinded ? Party.Instance.Characters[q].EffectiveAc - 6 : Party.Instance.Characters[q].EffectiveAc));
+                    HitResult result = Utility.Hits((IsBlinded ? _effectiveThaco + 6 : _effectiveThaco), (Party.Instance.Characters[characterIndex].IsBlinded ? Party.Instance.Characters[characterIndex].EffectiveAc - 6 : Party.Instance.Characters[characterIndex].EffectiveAc));
 
                     if (result.hit)
                     {
@@ -1517,7 +1515,7 @@ public class Monster : MonoBehaviour
                             // The halving rounds up: 9 becomes 5.
                             damage = Mathf.CeilToInt(damage / 2f);
                         }
-                        Party.Instance.LoseHP(damage, Caption, q);
+                        Party.Instance.LoseHP(damage, Caption, characterIndex);
                     }
                 }
             }
@@ -1527,9 +1525,9 @@ public class Monster : MonoBehaviour
 
                 // On a roll of 60 or less the attack goes for slots 0 or 1, and above 60 for slots
                 // 2 or 3. If the chosen pair is all dead, any living character is picked instead.
-                if ((charactersInParty.Contains(0) || charactersInParty.Contains(1)) && (roll <= 60))
+                if ((livingCharacters.Contains(0) || livingCharacters.Contains(1)) && (roll <= 60))
                 {
-                    if (charactersInParty.Contains(0) && charactersInParty.Contains(1))
+                    if (livingCharacters.Contains(0) && livingCharacters.Contains(1))
                     {
                         if (Utility.FiftyFifty())
                         {
@@ -1540,18 +1538,18 @@ public class Monster : MonoBehaviour
                             target = 1;
                         }
                     }
-                    else if (charactersInParty.Contains(0))
+                    else if (livingCharacters.Contains(0))
                     {
                         target = 0;
                     }
-                    else if (charactersInParty.Contains(1))
+                    else if (livingCharacters.Contains(1))
                     {
                         target = 1;
                     }
                 }
-                else if ((charactersInParty.Contains(2) || charactersInParty.Contains(3)) && (roll > 60))
+                else if ((livingCharacters.Contains(2) || livingCharacters.Contains(3)) && (roll > 60))
                 {
-                    if (charactersInParty.Contains(2) && charactersInParty.Contains(3))
+                    if (livingCharacters.Contains(2) && livingCharacters.Contains(3))
                     {
                         if (Utility.FiftyFifty())
                         {
@@ -1562,18 +1560,18 @@ public class Monster : MonoBehaviour
                             target = 3;
                         }
                     }
-                    else if (charactersInParty.Contains(2))
+                    else if (livingCharacters.Contains(2))
                     {
                         target = 2;
                     }
-                    else if (charactersInParty.Contains(3))
+                    else if (livingCharacters.Contains(3))
                     {
                         target = 3;
                     }
                 }
                 else
                 {
-                    target = charactersInParty[Random.Range(0, charactersInParty.Count)];
+                    target = livingCharacters[Random.Range(0, livingCharacters.Count)];
                 }
 
                 if (target != -1)
@@ -1625,30 +1623,30 @@ public class Monster : MonoBehaviour
     {
         if (collision.collider.name.Contains("Projectile"))
         {
-            Projectile p = collision.collider.GetComponent<Projectile>();
+            Projectile projectile = collision.collider.GetComponent<Projectile>();
 
             // Status projectiles carry their effect in the Damage value: 10000-10999 is Blindness,
             // 11000-11999 Poison, 12000 and up Weakness, and the amount above the base is the
             // power level. For example, 11004 means Poison at power level 4. Anything below 10000
             // is real spell damage.
-            if (p.Damage >= 10000 && p.Damage < 11000)
+            if (projectile.Damage >= 10000 && projectile.Damage < 11000)
             {
-                AddStatusEffect(Global.Statuses.Blind, (p.Damage - 10000));
+                AddStatusEffect(Global.Statuses.Blind, (projectile.Damage - 10000));
             }
-            else if (p.Damage >= 11000 && p.Damage < 12000)
+            else if (projectile.Damage >= 11000 && projectile.Damage < 12000)
             {
-                AddStatusEffect(Global.Statuses.Poisoned, (p.Damage - 11000));
+                AddStatusEffect(Global.Statuses.Poisoned, (projectile.Damage - 11000));
             }
-            else if (p.Damage >= 12000)
+            else if (projectile.Damage >= 12000)
             {
-                AddStatusEffect(Global.Statuses.Weakened, (p.Damage - 12000));
+                AddStatusEffect(Global.Statuses.Weakened, (projectile.Damage - 12000));
             }
             else
             {
-                LoseHP(p.Damage, p.Effect, true, false, false, false);
+                LoseHP(projectile.Damage, projectile.Effect, true, false, false, false);
             }
 
-            p.SelfDestruct();
+            projectile.SelfDestruct();
 
             IsTrackingPlayer = true;
         }
@@ -1676,17 +1674,17 @@ public class Monster : MonoBehaviour
 
         if (floorHits.Length > 0)
         {
-            FloorTile tempTile = null;
-            foreach (RaycastHit fh in floorHits)
+            FloorTile floorTile = null;
+            foreach (RaycastHit floorHit in floorHits)
             {
-                tempTile = fh.collider.gameObject.GetComponent<FloorTile>();
-                if (tempTile)
+                floorTile = floorHit.collider.gameObject.GetComponent<FloorTile>();
+                if (floorTile)
                 {
                     break;
                 }
             }
 
-            if (tempTile && !tempTile.PreventDrops)
+            if (floorTile && !floorTile.PreventDrops)
             {
                 Transform reed = null;
 
