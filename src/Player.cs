@@ -97,8 +97,6 @@ public class Player : MonoBehaviour
 	{
 		// The -180 and +180 branches below cover both values of doTurn, so the spin direction is
 		// random and the heading ends up the same.
-		bool r = true;
-
 		if(IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			IsMoving = true;
@@ -112,7 +110,7 @@ public class Player : MonoBehaviour
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y - 180f, MyTransform.localEulerAngles.z);
 			}
-			else if(doTurn == r)
+			else if(doTurn == true)
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y + 180f, MyTransform.localEulerAngles.z);
 			}

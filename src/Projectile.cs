@@ -48,8 +48,8 @@ public class Projectile : MonoBehaviour
 	
 		// Explosion prefab path is built from Effect, e.g. Effect "Fire" loads
 		// "Effects/Effect_Explosion_Fire"; an unset Effect yields a path with no suffix.
-		Transform particlePrefab = Instantiate(Resources.Load(string.Format("{0}{1}", "Effects/Effect_Explosion_", Effect), typeof(Transform)), _myTransform.position, Quaternion.identity) as Transform;
-		particlePrefab.position = _myTransform.position;
+		Transform explosion = Instantiate(Resources.Load(string.Format("{0}{1}", "Effects/Effect_Explosion_", Effect), typeof(Transform)), _myTransform.position, Quaternion.identity) as Transform;
+		explosion.position = _myTransform.position;
 		
 		Light bombLight = _myTransform.GetComponentInChildren<Light>();
 		if (bombLight)
