@@ -195,7 +195,7 @@ public class Character {
 				BaseMpTotal = 0;
 				break;
 			case "Mage":
-				BaseMpTotal = 10 * Level;
+				BaseMpTotal = Global.MpBase * Level;
 				break;
 		}
 		if(Profession == "Mage"){

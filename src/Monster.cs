@@ -147,7 +147,7 @@ public class Monster : MonoBehaviour
         }
 
         // A caster with a clear line to the player casts 70% of the time and moves otherwise.
-        if (PlayerInRange && Utility.RollD100() <= 70)
+        if (PlayerInRange && Utility.RollD100() <= Global.MonsterSpellCastChance)
         {
             MyAnimation.CrossFadeQueued("AttackAlt", 0f, QueueMode.PlayNow);
 
@@ -165,7 +165,7 @@ public class Monster : MonoBehaviour
                     // so no hit points are taken.
                     blindnessProjectile.Damage = 10000 + Location.Instance.LocationPowerLevel;
                     blindnessProjectile.Effect = "Blindness";
-                    blindnessProjectile.ProjectileForce = 200;
+                    blindnessProjectile.ProjectileForce = Global.ProjectileSpeedCast;
                     blindnessProjectile.Begin(MyTransform);
                     break;
 
@@ -174,7 +174,7 @@ public class Monster : MonoBehaviour
                     Projectile fireballProjectile = projectileTransform.GetComponent<Projectile>();
                     fireballProjectile.Damage = InterfaceResponse.Instance.GetFireballDamage(Location.Instance.LocationPowerLevel, 0);
                     fireballProjectile.Effect = "Fireball";
-                    fireballProjectile.ProjectileForce = 200;
+                    fireballProjectile.ProjectileForce = Global.ProjectileSpeedCast;
                     fireballProjectile.Begin(MyTransform);
                     break;
 
@@ -183,7 +183,7 @@ public class Monster : MonoBehaviour
                     Projectile iceballProjectile = projectileTransform.GetComponent<Projectile>();
                     iceballProjectile.Damage = InterfaceResponse.Instance.GetIceballDamage(Location.Instance.LocationPowerLevel, 0);
                     iceballProjectile.Effect = "Iceball";
-                    iceballProjectile.ProjectileForce = 200;
+                    iceballProjectile.ProjectileForce = Global.ProjectileSpeedCast;
                     iceballProjectile.Begin(MyTransform);
                     break;
 
@@ -195,7 +195,7 @@ public class Monster : MonoBehaviour
                     // Weakness.
                     poisonProjectile.Damage = 11000 + Location.Instance.LocationPowerLevel;
                     poisonProjectile.Effect = "Poison";
-                    poisonProjectile.ProjectileForce = 200;
+                    poisonProjectile.ProjectileForce = Global.ProjectileSpeedCast;
                     poisonProjectile.Begin(MyTransform);
                     break;
 
@@ -206,7 +206,7 @@ public class Monster : MonoBehaviour
                     // for this range, so every value from 12000 up decodes as Weakness.
                     weaknessProjectile.Damage = 12000 + Location.Instance.LocationPowerLevel;
 	                weaknessProjectile.Effect = "Weakness";
-                    weaknessProjectile.ProjectileForce = 200;
+                    weaknessProjectile.ProjectileForce = Global.ProjectileSpeedCast;
                     weaknessProjectile.Begin(MyTransform);
                     break;
             }
@@ -455,7 +455,7 @@ public class Monster : MonoBehaviour
         iTween.MoveTo(gameObject, iTween.Hash("y", -1f, "time", 1f, "easetype", iTween.EaseType.easeInOutQuad));
         // This amount must stay 500, because LoseHP passes "destroyed" to DeathCheck only when the
         // amount equals 500.
-        LoseHP(500, "Falling", false, false, false, false);
+        LoseHP(Global.FallingDamage, "Falling", false, false, false, false);
     }
 
     public void LoseHP(float amount, string cause, bool isSpell = false, bool withAnimation = false, bool withBlood = false, bool isBackstab = false, bool isCritical = false)
@@ -505,7 +505,7 @@ public class Monster : MonoBehaviour
 
             if (HpRemaining > 0f)
             {
-                SoundManager.PlaySFX(Caption + "_Hit", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+                SoundManager.PlaySFX(Caption + "_Hit", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
             }
 
             if (cause.Length > 0)
@@ -543,7 +543,7 @@ public class Monster : MonoBehaviour
             // amount. Death then hides the renderers instead of playing the die animation. Any
             // other source that deals 500 is treated the same way, and so is a 250 spell hit that
             // MagicResistance halves.
-            DeathCheck((amount == 500 ? true : false), withBlood);
+            DeathCheck((amount == Global.FallingDamage ? true : false), withBlood);
         }
     }
 
@@ -555,7 +555,7 @@ public class Monster : MonoBehaviour
 
         if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
         {
-            SoundManager.PlaySFX(Caption + "_Walk", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+            SoundManager.PlaySFX(Caption + "_Walk", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }
 
         PlayAnimationWalk(QueueMode.PlayNow);
@@ -591,11 +591,11 @@ public class Monster : MonoBehaviour
     {
         if (!_isDead)
         {
-            SoundManager.PlaySFX(Caption + "_Attack", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+            SoundManager.PlaySFX(Caption + "_Attack", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
 
             if (HasAttackAlt)
             {
-                if (Utility.RollD100() > 25)
+                if (Utility.RollD100() > Global.MonsterAoeChance)
                 {
                     MyAnimation.CrossFadeQueued("Attack", (immediacy == QueueMode.PlayNow ? 0.25f : 0.5f), immediacy);
                     PerformAttack();
@@ -730,7 +730,7 @@ public class Monster : MonoBehaviour
         BaseHpTotal = Utility.DiceRoll(HitDice, 1);
         // Hit points are the rolled hit dice plus three per location power level. Reduced
         // difficulty then halves the total, rounded up: 11 becomes 6.
-        TrueHpTotal = BaseHpTotal + (Location.Instance.LocationPowerLevel * 3);
+        TrueHpTotal = BaseHpTotal + (Location.Instance.LocationPowerLevel * Global.MonsterHPMultiplier);
         HpRemaining = TrueHpTotal;
 
         if (Global.Instance.SettingReducedDifficulty)
@@ -812,7 +812,7 @@ public class Monster : MonoBehaviour
 
         if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
         {
-            SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+            SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }
 
         PlayAnimationWalk(QueueMode.PlayNow);
@@ -874,7 +874,7 @@ public class Monster : MonoBehaviour
 
         if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
         {
-            SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+            SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }
 
         PlayAnimationWalk(QueueMode.PlayNow);
@@ -1359,7 +1359,7 @@ public class Monster : MonoBehaviour
             {
                 MyMonsterSpawner.UpdateMonsterDied();
             }
-            SoundManager.PlaySFX(Caption + "_Die", false, 0f, Random.Range(0.85f, 1f), Random.Range(0.85f, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
+            SoundManager.PlaySFX(Caption + "_Die", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
 
             if (destroyed)
             {
@@ -1399,7 +1399,7 @@ public class Monster : MonoBehaviour
 
                 if (CanTeleport)
                 {
-                    if (Utility.RollD100() <= 10)
+                    if (Utility.RollD100() <= Global.MonsterTeleportChance)
                     {
                         GameObject[] teleportPoints = GameObject.FindGameObjectsWithTag("MonsterTeleportPoint");
                         // This loop keeps the point with the largest distance, so the monster
@@ -1525,7 +1525,7 @@ public class Monster : MonoBehaviour
 
                 // On a roll of 60 or less the attack goes for slots 0 or 1, and above 60 for slots
                 // 2 or 3. If the chosen pair is all dead, any living character is picked instead.
-                if ((livingCharacters.Contains(0) || livingCharacters.Contains(1)) && (roll <= 60))
+                if ((livingCharacters.Contains(0) || livingCharacters.Contains(1)) && (roll <= Global.FrontRowAttackChance))
                 {
                     if (livingCharacters.Contains(0) && livingCharacters.Contains(1))
                     {
@@ -1547,7 +1547,7 @@ public class Monster : MonoBehaviour
                         target = 1;
                     }
                 }
-                else if ((livingCharacters.Contains(2) || livingCharacters.Contains(3)) && (roll > 60))
+                else if ((livingCharacters.Contains(2) || livingCharacters.Contains(3)) && (roll > Global.FrontRowAttackChance))
                 {
                     if (livingCharacters.Contains(2) && livingCharacters.Contains(3))
                     {
@@ -1585,16 +1585,16 @@ public class Monster : MonoBehaviour
                         {
                             damage = Mathf.CeilToInt(damage / 2f);
                         }
-                        if (Utility.RollD100() <= 25)
+                        if (Utility.RollD100() <= Global.CombatBumpTorchChance)
                         {
                             Player.Instance.BumpTorch();
                         }
                         Party.Instance.LoseHP(damage, Caption, target);
                         // Each status effect rolls separately. The chance is 20% plus the location
                         // power level.
-                        if (CanBlind && Utility.RollD100() <= 20 + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Blind, Location.Instance.LocationPowerLevel, target); }
-                        if (CanPoison && Utility.RollD100() <= 20 + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Poisoned, Location.Instance.LocationPowerLevel, target); }
-                        if (CanWeaken && Utility.RollD100() <= 20 + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Weakened, Location.Instance.LocationPowerLevel, target); }
+                        if (CanBlind && Utility.RollD100() <= Global.MonsterStatusChanceBase + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Blind, Location.Instance.LocationPowerLevel, target); }
+                        if (CanPoison && Utility.RollD100() <= Global.MonsterStatusChanceBase + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Poisoned, Location.Instance.LocationPowerLevel, target); }
+                        if (CanWeaken && Utility.RollD100() <= Global.MonsterStatusChanceBase + Location.Instance.LocationPowerLevel) { Party.Instance.AddStatusEffect(Global.Statuses.Weakened, Location.Instance.LocationPowerLevel, target); }
                     }
                 }
             }
@@ -1604,7 +1604,7 @@ public class Monster : MonoBehaviour
     private void DissolveMe()
     {
         // A dissolving monster has a 25% chance to drop a reed.
-        if (Utility.RollD100() <= 25)
+        if (Utility.RollD100() <= Global.MonsterDropChance)
         {
             PerformSpawn();
         }
@@ -1688,7 +1688,7 @@ public class Monster : MonoBehaviour
             {
                 Transform reed = null;
 
-                if (Utility.RollD100() <= 60)
+                if (Utility.RollD100() <= Global.RedReedRatio)
                 {
                     reed = Instantiate(Resources.Load("Items/Itm_Reed_Red", typeof(Transform))) as Transform;
                     reed.name = "Itm_Reed_Red";

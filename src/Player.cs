@@ -259,7 +259,7 @@ public class Player : MonoBehaviour
 	{
 		iTween.MoveTo(gameObject, iTween.Hash("y", -0.5f, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
 		// The 500 HP loss is applied at once, before the half-second drop finishes.
-		Party.Instance.LoseHP(500f, "Falling", -1);
+		Party.Instance.LoseHP(Global.FallingDamage, "Falling", -1);
 	}
 
 	public void ForceLookingUp()
