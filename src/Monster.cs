@@ -541,8 +541,8 @@ public class Monster : MonoBehaviour
 
             // Only a hit of exactly 500 is treated as destruction, and Fall deals exactly that
             // amount. Death then hides the renderers instead of playing the die animation. Any
-            // other source that deals 500 is treated the same way, and so is a 250 spell hit that
-            // MagicResistance halves.
+            // other source that deals 500 is treated the same way, also a 500 spell hit that
+            // MagicResistance halves, since the amount is tested before any multiplier.
             DeathCheck((amount == Global.FallingDamage ? true : false), withBlood);
         }
     }
@@ -1391,8 +1391,8 @@ public class Monster : MonoBehaviour
         {
             var distance = Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position);
 
-            // 1.25 covers the adjacent tile in front of the monster, not the diagonal ones, which
-            // are about 1.41 away.
+            // 1.25 covers the four tiles next to the monster, not the diagonal ones, which are
+            // about 1.41 away.
             if (distance <= 1.25f)
             {
                 IsTrackingPlayer = true;
