@@ -95,7 +95,7 @@ public class Player : MonoBehaviour
 
 	public IEnumerator AboutFace()
 	{
-		// The -180 and +180 branches below cover both values of doTurn, so the spin direction is
+		// The -180 and +180 branches below cover both values of turnRight, so the spin direction is
 		// random and the heading ends up the same.
 		if(IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
@@ -104,13 +104,13 @@ public class Player : MonoBehaviour
 			Vector3 startRotation = MyTransform.localEulerAngles;
 			Vector3 endRotation = Vector3.zero;
 			
-			bool doTurn = Utility.FiftyFifty();
+			bool turnRight = Utility.FiftyFifty();
 
-			if(doTurn == false)
+			if(turnRight == false)
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y - 180f, MyTransform.localEulerAngles.z);
 			}
-			else if(doTurn == true)
+			else if(turnRight == true)
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y + 180f, MyTransform.localEulerAngles.z);
 			}
