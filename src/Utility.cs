@@ -159,7 +159,7 @@ public static class Utility {
 	}
 
 	/// <summary>
-	/// Unlike the other parsers, this one requires the "+M" part, so "2d6" throws here.
+	/// Unlike DiceMax and DiceRoll, this one requires the "+M" part, so "2d6" throws here.
 	/// </summary>
 	public static string DiceTranslate(string dice, int level = 1){
 		if(!dice.Contains("d") || ! dice.Contains("+")){
@@ -190,7 +190,8 @@ public static class Utility {
 		}
 
 		if(modDice == 0){
-			// Shows the range without the modifier. Example: "2d6+3" is shown as "2-12 (+3)".
+			// Shows the range without the modifier. Example: "2d6+0" is shown as "2-12", and "2d6+3"
+			// below as "2-12 (+3)".
 			return string.Format("{0}-{1}", nDice, (nDice * dDice));
 		}
 		
