@@ -95,10 +95,8 @@ public class Player : MonoBehaviour
 
 	public IEnumerator AboutFace()
 	{
-		// The -180 and +180 branches below cover both values of doTurn, so the spin direction is
+		// The -180 and +180 branches below cover both values of turnRight, so the spin direction is
 		// random and the heading ends up the same.
-		bool r = true;
-
 		if(IsMoving == false && Global.Instance.LockForwardMovementOnly == false)
 		{
 			IsMoving = true;
@@ -106,13 +104,13 @@ public class Player : MonoBehaviour
 			Vector3 startRotation = MyTransform.localEulerAngles;
 			Vector3 endRotation = Vector3.zero;
 			
-			bool doTurn = Utility.FiftyFifty();
+			bool turnRight = Utility.FiftyFifty();
 
-			if(doTurn == false)
+			if(turnRight == false)
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y - 180f, MyTransform.localEulerAngles.z);
 			}
-			else if(doTurn == r)
+			else if(turnRight == true)
 			{
 				endRotation = new Vector3(MyTransform.localEulerAngles.x, MyTransform.localEulerAngles.y + 180f, MyTransform.localEulerAngles.z);
 			}
@@ -261,7 +259,7 @@ public class Player : MonoBehaviour
 	{
 		iTween.MoveTo(gameObject, iTween.Hash("y", -0.5f, "time", 0.5f, "easetype", iTween.EaseType.easeInOutQuad));
 		// The 500 HP loss is applied at once, before the half-second drop finishes.
-		Party.Instance.LoseHP(500f, "Falling", -1);
+		Party.Instance.LoseHP(Global.FallingDamage, "Falling", -1);
 	}
 
 	public void ForceLookingUp()
