@@ -274,7 +274,7 @@ public class KMControls : MonoBehaviour
 				{
 					// Fetched before the branch checks, so it is computed even when the secondary
 					// slot is empty.
-					int spellCost = Party.Instance.GetSpellExpenseSecondary(0);
+					int spellExpense = Party.Instance.GetSpellExpenseSecondary(0);
 					if (Party.Instance.Characters[0].EquipmentSecondary == null) // Primary only
 					{
 						Character0PrimaryAttack();
@@ -283,7 +283,7 @@ public class KMControls : MonoBehaviour
 					{
 						Character0PrimaryAttack();
 					}
-					else if (Party.Instance.Characters[0].Profession == "Mage" && Party.Instance.Characters[0].MpRemaining < Party.Instance.Characters[0].GetSpellCost(spellCost)) // Mage with not enough MP
+					else if (Party.Instance.Characters[0].Profession == "Mage" && Party.Instance.Characters[0].MpRemaining < Party.Instance.Characters[0].GetSpellCost(spellExpense)) // Mage with not enough MP
 					{
 						Character0PrimaryAttack();
 					}
@@ -304,7 +304,7 @@ public class KMControls : MonoBehaviour
 				}
 				else
 				{
-					int spellCost = Party.Instance.GetSpellExpenseSecondary(1);
+					int spellExpense = Party.Instance.GetSpellExpenseSecondary(1);
 					if (Party.Instance.Characters[1].EquipmentSecondary == null) // Primary only
 					{
 						Character1PrimaryAttack();
@@ -313,7 +313,7 @@ public class KMControls : MonoBehaviour
 					{
 						Character1PrimaryAttack();
 					}
-					else if (Party.Instance.Characters[1].Profession == "Mage" && Party.Instance.Characters[1].MpRemaining < Party.Instance.Characters[1].GetSpellCost(spellCost)) // Mage with not enough MP
+					else if (Party.Instance.Characters[1].Profession == "Mage" && Party.Instance.Characters[1].MpRemaining < Party.Instance.Characters[1].GetSpellCost(spellExpense)) // Mage with not enough MP
 					{
 						Character1PrimaryAttack();
 					}
@@ -334,7 +334,7 @@ public class KMControls : MonoBehaviour
 				}
 				else
 				{
-					int spellCost = Party.Instance.GetSpellExpenseSecondary(2);
+					int spellExpense = Party.Instance.GetSpellExpenseSecondary(2);
 					if (Party.Instance.Characters[2].EquipmentSecondary == null) // Primary only
 					{
 						Character2PrimaryAttack();
@@ -343,7 +343,7 @@ public class KMControls : MonoBehaviour
 					{
 						Character2PrimaryAttack();
 					}
-					else if (Party.Instance.Characters[2].Profession == "Mage" && Party.Instance.Characters[2].MpRemaining < Party.Instance.Characters[2].GetSpellCost(spellCost)) // Mage with not enough MP
+					else if (Party.Instance.Characters[2].Profession == "Mage" && Party.Instance.Characters[2].MpRemaining < Party.Instance.Characters[2].GetSpellCost(spellExpense)) // Mage with not enough MP
 					{
 						Character2PrimaryAttack();
 					}
@@ -364,7 +364,7 @@ public class KMControls : MonoBehaviour
 				}
 				else
 				{
-					int spellCost = Party.Instance.GetSpellExpenseSecondary(3);
+					int spellExpense = Party.Instance.GetSpellExpenseSecondary(3);
 					if (Party.Instance.Characters[3].EquipmentSecondary == null) // Primary only
 					{
 						Character3PrimaryAttack();
@@ -373,7 +373,7 @@ public class KMControls : MonoBehaviour
 					{
 						Character3PrimaryAttack();
 					}
-					else if (Party.Instance.Characters[3].Profession == "Mage" && Party.Instance.Characters[3].MpRemaining < Party.Instance.Characters[3].GetSpellCost(spellCost)) // Mage with not enough MP
+					else if (Party.Instance.Characters[3].Profession == "Mage" && Party.Instance.Characters[3].MpRemaining < Party.Instance.Characters[3].GetSpellCost(spellExpense)) // Mage with not enough MP
 					{
 						Character3PrimaryAttack();
 					}
