@@ -404,45 +404,45 @@ public class InterfaceResponse : MonoBehaviour
                                 // Characters 0 and 2 fire from the left spawn point, 1 and 3 from
                                 // the right.
                                 Transform projectileBlindness = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript = projectileBlindness.GetComponent<Projectile>();
+                                Projectile projectileScriptBlindness = projectileBlindness.GetComponent<Projectile>();
                                 // Status wands carry a fixed base plus caster level in Damage, and
                                 // name the effect in Effect. Projectile reads both, so the bases
                                 // must stay in step with it.
-                                projectileScript.Damage = 10000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript.Effect = "Blindness";
-                                projectileScript.Begin(Player.Instance.MyTransform);
+                                projectileScriptBlindness.Damage = 10000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptBlindness.Effect = "Blindness";
+                                projectileScriptBlindness.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Fireball":
                                 Transform projectileFireball = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript2 = projectileFireball.GetComponent<Projectile>();
+                                Projectile projectileScriptFireball = projectileFireball.GetComponent<Projectile>();
                                 // The damage roll is made here, at cast time, so a character
                                 // weakened after firing still does full damage.
                                 int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
-                                projectileScript2.Effect = "Fireball";
-                                projectileScript2.Begin(Player.Instance.MyTransform);
+                                projectileScriptFireball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
+                                projectileScriptFireball.Effect = "Fireball";
+                                projectileScriptFireball.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Iceball":
                                 Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
+                                Projectile projectileScriptIceball = projectileIceball.GetComponent<Projectile>();
                                 int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
-                                projectileScript3.Effect = "Iceball";
-                                projectileScript3.Begin(Player.Instance.MyTransform);
+                                projectileScriptIceball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
+                                projectileScriptIceball.Effect = "Iceball";
+                                projectileScriptIceball.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Poison":
                                 Transform projectilePoison = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript4 = projectilePoison.GetComponent<Projectile>();
-                                projectileScript4.Damage = 11000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript4.Effect = "Poison";
-                                projectileScript4.Begin(Player.Instance.MyTransform);
+                                Projectile projectileScriptPoison = projectilePoison.GetComponent<Projectile>();
+                                projectileScriptPoison.Damage = 11000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptPoison.Effect = "Poison";
+                                projectileScriptPoison.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Weakness":
                                 Transform projectileWeakness = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript5 = projectileWeakness.GetComponent<Projectile>();
-                                projectileScript5.Damage = 12000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript5.Effect = "Weakness";
-                                projectileScript5.Begin(Player.Instance.MyTransform);
+                                Projectile projectileScriptWeakness = projectileWeakness.GetComponent<Projectile>();
+                                projectileScriptWeakness.Damage = 12000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptWeakness.Effect = "Weakness";
+                                projectileScriptWeakness.Begin(Player.Instance.MyTransform);
                                 break;
                         }
                     }
@@ -696,48 +696,48 @@ public class InterfaceResponse : MonoBehaviour
                             {
                                 case "Itm_Wand_Blindness":
                                     Transform projectileBlindness = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript = projectileBlindness.GetComponent<Projectile>();
+                                    Projectile projectileScriptBlindness = projectileBlindness.GetComponent<Projectile>();
                                     // Secondary-slot status wands add half the caster level
                                     // instead of the full level used in the primary slot. They
                                     // also set ProjectileForce to 200.
-                                    projectileScript.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript.Effect = "Blindness";
-                                    projectileScript.ProjectileForce = 200;
-                                    projectileScript.Begin(Player.Instance.MyTransform);
+                                    projectileScriptBlindness.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptBlindness.Effect = "Blindness";
+                                    projectileScriptBlindness.ProjectileForce = 200;
+                                    projectileScriptBlindness.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Fireball":
                                     Transform projectileFireball = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript2 = projectileFireball.GetComponent<Projectile>();
+                                    Projectile projectileScriptFireball = projectileFireball.GetComponent<Projectile>();
                                     int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
-                                    projectileScript2.Effect = "Fireball";
-                                    projectileScript2.ProjectileForce = 200;
-                                    projectileScript2.Begin(Player.Instance.MyTransform);
+                                    projectileScriptFireball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
+                                    projectileScriptFireball.Effect = "Fireball";
+                                    projectileScriptFireball.ProjectileForce = 200;
+                                    projectileScriptFireball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Iceball":
                                     Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
+                                    Projectile projectileScriptIceball = projectileIceball.GetComponent<Projectile>();
                                     int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
-                                    projectileScript3.Effect = "Iceball";
-                                    projectileScript3.ProjectileForce = 200;
-                                    projectileScript3.Begin(Player.Instance.MyTransform);
+                                    projectileScriptIceball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
+                                    projectileScriptIceball.Effect = "Iceball";
+                                    projectileScriptIceball.ProjectileForce = 200;
+                                    projectileScriptIceball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Poison":
                                     Transform projectilePoison = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript4 = projectilePoison.GetComponent<Projectile>();
-                                    projectileScript4.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript4.Effect = "Poison";
-                                    projectileScript4.ProjectileForce = 200;
-                                    projectileScript4.Begin(Player.Instance.MyTransform);
+                                    Projectile projectileScriptPoison = projectilePoison.GetComponent<Projectile>();
+                                    projectileScriptPoison.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptPoison.Effect = "Poison";
+                                    projectileScriptPoison.ProjectileForce = 200;
+                                    projectileScriptPoison.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Weakness":
                                     Transform projectileWeakness = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript5 = projectileWeakness.GetComponent<Projectile>();
-                                    projectileScript5.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript5.Effect = "Weakness";
-                                    projectileScript5.ProjectileForce = 200;
-                                    projectileScript5.Begin(Player.Instance.MyTransform);
+                                    Projectile projectileScriptWeakness = projectileWeakness.GetComponent<Projectile>();
+                                    projectileScriptWeakness.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptWeakness.Effect = "Weakness";
+                                    projectileScriptWeakness.ProjectileForce = 200;
+                                    projectileScriptWeakness.Begin(Player.Instance.MyTransform);
                                     break;
                             }
                         }
