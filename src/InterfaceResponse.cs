@@ -344,15 +344,15 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Short")
             {
-                range = 3;
+                range = Global.SecondaryAttackRangeShort;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Medium")
             {
-                range = 5;
+                range = Global.SecondaryAttackRangeMedium;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Long")
             {
-                range = 7;
+                range = Global.SecondaryAttackRangeLong;
             }
         }
 
@@ -448,7 +448,7 @@ public class InterfaceResponse : MonoBehaviour
                     }
                     else
                     {
-                        SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                        SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         Location.Instance.Feedback.Add(string.Format("[{0}]{1}[-] does not have enough [{2}]Mana[-] to cast that.", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                     }
                 }
@@ -463,23 +463,23 @@ public class InterfaceResponse : MonoBehaviour
                     HitResult hitResult = Utility.Hits((Party.Instance.ActiveCharacterIndex == 2 || Party.Instance.ActiveCharacterIndex == 3) ?
                         (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 1 + 6 : thaco + 1) :
                         (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco),
-                        (backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac));
+                        (backstab || monster.IsBlinded ? monster.Ac - Global.BackstabBlindedAcPenalty : monster.Ac));
 
                     if (hitResult.hit)
                     {
                         if (fists)
                         {
-                            SoundManager.PlaySFX("Punch", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                            SoundManager.PlaySFX("Punch", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         }
                         else
                         {
                             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.IsBlunt)
                             {
-                                SoundManager.PlaySFX(string.Format("MeleeHitBlunt{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                                SoundManager.PlaySFX(string.Format("MeleeHitBlunt{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             }
                             else
                             {
-                                SoundManager.PlaySFX(string.Format("MeleeHit{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                                SoundManager.PlaySFX(string.Format("MeleeHit{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             }
                         }
 
@@ -508,7 +508,7 @@ public class InterfaceResponse : MonoBehaviour
                     }
                     else
                     {
-                        SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                        SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         Location.Instance.Feedback.Add(string.Format("[{0}]{1}'s[-] attack missed the [{2}]{3}[-]!", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary, monster.Caption));
                     }
 
@@ -521,7 +521,7 @@ public class InterfaceResponse : MonoBehaviour
                 // Wands stay silent when they find no target. Only melee plays a miss sound.
                 if (fists || !Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Caption.Contains("Wand"))
                 {
-                    SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                    SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                 }
 
                 Location.Instance.Feedback.Add(string.Format("No target."));
@@ -531,11 +531,11 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (fists)
             {
-                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
             }
             else if (!Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Caption.Contains("Wand"))
             {
-                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
             }
 
             Location.Instance.Feedback.Add(string.Format("No target."));
@@ -608,7 +608,7 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Profession != "Mage")
             {
-                SoundManager.PlaySFX("ArrowFire", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX("ArrowFire", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                 // The arrow is spent before aiming, so a shot with no target still uses one.
                 Party.Instance.ArrowCount--;
                 UpdateCharacterBlockArrowCounts();
@@ -619,15 +619,15 @@ public class InterfaceResponse : MonoBehaviour
             int range = 0;
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Short")
             {
-                range = 3;
+                range = Global.SecondaryAttackRangeShort;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Medium")
             {
-                range = 5;
+                range = Global.SecondaryAttackRangeMedium;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Long")
             {
-                range = 7;
+                range = Global.SecondaryAttackRangeLong;
             }
 
             LayerMask mask = 1 << LayerMask.NameToLayer("Monster");
@@ -663,7 +663,7 @@ public class InterfaceResponse : MonoBehaviour
                         {
                             Location.Instance.Feedback.Add(string.Format("[{0}]{1}'s[-] attack hit the [{2}]Bullseye[-]!", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                             // Each bullseye hit awards 25 XP to the shooter.
-                            Party.Instance.AwardXp(25, false, Party.Instance.ActiveCharacterIndex);
+                            Party.Instance.AwardXp(Global.XpAward_Bullseye, false, Party.Instance.ActiveCharacterIndex);
 
                             Bullseye bullseyeScript = minHit.collider.gameObject.GetComponent<Bullseye>();
                             bullseyeScript.Action();
@@ -702,7 +702,7 @@ public class InterfaceResponse : MonoBehaviour
                                     // also set ProjectileForce to 200.
                                     projectileScriptBlindness.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScriptBlindness.Effect = "Blindness";
-                                    projectileScriptBlindness.ProjectileForce = 200;
+                                    projectileScriptBlindness.ProjectileForce = Global.ProjectileSpeedCast;
                                     projectileScriptBlindness.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Fireball":
@@ -711,7 +711,7 @@ public class InterfaceResponse : MonoBehaviour
                                     int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
                                     projectileScriptFireball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
                                     projectileScriptFireball.Effect = "Fireball";
-                                    projectileScriptFireball.ProjectileForce = 200;
+                                    projectileScriptFireball.ProjectileForce = Global.ProjectileSpeedCast;
                                     projectileScriptFireball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Iceball":
@@ -720,7 +720,7 @@ public class InterfaceResponse : MonoBehaviour
                                     int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
                                     projectileScriptIceball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
                                     projectileScriptIceball.Effect = "Iceball";
-                                    projectileScriptIceball.ProjectileForce = 200;
+                                    projectileScriptIceball.ProjectileForce = Global.ProjectileSpeedCast;
                                     projectileScriptIceball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Poison":
@@ -728,7 +728,7 @@ public class InterfaceResponse : MonoBehaviour
                                     Projectile projectileScriptPoison = projectilePoison.GetComponent<Projectile>();
                                     projectileScriptPoison.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScriptPoison.Effect = "Poison";
-                                    projectileScriptPoison.ProjectileForce = 200;
+                                    projectileScriptPoison.ProjectileForce = Global.ProjectileSpeedCast;
                                     projectileScriptPoison.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Weakness":
@@ -736,14 +736,14 @@ public class InterfaceResponse : MonoBehaviour
                                     Projectile projectileScriptWeakness = projectileWeakness.GetComponent<Projectile>();
                                     projectileScriptWeakness.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
                                     projectileScriptWeakness.Effect = "Weakness";
-                                    projectileScriptWeakness.ProjectileForce = 200;
+                                    projectileScriptWeakness.ProjectileForce = Global.ProjectileSpeedCast;
                                     projectileScriptWeakness.Begin(Player.Instance.MyTransform);
                                     break;
                             }
                         }
                         else
                         {
-                            SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                            SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             Location.Instance.Feedback.Add(string.Format("[{0}]{1}[-] does not have enough [{2}]Mana[-] to cast that.", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                         }
                     }
@@ -751,7 +751,7 @@ public class InterfaceResponse : MonoBehaviour
                     {
                         int thaco = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveThaco;
 
-                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac);
+                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - Global.BackstabBlindedAcPenalty : monster.Ac);
                         if (hitResult.hit)
                         {
                             int damage = 0;
