@@ -900,7 +900,7 @@ public class InterfaceResponse : MonoBehaviour
                         // count does not rise for a moment past its limit.
                         Party.Instance.Inventory.RemoveAt(Player.Instance.ActiveItemIndex);
 
-                        if (Utility.RollD100() <= 50)
+                        if (Utility.RollD100() <= Global.ConsumableBreakChanceFlask)
                         {
                             SoundManager.PlaySFX("BreakFlask", false, 1.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -952,7 +952,7 @@ public class InterfaceResponse : MonoBehaviour
                         Party.Instance.RestoreFullMP(false, _characterSheetIndex);
                         Party.Instance.Inventory.RemoveAt(Player.Instance.ActiveItemIndex);
 
-                        if (Utility.RollD100() <= 50)
+                        if (Utility.RollD100() <= Global.ConsumableBreakChanceFlask)
                         {
                             SoundManager.PlaySFX("BreakFlask", false, 1.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -2838,11 +2838,11 @@ public class InterfaceResponse : MonoBehaviour
         bool showManaShortcut = false;
         foreach (Character character in Party.Instance.Characters)
         {
-            if (Mathf.FloorToInt(character.HpRemaining * 100.0f / character.EffectiveHpTotal) <= 50 && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Health") > 0)
+            if (Mathf.FloorToInt(character.HpRemaining * 100.0f / character.EffectiveHpTotal) <= Global.PotionShortcutThreshold && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Health") > 0)
             {
                 showHealthShortcut = true;
             }
-            if (character.Profession == "Mage" && Mathf.FloorToInt(character.MpRemaining * 100.0f / character.EffectiveMpTotal) <= 50 && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Mana") > 0)
+            if (character.Profession == "Mage" && Mathf.FloorToInt(character.MpRemaining * 100.0f / character.EffectiveMpTotal) <= Global.PotionShortcutThreshold && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Mana") > 0)
             {
                 showManaShortcut = true;
             }
@@ -3040,7 +3040,7 @@ public class InterfaceResponse : MonoBehaviour
         LabelCharacterSheetArrows.text = string.Format("{0}", Party.Instance.ArrowCount);
         LabelCharacterSheetGold.text = string.Format("{0}", Party.Instance.GoldCount);
         // The totem total is a fixed 14.
-        LabelCharacterSheetTotems.text = string.Format("{0}/{1}", Party.Instance.TotemCount, 14);
+        LabelCharacterSheetTotems.text = string.Format("{0}/{1}", Party.Instance.TotemCount, Global.TotemMaximum);
         // Each stat button stays enabled while the pool holds any point. Every press spends one
         // point and raises the stat by one.
         ButtonStrengthPlus.isEnabled = Party.Instance.Characters[_characterSheetIndex].PointPool > 0 ? true : false;
@@ -3493,7 +3493,7 @@ public class InterfaceResponse : MonoBehaviour
                             Party.Instance.Inventory.Add(itemData);
 
                             int mageIndex = Party.Instance.RandomCharacterOfProfession("Mage");
-                            Party.Instance.AwardXp(15, false, mageIndex);
+                            Party.Instance.AwardXp(Global.XpAward_SkillUse, false, mageIndex);
 
                             SoundManager.PlaySFX("Potion", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -3677,7 +3677,7 @@ public class InterfaceResponse : MonoBehaviour
         SortInventoryBy(Global.Instance.SettingLastInventorySortOrder);
 
         //First pass - clear all counts.
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < Global.InventoryLimit; i++)
         {
             GameObject.Find(string.Format("LabelInventoryItemCount_{0}", i)).GetComponent<UILabel>().text = string.Empty;
         }
@@ -3721,9 +3721,9 @@ public class InterfaceResponse : MonoBehaviour
         }
 
         //Third pass - hide remainder items.
-        if (displayedItemCount < 40)
+        if (displayedItemCount < Global.InventoryLimit)
         {
-            for (int i = displayedItemCount; i < 40; i++)
+            for (int i = displayedItemCount; i < Global.InventoryLimit; i++)
             {
                 UIButton inventoryButton = GameObject.Find(string.Format("ButtonInventoryItem_{0}", i)).GetComponent<UIButton>();
                 inventoryButton.normalSprite = "Empty_Item_Frame";
@@ -3732,7 +3732,7 @@ public class InterfaceResponse : MonoBehaviour
         }
 
         // The counter shows raw list entries, so a stack of 5 arrows counts as 5 of the 40.
-        LabelInventoryCount.text = string.Format("{0}/{1}", Party.Instance.GetInventoryCount(), 40);
+        LabelInventoryCount.text = string.Format("{0}/{1}", Party.Instance.GetInventoryCount(), Global.InventoryLimit);
 
         if (withPositionReset)
         {
