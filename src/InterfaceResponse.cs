@@ -1840,8 +1840,8 @@ public class InterfaceResponse : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears every cooldown at once, without checking for death. The pending CompleteAttackN calls
-    /// still run later and find nothing left to clear.
+    /// Clears every cooldown at once, without checking for death, and cancels the pending
+    /// CompleteAttackN calls.
     /// </summary>
     public void CompleteAllAttacks()
     {

@@ -11,7 +11,7 @@ public class KMControls : MonoBehaviour
 	/// </summary>
 	private void Character0PrimaryAttack()
 	{
-		// Cooldown is checked here as well as by the caller's shortcut logic, so a press during
+		// Cooldown is checked here, not by the shortcut logic in Update, so a press during
 		// cooldown is dropped rather than queued.
 		if (!Party.Instance.Characters[0].IsCoolingDown)
 		{
