@@ -344,15 +344,15 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Short")
             {
-                range = 3;
+                range = Global.SecondaryAttackRangeShort;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Medium")
             {
-                range = 5;
+                range = Global.SecondaryAttackRangeMedium;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Range == "Long")
             {
-                range = 7;
+                range = Global.SecondaryAttackRangeLong;
             }
         }
 
@@ -404,51 +404,51 @@ public class InterfaceResponse : MonoBehaviour
                                 // Characters 0 and 2 fire from the left spawn point, 1 and 3 from
                                 // the right.
                                 Transform projectileBlindness = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript = projectileBlindness.GetComponent<Projectile>();
+                                Projectile projectileScriptBlindness = projectileBlindness.GetComponent<Projectile>();
                                 // Status wands carry a fixed base plus caster level in Damage, and
                                 // name the effect in Effect. Projectile reads both, so the bases
                                 // must stay in step with it.
-                                projectileScript.Damage = 10000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript.Effect = "Blindness";
-                                projectileScript.Begin(Player.Instance.MyTransform);
+                                projectileScriptBlindness.Damage = 10000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptBlindness.Effect = "Blindness";
+                                projectileScriptBlindness.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Fireball":
                                 Transform projectileFireball = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript2 = projectileFireball.GetComponent<Projectile>();
+                                Projectile projectileScriptFireball = projectileFireball.GetComponent<Projectile>();
                                 // The damage roll is made here, at cast time, so a character
                                 // weakened after firing still does full damage.
                                 int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
-                                projectileScript2.Effect = "Fireball";
-                                projectileScript2.Begin(Player.Instance.MyTransform);
+                                projectileScriptFireball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
+                                projectileScriptFireball.Effect = "Fireball";
+                                projectileScriptFireball.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Iceball":
                                 Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
+                                Projectile projectileScriptIceball = projectileIceball.GetComponent<Projectile>();
                                 int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
-                                projectileScript3.Effect = "Iceball";
-                                projectileScript3.Begin(Player.Instance.MyTransform);
+                                projectileScriptIceball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
+                                projectileScriptIceball.Effect = "Iceball";
+                                projectileScriptIceball.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Poison":
                                 Transform projectilePoison = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript4 = projectilePoison.GetComponent<Projectile>();
-                                projectileScript4.Damage = 11000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript4.Effect = "Poison";
-                                projectileScript4.Begin(Player.Instance.MyTransform);
+                                Projectile projectileScriptPoison = projectilePoison.GetComponent<Projectile>();
+                                projectileScriptPoison.Damage = 11000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptPoison.Effect = "Poison";
+                                projectileScriptPoison.Begin(Player.Instance.MyTransform);
                                 break;
                             case "Itm_Wand_Weakness":
                                 Transform projectileWeakness = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                Projectile projectileScript5 = projectileWeakness.GetComponent<Projectile>();
-                                projectileScript5.Damage = 12000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
-                                projectileScript5.Effect = "Weakness";
-                                projectileScript5.Begin(Player.Instance.MyTransform);
+                                Projectile projectileScriptWeakness = projectileWeakness.GetComponent<Projectile>();
+                                projectileScriptWeakness.Damage = 12000 + Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level;
+                                projectileScriptWeakness.Effect = "Weakness";
+                                projectileScriptWeakness.Begin(Player.Instance.MyTransform);
                                 break;
                         }
                     }
                     else
                     {
-                        SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                        SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         Location.Instance.Feedback.Add(string.Format("[{0}]{1}[-] does not have enough [{2}]Mana[-] to cast that.", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                     }
                 }
@@ -463,23 +463,23 @@ public class InterfaceResponse : MonoBehaviour
                     HitResult hitResult = Utility.Hits((Party.Instance.ActiveCharacterIndex == 2 || Party.Instance.ActiveCharacterIndex == 3) ?
                         (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 1 + 6 : thaco + 1) :
                         (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco),
-                        (backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac));
+                        (backstab || monster.IsBlinded ? monster.Ac - Global.BackstabBlindedAcPenalty : monster.Ac));
 
                     if (hitResult.hit)
                     {
                         if (fists)
                         {
-                            SoundManager.PlaySFX("Punch", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                            SoundManager.PlaySFX("Punch", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         }
                         else
                         {
                             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.IsBlunt)
                             {
-                                SoundManager.PlaySFX(string.Format("MeleeHitBlunt{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                                SoundManager.PlaySFX(string.Format("MeleeHitBlunt{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             }
                             else
                             {
-                                SoundManager.PlaySFX(string.Format("MeleeHit{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                                SoundManager.PlaySFX(string.Format("MeleeHit{0}", UnityEngine.Random.Range(1, 4)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             }
                         }
 
@@ -508,7 +508,7 @@ public class InterfaceResponse : MonoBehaviour
                     }
                     else
                     {
-                        SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                        SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                         Location.Instance.Feedback.Add(string.Format("[{0}]{1}'s[-] attack missed the [{2}]{3}[-]!", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary, monster.Caption));
                     }
 
@@ -521,7 +521,7 @@ public class InterfaceResponse : MonoBehaviour
                 // Wands stay silent when they find no target. Only melee plays a miss sound.
                 if (fists || !Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Caption.Contains("Wand"))
                 {
-                    SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                    SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                 }
 
                 Location.Instance.Feedback.Add(string.Format("No target."));
@@ -531,11 +531,11 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (fists)
             {
-                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
             }
             else if (!Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentPrimary.Caption.Contains("Wand"))
             {
-                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX(string.Format("MeleeMiss{0}", UnityEngine.Random.Range(1, 5)), false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
             }
 
             Location.Instance.Feedback.Add(string.Format("No target."));
@@ -608,7 +608,7 @@ public class InterfaceResponse : MonoBehaviour
         {
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Profession != "Mage")
             {
-                SoundManager.PlaySFX("ArrowFire", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                SoundManager.PlaySFX("ArrowFire", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                 // The arrow is spent before aiming, so a shot with no target still uses one.
                 Party.Instance.ArrowCount--;
                 UpdateCharacterBlockArrowCounts();
@@ -619,15 +619,15 @@ public class InterfaceResponse : MonoBehaviour
             int range = 0;
             if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Short")
             {
-                range = 3;
+                range = Global.SecondaryAttackRangeShort;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Medium")
             {
-                range = 5;
+                range = Global.SecondaryAttackRangeMedium;
             }
             else if (Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EquipmentSecondary.Range == "Long")
             {
-                range = 7;
+                range = Global.SecondaryAttackRangeLong;
             }
 
             LayerMask mask = 1 << LayerMask.NameToLayer("Monster");
@@ -663,7 +663,7 @@ public class InterfaceResponse : MonoBehaviour
                         {
                             Location.Instance.Feedback.Add(string.Format("[{0}]{1}'s[-] attack hit the [{2}]Bullseye[-]!", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                             // Each bullseye hit awards 25 XP to the shooter.
-                            Party.Instance.AwardXp(25, false, Party.Instance.ActiveCharacterIndex);
+                            Party.Instance.AwardXp(Global.XpAward_Bullseye, false, Party.Instance.ActiveCharacterIndex);
 
                             Bullseye bullseyeScript = minHit.collider.gameObject.GetComponent<Bullseye>();
                             bullseyeScript.Action();
@@ -696,54 +696,54 @@ public class InterfaceResponse : MonoBehaviour
                             {
                                 case "Itm_Wand_Blindness":
                                     Transform projectileBlindness = Instantiate(Resources.Load("Effects/Effect_Projectile_Blindness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript = projectileBlindness.GetComponent<Projectile>();
+                                    Projectile projectileScriptBlindness = projectileBlindness.GetComponent<Projectile>();
                                     // Secondary-slot status wands add half the caster level
                                     // instead of the full level used in the primary slot. They
                                     // also set ProjectileForce to 200.
-                                    projectileScript.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript.Effect = "Blindness";
-                                    projectileScript.ProjectileForce = 200;
-                                    projectileScript.Begin(Player.Instance.MyTransform);
+                                    projectileScriptBlindness.Damage = 10000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptBlindness.Effect = "Blindness";
+                                    projectileScriptBlindness.ProjectileForce = Global.ProjectileSpeedCast;
+                                    projectileScriptBlindness.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Fireball":
                                     Transform projectileFireball = Instantiate(Resources.Load("Effects/Effect_Projectile_Fireball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript2 = projectileFireball.GetComponent<Projectile>();
+                                    Projectile projectileScriptFireball = projectileFireball.GetComponent<Projectile>();
                                     int fireballDamage = GetFireballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript2.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
-                                    projectileScript2.Effect = "Fireball";
-                                    projectileScript2.ProjectileForce = 200;
-                                    projectileScript2.Begin(Player.Instance.MyTransform);
+                                    projectileScriptFireball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(fireballDamage / 2f) : fireballDamage;
+                                    projectileScriptFireball.Effect = "Fireball";
+                                    projectileScriptFireball.ProjectileForce = Global.ProjectileSpeedCast;
+                                    projectileScriptFireball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Iceball":
                                     Transform projectileIceball = Instantiate(Resources.Load("Effects/Effect_Projectile_Iceball", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript3 = projectileIceball.GetComponent<Projectile>();
+                                    Projectile projectileScriptIceball = projectileIceball.GetComponent<Projectile>();
                                     int iceballDamage = GetIceballDamage(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level, Utility.GetAbilityModifier(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveIntellect, true));
-                                    projectileScript3.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
-                                    projectileScript3.Effect = "Iceball";
-                                    projectileScript3.ProjectileForce = 200;
-                                    projectileScript3.Begin(Player.Instance.MyTransform);
+                                    projectileScriptIceball.Damage = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsWeakened ? Mathf.CeilToInt(iceballDamage / 2f) : iceballDamage;
+                                    projectileScriptIceball.Effect = "Iceball";
+                                    projectileScriptIceball.ProjectileForce = Global.ProjectileSpeedCast;
+                                    projectileScriptIceball.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Poison":
                                     Transform projectilePoison = Instantiate(Resources.Load("Effects/Effect_Projectile_Poison", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript4 = projectilePoison.GetComponent<Projectile>();
-                                    projectileScript4.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript4.Effect = "Poison";
-                                    projectileScript4.ProjectileForce = 200;
-                                    projectileScript4.Begin(Player.Instance.MyTransform);
+                                    Projectile projectileScriptPoison = projectilePoison.GetComponent<Projectile>();
+                                    projectileScriptPoison.Damage = 11000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptPoison.Effect = "Poison";
+                                    projectileScriptPoison.ProjectileForce = Global.ProjectileSpeedCast;
+                                    projectileScriptPoison.Begin(Player.Instance.MyTransform);
                                     break;
                                 case "Itm_Wand_Weakness":
                                     Transform projectileWeakness = Instantiate(Resources.Load("Effects/Effect_Projectile_Weakness", typeof(Transform)), Party.Instance.ActiveCharacterIndex == 0 || Party.Instance.ActiveCharacterIndex == 2 ? Player.Instance.ProjectileSpawnPointLeft.position : Player.Instance.ProjectileSpawnPointRight.position, Quaternion.identity) as Transform;
-                                    Projectile projectileScript5 = projectileWeakness.GetComponent<Projectile>();
-                                    projectileScript5.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
-                                    projectileScript5.Effect = "Weakness";
-                                    projectileScript5.ProjectileForce = 200;
-                                    projectileScript5.Begin(Player.Instance.MyTransform);
+                                    Projectile projectileScriptWeakness = projectileWeakness.GetComponent<Projectile>();
+                                    projectileScriptWeakness.Damage = 12000 + Mathf.CeilToInt(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Level / 2f);
+                                    projectileScriptWeakness.Effect = "Weakness";
+                                    projectileScriptWeakness.ProjectileForce = Global.ProjectileSpeedCast;
+                                    projectileScriptWeakness.Begin(Player.Instance.MyTransform);
                                     break;
                             }
                         }
                         else
                         {
-                            SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(0.85f, 1.0f), UnityEngine.Random.Range(0.85f, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
+                            SoundManager.PlaySFX("Fizzle", false, 0.0f, UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), UnityEngine.Random.Range(Global.AudioVariationLowThreshold, 1.0f), Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
                             Location.Instance.Feedback.Add(string.Format("[{0}]{1}[-] does not have enough [{2}]Mana[-] to cast that.", Global.Instance.ColorPrimary, Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].Caption, Global.Instance.ColorSecondary));
                         }
                     }
@@ -751,7 +751,7 @@ public class InterfaceResponse : MonoBehaviour
                     {
                         int thaco = Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].EffectiveThaco;
 
-                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - 6 : monster.Ac);
+                        HitResult hitResult = Utility.Hits(Party.Instance.Characters[Party.Instance.ActiveCharacterIndex].IsBlinded ? thaco + 6 : thaco, backstab || monster.IsBlinded ? monster.Ac - Global.BackstabBlindedAcPenalty : monster.Ac);
                         if (hitResult.hit)
                         {
                             int damage = 0;
@@ -900,7 +900,7 @@ public class InterfaceResponse : MonoBehaviour
                         // count does not rise for a moment past its limit.
                         Party.Instance.Inventory.RemoveAt(Player.Instance.ActiveItemIndex);
 
-                        if (Utility.RollD100() <= 50)
+                        if (Utility.RollD100() <= Global.ConsumableBreakChanceFlask)
                         {
                             SoundManager.PlaySFX("BreakFlask", false, 1.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -952,7 +952,7 @@ public class InterfaceResponse : MonoBehaviour
                         Party.Instance.RestoreFullMP(false, _characterSheetIndex);
                         Party.Instance.Inventory.RemoveAt(Player.Instance.ActiveItemIndex);
 
-                        if (Utility.RollD100() <= 50)
+                        if (Utility.RollD100() <= Global.ConsumableBreakChanceFlask)
                         {
                             SoundManager.PlaySFX("BreakFlask", false, 1.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -1840,8 +1840,8 @@ public class InterfaceResponse : MonoBehaviour
     }
 
     /// <summary>
-    /// Clears every cooldown at once, without checking for death. The pending CompleteAttackN calls
-    /// still run later and find nothing left to clear.
+    /// Clears every cooldown at once, without checking for death, and cancels the pending
+    /// CompleteAttackN calls.
     /// </summary>
     public void CompleteAllAttacks()
     {
@@ -2838,11 +2838,11 @@ public class InterfaceResponse : MonoBehaviour
         bool showManaShortcut = false;
         foreach (Character character in Party.Instance.Characters)
         {
-            if (Mathf.FloorToInt(character.HpRemaining * 100.0f / character.EffectiveHpTotal) <= 50 && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Health") > 0)
+            if (Mathf.FloorToInt(character.HpRemaining * 100.0f / character.EffectiveHpTotal) <= Global.PotionShortcutThreshold && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Health") > 0)
             {
                 showHealthShortcut = true;
             }
-            if (character.Profession == "Mage" && Mathf.FloorToInt(character.MpRemaining * 100.0f / character.EffectiveMpTotal) <= 50 && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Mana") > 0)
+            if (character.Profession == "Mage" && Mathf.FloorToInt(character.MpRemaining * 100.0f / character.EffectiveMpTotal) <= Global.PotionShortcutThreshold && !character.IsDead && Party.Instance.CountItemByCaption("Potion Of Mana") > 0)
             {
                 showManaShortcut = true;
             }
@@ -3040,7 +3040,7 @@ public class InterfaceResponse : MonoBehaviour
         LabelCharacterSheetArrows.text = string.Format("{0}", Party.Instance.ArrowCount);
         LabelCharacterSheetGold.text = string.Format("{0}", Party.Instance.GoldCount);
         // The totem total is a fixed 14.
-        LabelCharacterSheetTotems.text = string.Format("{0}/{1}", Party.Instance.TotemCount, 14);
+        LabelCharacterSheetTotems.text = string.Format("{0}/{1}", Party.Instance.TotemCount, Global.TotemMaximum);
         // Each stat button stays enabled while the pool holds any point. Every press spends one
         // point and raises the stat by one.
         ButtonStrengthPlus.isEnabled = Party.Instance.Characters[_characterSheetIndex].PointPool > 0 ? true : false;
@@ -3493,7 +3493,7 @@ public class InterfaceResponse : MonoBehaviour
                             Party.Instance.Inventory.Add(itemData);
 
                             int mageIndex = Party.Instance.RandomCharacterOfProfession("Mage");
-                            Party.Instance.AwardXp(15, false, mageIndex);
+                            Party.Instance.AwardXp(Global.XpAward_SkillUse, false, mageIndex);
 
                             SoundManager.PlaySFX("Potion", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position, null, SoundDuckingSetting.DoNotDuck, 0.0f, 1.0f);
 
@@ -3677,7 +3677,7 @@ public class InterfaceResponse : MonoBehaviour
         SortInventoryBy(Global.Instance.SettingLastInventorySortOrder);
 
         //First pass - clear all counts.
-        for (int i = 0; i < 40; i++)
+        for (int i = 0; i < Global.InventoryLimit; i++)
         {
             GameObject.Find(string.Format("LabelInventoryItemCount_{0}", i)).GetComponent<UILabel>().text = string.Empty;
         }
@@ -3721,9 +3721,9 @@ public class InterfaceResponse : MonoBehaviour
         }
 
         //Third pass - hide remainder items.
-        if (displayedItemCount < 40)
+        if (displayedItemCount < Global.InventoryLimit)
         {
-            for (int i = displayedItemCount; i < 40; i++)
+            for (int i = displayedItemCount; i < Global.InventoryLimit; i++)
             {
                 UIButton inventoryButton = GameObject.Find(string.Format("ButtonInventoryItem_{0}", i)).GetComponent<UIButton>();
                 inventoryButton.normalSprite = "Empty_Item_Frame";
@@ -3732,7 +3732,7 @@ public class InterfaceResponse : MonoBehaviour
         }
 
         // The counter shows raw list entries, so a stack of 5 arrows counts as 5 of the 40.
-        LabelInventoryCount.text = string.Format("{0}/{1}", Party.Instance.GetInventoryCount(), 40);
+        LabelInventoryCount.text = string.Format("{0}/{1}", Party.Instance.GetInventoryCount(), Global.InventoryLimit);
 
         if (withPositionReset)
         {
