@@ -121,11 +121,8 @@ public class Chain : MonoBehaviour
 		// not blocked.
 		if ( !Player.Instance.IsMoving)
 		{
-			// Hit Test
-			ScreenRaycastData data = gesture.Raycast;
-			
 			// Collider Check
-			if ( data.Hit3D.distance <= 1.0f &&
+			if ( gesture.Raycast.Hit3D.distance <= 1.0f &&
 			    Global.Instance.IsInteractionEnabled())
 			{
 				// Taps over any NGUI widget other than the root are treated as UI taps and

@@ -97,11 +97,8 @@ public class ChainTimed : MonoBehaviour
 		// enabled, and no UI widget is under the touch.
 		if ( !Player.Instance.IsMoving)
 		{
-			// Hit Test
-			ScreenRaycastData data = gesture.Raycast;
-			
 			// Collider Check
-			if ( data.Hit3D.distance <= 1.0f &&
+			if ( gesture.Raycast.Hit3D.distance <= 1.0f &&
 			    Global.Instance.IsInteractionEnabled())
 			{
 				// While busy the timer is running, so a second pull is refused with the same

@@ -85,9 +85,8 @@ public class Chest : MonoBehaviour
             return;
         }
 
-        var r = gesture.Raycast;
         // Taps on a chest more than one unit away are ignored.
-        if (r.Hit3D.distance > 1)
+        if (gesture.Raycast.Hit3D.distance > 1)
         {
             return;
         }

@@ -62,9 +62,8 @@ public class CoinSlot : MonoBehaviour
             return;
         }
 
-        var r = gesture.Raycast;
         // Taps on the slot more than one unit away are ignored.
-        if (r.Hit3D.distance > 1)
+        if (gesture.Raycast.Hit3D.distance > 1)
         {
             return;
         }
