@@ -67,7 +67,7 @@ public class Arrows : MonoBehaviour
 		if (!Player.Instance.IsMoving)
 		{
 			// Only reachable within one unit, the adjacent grid cell.
-			if (gesture.Raycast.Hit3D.distance <= 1.0f)
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
 			{
 				if (Global.Instance.IsInteractionEnabled())
 				{

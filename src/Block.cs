@@ -151,7 +151,7 @@ public class Block : MonoBehaviour
 		{
             if (!Player.Instance.IsMoving)
             {
-                if (gesture.Raycast.Hit3D.distance <= 1.0f)
+                if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
                 {
                     if (Global.Instance.IsInteractionEnabled())
                     {

@@ -100,7 +100,7 @@ public class Books : MonoBehaviour
 	{
         if (!Player.Instance.IsMoving)
         {
-            if (gesture.Raycast.Hit3D.distance <= 1.0f)
+            if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
             {
                 if (Global.Instance.IsInteractionEnabled())
                 {
@@ -110,7 +110,7 @@ public class Books : MonoBehaviour
                         // above; they add no extra condition.
                         if (Targets.Count > 0)
                         {
-                            if (gesture.Raycast.Hit3D.distance <= 1.0f)
+                            if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
                             {
                                 if (Global.Instance.IsInteractionEnabled())
                                 {

@@ -93,7 +93,7 @@ public class Bullseye : MonoBehaviour
 	{
 		// A tap counts only while the bullseye has not fired or been deactivated, and the player
 		// is standing still within 1 unit of it.
-		if ( !_isDeactivated && !Player.Instance.IsMoving && Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= 1.0f)
+		if ( !_isDeactivated && !Player.Instance.IsMoving && Vector3.Distance(MyTransform.position, Player.Instance.MyTransform.position) <= Global.TouchDistance)
 		{
 			// Feedback
 			Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] manually triggered the [{1}]Bullseye[-].", Global.Instance.ColorPrimary, Global.Instance.ColorSecondary));

@@ -122,7 +122,7 @@ public class Chain : MonoBehaviour
 		if ( !Player.Instance.IsMoving)
 		{
 			// Collider Check
-			if ( gesture.Raycast.Hit3D.distance <= 1.0f &&
+			if ( gesture.Raycast.Hit3D.distance <= Global.TouchDistance &&
 			    Global.Instance.IsInteractionEnabled())
 			{
 				// Taps over any NGUI widget other than the root are treated as UI taps and

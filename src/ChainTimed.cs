@@ -98,7 +98,7 @@ public class ChainTimed : MonoBehaviour
 		if ( !Player.Instance.IsMoving)
 		{
 			// Collider Check
-			if ( gesture.Raycast.Hit3D.distance <= 1.0f &&
+			if ( gesture.Raycast.Hit3D.distance <= Global.TouchDistance &&
 			    Global.Instance.IsInteractionEnabled())
 			{
 				// While busy the timer is running, so a second pull is refused with the same

@@ -86,7 +86,7 @@ public class Chest : MonoBehaviour
         }
 
         // Taps on a chest more than one unit away are ignored.
-        if (gesture.Raycast.Hit3D.distance > 1)
+        if (gesture.Raycast.Hit3D.distance > Global.TouchDistance)
         {
             return;
         }

@@ -63,7 +63,7 @@ public class CoinSlot : MonoBehaviour
         }
 
         // Taps on the slot more than one unit away are ignored.
-        if (gesture.Raycast.Hit3D.distance > 1)
+        if (gesture.Raycast.Hit3D.distance > Global.TouchDistance)
         {
             return;
         }

@@ -74,7 +74,7 @@ public class FloorTile : MonoBehaviour {
 			InterfaceResponse.Instance.DoubleClickObject = string.Empty;
 		}
 		else if (!Player.Instance.IsMoving) {
-			if (gesture.Raycast.Hit3D.distance <= 1.0f && Global.Instance.IsInteractionEnabled()) {
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled()) {
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root") {
 					DropActiveItem();
 				}

@@ -47,7 +47,7 @@ public class Gold : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			if (gesture.Raycast.Hit3D.distance <= 1.0f && Global.Instance.IsInteractionEnabled())
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root") // Only if we're not tapping the UI.
 				{

@@ -50,7 +50,7 @@ public class Keyhole : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			if (gesture.Raycast.Hit3D.distance <= 1.0f && Global.Instance.IsInteractionEnabled())
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root") // Only if we're not tapping the UI.
 				{
