@@ -23,15 +23,15 @@ public class Arrows : MonoBehaviour
 		// Set first so a second tap before Destroy completes cannot add arrows twice.
 		_blockAdditionalTaps = true;
 		SoundManager.PlaySFX("Arrows", false, 0.0f, 1.0f, 1.0f, Player.Instance.MyTransform.position);
-		// Each pickup always adds 6; the feedback message repeats that literal, so both must
-		// change together.
-		Party.Instance.ArrowCount += 6;
+		// Each pickup always adds Global.ArrowsPerQuiver, and the feedback message shows the
+		// same constant.
+		Party.Instance.ArrowCount += Global.ArrowsPerQuiver;
 		InterfaceResponse.Instance.UpdateCharacterBlockArrowCounts();
 		Location.Instance.Feedback.Add(
 			string.Format("The [{0}]Party[-] added [{1}]{2}[-] [{3}]Arrows[-] to their supply. Now carrying [{4}]{5}[-].",
 			Global.Instance.ColorPrimary,
 			Global.Instance.ColorPositive,
-			6,
+			Global.ArrowsPerQuiver,
 			Global.Instance.ColorSecondary,
 			Global.Instance.ColorPositive,
 			Party.Instance.ArrowCount

@@ -150,7 +150,7 @@ public class Books : MonoBehaviour
 		if (!_awardedXp)
 		{
 			_awardedXp = true;
-			Party.Instance.AwardXp(50, true, -1);
+			Party.Instance.AwardXp(Global.XpAward_Secret, true, -1);
 		}
 		Invoke("EndCooldown", 0.5f);
 	}

@@ -240,9 +240,9 @@ public class Bookshelf : MonoBehaviour
 			{
 				// Random.Range with ints excludes the top value: tier 1 gives 8 to 12, tier 2
 				// gives 18 to 22, tier 3 gives 28 to 32.
-				case 1: Quantity = UnityEngine.Random.Range(8, 13); break;
-				case 2: Quantity = UnityEngine.Random.Range(18, 23); break;
-				case 3: Quantity = UnityEngine.Random.Range(28, 33); break;
+				case 1: Quantity = UnityEngine.Random.Range(Global.GoldMinimumSmall, Global.GoldMaximumSmall); break;
+				case 2: Quantity = UnityEngine.Random.Range(Global.GoldMinimumMedium, Global.GoldMaximumMedium); break;
+				case 3: Quantity = UnityEngine.Random.Range(Global.GoldMinimumLarge, Global.GoldMaximumLarge); break;
 			}
 		}
 

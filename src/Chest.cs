@@ -137,12 +137,12 @@ public class Chest : MonoBehaviour
             SoundManager.PlaySFX("Lockpick", false, 0, 1, 1, Player.Instance.MyTransform.position);
             // The XP goes to a random Rogue before the breakage roll, so it is awarded whether or
             // not the tool breaks.
-            Party.Instance.AwardXp(15, false, Party.Instance.RandomCharacterOfProfession("Rogue"));
+            Party.Instance.AwardXp(Global.XpAward_SkillUse, false, Party.Instance.RandomCharacterOfProfession("Rogue"));
 
             _isLocked = false;
 
             // The "Rogue's Toolkit" can actually break during use
-            if (Utility.RollD100() <= 50 && PreservesTool == false)
+            if (Utility.RollD100() <= Global.ConsumableBreakChanceLockpick && PreservesTool == false)
             {
                 Location.Instance.Feedback.Add(string.Format("The [{0}]Chest[-] lock has been picked, but the [{1}]Rogue's Toolkit[-] broke!", Global.Instance.ColorSecondary, Global.Instance.ColorSecondary));
                 SoundManager.PlaySFX("BreakSmall", false, 0.5f, 1, 1, Player.Instance.MyTransform.position);
@@ -331,7 +331,7 @@ public class Chest : MonoBehaviour
 
         // The limit is 40 slots. For example, 38 carried plus 3 counted makes 41, so the take is
         // refused.
-        if (Party.Instance.GetInventoryCount() + countItems > 40)
+        if (Party.Instance.GetInventoryCount() + countItems > Global.InventoryLimit)
         {
             SoundManager.PlaySFX("Negative", false, 0, 1, 1, Player.Instance.MyTransform.position);
             Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] cannot carry that many items!", Global.Instance.ColorPrimary));
@@ -382,11 +382,11 @@ public class Chest : MonoBehaviour
                 SoundManager.PlaySFX("Arrows", false, 0, 1, 1, Player.Instance.MyTransform.position);
                 // A quiver item becomes 6 arrows in the shared count and never enters the
                 // inventory.
-                Party.Instance.ArrowCount += 6; // A "quiver of arrows" represents "6 arrows"
+                Party.Instance.ArrowCount += Global.ArrowsPerQuiver; // A "quiver of arrows" represents "6 arrows"
                 InterfaceResponse.Instance.UpdateCharacterBlockArrowCounts();
 
                 Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] added [{1}]{2}[-] [{3}]Arrows[-] to their supply. Now carrying [{4}]{5}[-].",
-                                                             Global.Instance.ColorPrimary, Global.Instance.ColorPositive, 6, Global.Instance.ColorSecondary, Global.Instance.ColorPositive,
+                                                             Global.Instance.ColorPrimary, Global.Instance.ColorPositive, Global.ArrowsPerQuiver, Global.Instance.ColorSecondary, Global.Instance.ColorPositive,
                                                              Party.Instance.ArrowCount));
             }
             else
@@ -466,11 +466,11 @@ public class Chest : MonoBehaviour
         else if (itemName.Contains("Arrows") == true) // It's dumb to have this as an actual item because it's hard to keep track of for the player, so just add "arrows" to the global arrow count
         {
             SoundManager.PlaySFX("Arrows", false, 0, 1, 1, Player.Instance.MyTransform.position);
-            Party.Instance.ArrowCount += 6; // A "quiver of arrows" represents "6 arrows"
+            Party.Instance.ArrowCount += Global.ArrowsPerQuiver; // A "quiver of arrows" represents "6 arrows"
             InterfaceResponse.Instance.UpdateCharacterBlockArrowCounts();
 
             Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] added [{1}]{2}[-] [{3}]Arrows[-] to their supply. Now carrying [{4}]{5}[-].",
-                                                         Global.Instance.ColorPrimary, Global.Instance.ColorPositive, 6, Global.Instance.ColorSecondary, Global.Instance.ColorPositive,
+                                                         Global.Instance.ColorPrimary, Global.Instance.ColorPositive, Global.ArrowsPerQuiver, Global.Instance.ColorSecondary, Global.Instance.ColorPositive,
                                                          Party.Instance.ArrowCount));
 
             itemTaken = true;

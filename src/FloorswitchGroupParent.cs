@@ -38,7 +38,7 @@ public class FloorswitchGroupParent : MonoBehaviour {
 		}
 		
 		if (resolved) {
-			Party.Instance.AwardXp(75, true, -1);
+			Party.Instance.AwardXp(Global.XpAward_Puzzle, true, -1);
 			
 			StartCoroutine(Location.Instance.ActionTargets(Targets, 0.5f));
 			

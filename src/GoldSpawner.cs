@@ -70,15 +70,15 @@ public class GoldSpawner : MonoBehaviour
 				case 1:
 				// Small pile gives 8 to 12, medium 18 to 22, large 28 to 32, since the upper bound
 				// is exclusive.
-				Quantity = Random.Range(8, 13);
+				Quantity = Random.Range(Global.GoldMinimumSmall, Global.GoldMaximumSmall);
 				break;
 
 				case 2:
-				Quantity = Random.Range(18, 23);
+				Quantity = Random.Range(Global.GoldMinimumMedium, Global.GoldMaximumMedium);
 				break;
 
 				case 3:
-				Quantity = Random.Range(28, 33);
+				Quantity = Random.Range(Global.GoldMinimumLarge, Global.GoldMaximumLarge);
 				break;
 			}
 		}
