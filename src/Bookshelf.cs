@@ -202,8 +202,8 @@ public class Bookshelf : MonoBehaviour
 	/// </summary>
 	protected void Start()
 	{
-		// Randomise quantity (1, 2, 3)
-		int quantity = (MaxGold) ? 3 : UnityEngine.Random.Range(1, 4);
+		// Randomise size (1, 2, 3)
+		int size = (MaxGold) ? 3 : UnityEngine.Random.Range(1, 4);
 
 		// Is Taken
 		if ( SaveLoad.Instance.KeyExistsBool(string.Format("{0}:IsTaken", MyRecordable.GlobalId)))
@@ -231,12 +231,12 @@ public class Bookshelf : MonoBehaviour
 			// A loaded Quantity keeps the earlier amount, and the gold prefab size below follows
 			// it: 8 to 12 is tier 1, 18 to 22 tier 2, 28 to 32 tier 3.
 			Quantity = SaveLoad.Instance.LoadInt(string.Format("{0}:Quantity", MyRecordable.GlobalId));
-			quantity = (Quantity + 2) / 10;
+			size = (Quantity + 2) / 10;
 		} 
 		else
 		{
 			// Random Quantity
-			switch ( quantity )
+			switch ( size )
 			{
 				// Random.Range with ints excludes the top value: tier 1 gives 8 to 12, tier 2
 				// gives 18 to 22, tier 3 gives 28 to 32.
@@ -270,7 +270,7 @@ public class Bookshelf : MonoBehaviour
 			if ( IsGold )
 			{
 				// Type
-				switch ( quantity )
+				switch ( size )
 				{
 					// The prefab size follows the rolled tier: small for 1, medium for 2, large
 					// for 3.

@@ -271,15 +271,15 @@ public class Chest : MonoBehaviour
         _remainingItems = string.Empty;
         if (RemainingItems.Count > 0)
         {
-            foreach (var i in RemainingItems)
+            foreach (var itemName in RemainingItems)
             {
                 if (_remainingItems.Length == 0)
                 {
-                    _remainingItems = i;
+                    _remainingItems = itemName;
                 }
                 else
                 {
-                    _remainingItems = string.Format("{0},{1}", _remainingItems, i);
+                    _remainingItems = string.Format("{0},{1}", _remainingItems, itemName);
                 }
             }
         }
@@ -294,36 +294,36 @@ public class Chest : MonoBehaviour
     {
         // Make sure Party is not carrying too much
         var countItems = 0;
-        foreach (var i in RemainingItems)
+        foreach (var itemName in RemainingItems)
         {
             // Gold is not an item, so do not count it
-            if (i.Contains("Gold") == false && i.Contains("Arrows") == false && i.Contains("Totem") == false)
+            if (itemName.Contains("Gold") == false && itemName.Contains("Arrows") == false && itemName.Contains("Totem") == false)
             {
                 countItems++;
             }
 
             // We always collect Potions, so do not count them if Party already has some
-            if (i.Contains("Itm_Potion_Empty") == true && Party.Instance.HasItem(i) == true)
+            if (itemName.Contains("Itm_Potion_Empty") == true && Party.Instance.HasItem(itemName) == true)
             {
                 countItems--;
             }
-            if (i.Contains("Itm_Potion_Health") == true && Party.Instance.HasItem(i) == true)
+            if (itemName.Contains("Itm_Potion_Health") == true && Party.Instance.HasItem(itemName) == true)
             {
                 countItems--;
             }
-            if (i.Contains("Itm_Potion_Mana") == true && Party.Instance.HasItem(i) == true)
+            if (itemName.Contains("Itm_Potion_Mana") == true && Party.Instance.HasItem(itemName) == true)
             {
                 countItems--;
             }
 
             // We always collect Pickaxes, so do not count them if Party already has some
-            if (i.Contains("Itm_Pickaxe") == true && Party.Instance.HasItem(i) == true)
+            if (itemName.Contains("Itm_Pickaxe") == true && Party.Instance.HasItem(itemName) == true)
             {
                 countItems--;
             }
 
             // We always collect Thieves Tools, so do not count them if Party already has some
-            if (i.Contains("Itm_Thieves_Tools") == true && Party.Instance.HasItem(i) == true)
+            if (itemName.Contains("Itm_Thieves_Tools") == true && Party.Instance.HasItem(itemName) == true)
             {
                 countItems--;
             }
@@ -339,22 +339,22 @@ public class Chest : MonoBehaviour
         }
 
         // Give each item to the Party
-        foreach (var i in RemainingItems)
+        foreach (var itemName in RemainingItems)
         {
-            if (i.Contains("Gold") == true)
+            if (itemName.Contains("Gold") == true)
             {
                 var goldAmount = 0;
-                if (i == "Itm_Gold_Small")
+                if (itemName == "Itm_Gold_Small")
                 {
                     // Random.Range with ints excludes its upper bound, so the piles give 5–10,
                     // 11–25 and 26–40 gold. Any other name containing "Gold" adds 0.
                     goldAmount = UnityEngine.Random.Range(5, 11);
                 }
-                else if (i == "Itm_Gold_Medium")
+                else if (itemName == "Itm_Gold_Medium")
                 {
                     goldAmount = UnityEngine.Random.Range(11, 26);
                 }
-                else if (i == "Itm_Gold_Large")
+                else if (itemName == "Itm_Gold_Large")
                 {
                     goldAmount = UnityEngine.Random.Range(26, 41);
                 }
@@ -367,7 +367,7 @@ public class Chest : MonoBehaviour
                                                              Global.Instance.ColorPrimary, Global.Instance.ColorPositive, goldAmount, Global.Instance.ColorSecondary,
                                                              Global.Instance.ColorSecondary, Global.Instance.ColorPositive, Party.Instance.GoldCount));
             }
-            else if (i.Contains("Totem") == true)
+            else if (itemName.Contains("Totem") == true)
             {
                 SoundManager.PlaySFX("Secret", false, 0, 1, 1, Player.Instance.MyTransform.position);
                 // Each statue found raises TotemCount by one, and the message shows that count as
@@ -377,7 +377,7 @@ public class Chest : MonoBehaviour
                                                              Global.Instance.ColorPrimary, Global.Instance.ColorSecondary, Global.Instance.ColorSecondary, Global.Instance.ColorPositive,
                                                              Party.Instance.TotemCount));
             }
-            else if (i.Contains("Arrows") == true) // It's dumb to have this as an actual item because it's hard to keep track of for the player, so just add "arrows" to the global arrow count
+            else if (itemName.Contains("Arrows") == true) // It's dumb to have this as an actual item because it's hard to keep track of for the player, so just add "arrows" to the global arrow count
             {
                 SoundManager.PlaySFX("Arrows", false, 0, 1, 1, Player.Instance.MyTransform.position);
                 // A quiver item becomes 6 arrows in the shared count and never enters the
@@ -391,7 +391,7 @@ public class Chest : MonoBehaviour
             }
             else
             {
-                var item = Global.Instance.CreateItemDataFromPrefab(i);
+                var item = Global.Instance.CreateItemDataFromPrefab(itemName);
 
                 Party.Instance.Inventory.Add(item);
                 Location.Instance.Feedback.Add(string.Format("The [{0}]Party[-] took a [{1}]{2}[-] from the [{3}]Chest[-].", Global.Instance.ColorPrimary, Global.Instance.ColorSecondary, item.Caption, Global.Instance.ColorSecondary));
@@ -609,35 +609,35 @@ public class Chest : MonoBehaviour
             // "GridChestContent" must be active when this runs, or Find returns null.
             var chestEntry = GameObject.Find("ChestEntry") as GameObject;
 
-            foreach (var i in RemainingItems)
+            foreach (var itemName in RemainingItems)
             {
-                if (i.Contains("Gold") == true)
+                if (itemName.Contains("Gold") == true)
                 {
                     // Add "Gold" but disable dragging of Gold into inventory
                     var entryObject = NGUITools.AddChild(panel, chestEntry);
-                    entryObject.GetComponent<UIButton>().normalSprite = i;
+                    entryObject.GetComponent<UIButton>().normalSprite = itemName;
                     // The row is named after the prefab name so RemoveFromChest and TakeItem can
                     // find it again.
-                    entryObject.name = i;
+                    entryObject.name = itemName;
                     var script = entryObject.GetComponent<ChestEntry>();
                     script.Caption = "Gold";
                     script.Description = string.Format("A pile of glimmering [{0}]Gold Coins[-].", Global.Instance.ColorSecondary);
                 }
-                else if (i.Contains("Totem") == true)
+                else if (itemName.Contains("Totem") == true)
                 {
                     // Add as a special option (not an item for the inventory)
                     var entryObject = NGUITools.AddChild(panel, chestEntry);
-                    entryObject.GetComponent<UIButton>().normalSprite = i;
-                    entryObject.name = i;
+                    entryObject.GetComponent<UIButton>().normalSprite = itemName;
+                    entryObject.name = itemName;
                     var script = entryObject.GetComponent<ChestEntry>();
                     script.Caption = "Totem";
                     script.Description = string.Format("It's a [{0}]Statue of Andokost[-]!", Global.Instance.ColorSecondary);
                 }
-                else if (i.Contains("Arrows") == true) // It's dumb to have this as an actual item because it's hard to keep track of for the player, so just add "arrows" to the global arrow count
+                else if (itemName.Contains("Arrows") == true) // It's dumb to have this as an actual item because it's hard to keep track of for the player, so just add "arrows" to the global arrow count
                 {
                     var entryObject = NGUITools.AddChild(panel, chestEntry);
-                    entryObject.GetComponent<UIButton>().normalSprite = i;
-                    entryObject.name = i;
+                    entryObject.GetComponent<UIButton>().normalSprite = itemName;
+                    entryObject.name = itemName;
                     var script = entryObject.GetComponent<ChestEntry>();
                     script.Caption = "Arrows";
                     script.Description = string.Format("A quiver containing some [{0}]Arrows[-].", Global.Instance.ColorSecondary);
@@ -646,11 +646,11 @@ public class Chest : MonoBehaviour
                 {
                     // Ordinary items are built from their prefab only to read the caption and
                     // description for the row.
-                    var item = Global.Instance.CreateItemDataFromPrefab(i);
+                    var item = Global.Instance.CreateItemDataFromPrefab(itemName);
 
                     var entryObject = NGUITools.AddChild(panel, chestEntry);
-                    entryObject.GetComponent<UIButton>().normalSprite = i;
-                    entryObject.name = i;
+                    entryObject.GetComponent<UIButton>().normalSprite = itemName;
+                    entryObject.name = itemName;
 
                     var script = entryObject.GetComponent<ChestEntry>();
                     script.Caption = item.Caption;

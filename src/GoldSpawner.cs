@@ -85,41 +85,41 @@ public class GoldSpawner : MonoBehaviour
 
 		if (!IsTaken)
 		{
-			Transform instantiator = null;
+			Transform item = null;
 			switch (size)
 			{
 				case 1:
-				instantiator = Instantiate(Resources.Load("Items/Itm_Gold_Small", typeof(Transform))) as Transform;
+				item = Instantiate(Resources.Load("Items/Itm_Gold_Small", typeof(Transform))) as Transform;
 				break;
 
 				case 2:
-				instantiator = Instantiate(Resources.Load("Items/Itm_Gold_Medium", typeof(Transform))) as Transform;
+				item = Instantiate(Resources.Load("Items/Itm_Gold_Medium", typeof(Transform))) as Transform;
 				break;
 
 				case 3:
-				instantiator = Instantiate(Resources.Load("Items/Itm_Gold_Large", typeof(Transform))) as Transform;
+				item = Instantiate(Resources.Load("Items/Itm_Gold_Large", typeof(Transform))) as Transform;
 				break;
 			}
 
-			if (instantiator != null)
+			if (item != null)
 			{
-				instantiator.GetComponent<Gold>().Quantity = Quantity;
+				item.GetComponent<Gold>().Quantity = Quantity;
 
 				if (AtZeroPosition)
 				{
-					instantiator.position = MyTransform.position;
+					item.position = MyTransform.position;
 				}
 				else
 				{
-					float midpoint1;
-					float midpoint2;
+					float offsetX;
+					float offsetZ;
 
 					// Offsets are in world units around the spawner; FavourCenter keeps both
 					// within 0.1.
 					if (FavourCenter)
 					{
-						midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
-						midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+						offsetX = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+						offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
 					}
 					else
 					{
@@ -127,23 +127,23 @@ public class GoldSpawner : MonoBehaviour
 						// 0.2, so the pile lands near one edge of the cell rather than a corner.
 						if (Utility.FiftyFifty())
 						{
-							midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.35f, 0.45f) : Random.Range(-0.35f, -0.45f);
-							midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.2f) : Random.Range(-0.0f, -0.2f);
+							offsetX = Utility.FiftyFifty() == true ? Random.Range(0.35f, 0.45f) : Random.Range(-0.35f, -0.45f);
+							offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.2f) : Random.Range(-0.0f, -0.2f);
 						}
 						else
 						{
-							midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.2f) : Random.Range(-0.0f, -0.2f);
-							midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.35f, 0.45f) : Random.Range(-0.35f, -0.45f);
+							offsetX = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.2f) : Random.Range(-0.0f, -0.2f);
+							offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.35f, 0.45f) : Random.Range(-0.35f, -0.45f);
 						}					
 					}
 
-					instantiator.position = new Vector3(MyTransform.position.x + midpoint1, 0.0f, MyTransform.position.z + midpoint2);
+					item.position = new Vector3(MyTransform.position.x + offsetX, 0.0f, MyTransform.position.z + offsetZ);
 				}
 
 				// Only the yaw is randomised; the spawner's x and z tilt are kept.
-				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
+				item.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
 				// Parenting is what lets Gold report SpawnTaken back to this spawner.
-				instantiator.parent = MyTransform;
+				item.parent = MyTransform;
 			}
 		}
 	}

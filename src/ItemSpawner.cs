@@ -51,13 +51,13 @@ public class ItemSpawner : MonoBehaviour
 
 		if (!IsTaken)
 		{
-			Transform instantiator = null;
+			Transform item = null;
 
 			// A single entry is used directly and is never recorded in SpawnedItem.
 			if (Items.Count == 1)
 			{
-				instantiator = Instantiate(Resources.Load(string.Format("Items/{0}", Items[0]), typeof(Transform))) as Transform;
-				instantiator.name = Items[0];
+				item = Instantiate(Resources.Load(string.Format("Items/{0}", Items[0]), typeof(Transform))) as Transform;
+				item.name = Items[0];
 			}
 			else if (SpawnedItem.Length > 0)
 			{
@@ -66,8 +66,8 @@ public class ItemSpawner : MonoBehaviour
 				{
 					if (Items[i] == SpawnedItem)
 					{
-						instantiator = Instantiate(Resources.Load(string.Format("Items/{0}", Items[i]), typeof(Transform))) as Transform;
-						instantiator.name = Items[i];
+						item = Instantiate(Resources.Load(string.Format("Items/{0}", Items[i]), typeof(Transform))) as Transform;
+						item.name = Items[i];
 						break;
 					}
 				}
@@ -77,21 +77,21 @@ public class ItemSpawner : MonoBehaviour
 				// Integer Random.Range excludes Items.Count, so every index is valid; an empty
 				// list throws here.
 				int index = Random.Range(0, Items.Count);
-				instantiator = Instantiate(Resources.Load(string.Format("Items/{0}", Items[index]), typeof(Transform))) as Transform;
-				instantiator.name = Items[index];
+				item = Instantiate(Resources.Load(string.Format("Items/{0}", Items[index]), typeof(Transform))) as Transform;
+				item.name = Items[index];
 				// Remembered so a reload shows the same item instead of rerolling.
 				SpawnedItem = Items[index];
 			}
 							 
-			if (instantiator != null)
+			if (item != null)
 			{
-				float midpoint1;
-				float midpoint2;
+				float offsetX;
+				float offsetZ;
 
 				if (FavourCenter)
 				{
-					midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
-					midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+					offsetX = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+					offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
 				}
 				else
 				{
@@ -99,20 +99,20 @@ public class ItemSpawner : MonoBehaviour
 					{
 						// One axis is offset 0.2 to 0.35 and the other within 0.1, a tighter
 						// spread than gold.
-						midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.2f, 0.35f) : Random.Range(-0.2f, -0.35f);
-						midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+						offsetX = Utility.FiftyFifty() == true ? Random.Range(0.2f, 0.35f) : Random.Range(-0.2f, -0.35f);
+						offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
 					}
 					else
 					{
-						midpoint1 = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
-						midpoint2 = Utility.FiftyFifty() == true ? Random.Range(0.2f, 0.35f) : Random.Range(-0.2f, -0.35f);
+						offsetX = Utility.FiftyFifty() == true ? Random.Range(0.0f, 0.1f) : Random.Range(-0.0f, -0.1f);
+						offsetZ = Utility.FiftyFifty() == true ? Random.Range(0.2f, 0.35f) : Random.Range(-0.2f, -0.35f);
 					}					
 				}
 
-				instantiator.position = new Vector3(MyTransform.position.x + midpoint1, 0.0f, MyTransform.position.z + midpoint2);
-				instantiator.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
+				item.position = new Vector3(MyTransform.position.x + offsetX, 0.0f, MyTransform.position.z + offsetZ);
+				item.eulerAngles = new Vector3(MyTransform.eulerAngles.x, Random.Range(0.0f, 360.0f), MyTransform.eulerAngles.z);
 				// Parenting lets Item report SpawnTaken back to this spawner.
-				instantiator.parent = MyTransform;
+				item.parent = MyTransform;
 			}
 		}
 	}
