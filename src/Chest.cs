@@ -206,7 +206,7 @@ public class Chest : MonoBehaviour
     {
         // This only finds the grid while it is active, because GameObject.Find skips inactive
         // objects.
-        var panel = GameObject.Find("GridChestContent") as GameObject;
+        var panel = GameObject.Find("GridChestContent");
 
         // With an empty name, every grid entry and every list entry is removed.
         if (itemName.Length == 0)
@@ -603,11 +603,11 @@ public class Chest : MonoBehaviour
             // Pull up the Chest Interface and populate it
             InterfaceResponse.Instance.ChestContentShow();
 
-            var panel = GameObject.Find("GridChestContent") as GameObject;
+            var panel = GameObject.Find("GridChestContent");
             var grid = panel.GetComponent<UIGrid>();
             // The "ChestEntry" object is the template cloned for every grid row. It and
             // "GridChestContent" must be active when this runs, or Find returns null.
-            var chestEntry = GameObject.Find("ChestEntry") as GameObject;
+            var chestEntry = GameObject.Find("ChestEntry");
 
             foreach (var itemName in RemainingItems)
             {
