@@ -100,7 +100,7 @@ public class Books : MonoBehaviour
 	{
         if (!Player.Instance.IsMoving)
         {
-            if (gesture.Raycast.Hit3D.distance <= 1.0f)
+            if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
             {
                 if (Global.Instance.IsInteractionEnabled())
                 {
@@ -110,7 +110,7 @@ public class Books : MonoBehaviour
                         // above; they add no extra condition.
                         if (Targets.Count > 0)
                         {
-                            if (gesture.Raycast.Hit3D.distance <= 1.0f)
+                            if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
                             {
                                 if (Global.Instance.IsInteractionEnabled())
                                 {
@@ -150,7 +150,7 @@ public class Books : MonoBehaviour
 		if (!_awardedXp)
 		{
 			_awardedXp = true;
-			Party.Instance.AwardXp(50, true, -1);
+			Party.Instance.AwardXp(Global.XpAward_Secret, true, -1);
 		}
 		Invoke("EndCooldown", 0.5f);
 	}
