@@ -97,7 +97,7 @@ public class Door : MonoBehaviour {
 			else {
 				// Sound plays only within 7 units of the player. DM doors always sound when
 				// opening.
-				if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 7.0f) {
+				if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionLong) {
 					SoundManager.PlaySFX("Door", false, 0.0f, 1.0f, 1.0f, MyTransform.position);
 				}
 				
@@ -123,7 +123,7 @@ public class Door : MonoBehaviour {
 				if (IsDmDoor) {
 					SoundManager.PlaySFX("DM_Door", false, 0.0f, 1.0f, 1.0f, MyTransform.position);
 				}
-				else if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 7.0f) {
+				else if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionLong) {
 					SoundManager.PlaySFX("Door", false, 0.0f, 1.0f, 1.0f, MyTransform.position);
 				}
 				

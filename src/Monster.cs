@@ -553,7 +553,7 @@ public class Monster : MonoBehaviour
         Vector3 endPosition = MyTransform.position + (MyTransform.forward * 1f);
         float movementDuration = 0f;
 
-        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
+        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionMedium)
         {
             SoundManager.PlaySFX(Caption + "_Walk", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }
@@ -810,7 +810,7 @@ public class Monster : MonoBehaviour
         MyTransform.Rotate(0f, -90f, 0f);
         Quaternion endRotation = MyTransform.rotation;
 
-        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
+        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionMedium)
         {
             SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }
@@ -872,7 +872,7 @@ public class Monster : MonoBehaviour
         MyTransform.Rotate(0f, 90f, 0f);
         Quaternion endRotation = MyTransform.rotation;
 
-        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= 5f)
+        if (Vector3.Distance(Player.Instance.MyTransform.position, MyTransform.position) <= Global.AudioOcclusionMedium)
         {
             SoundManager.PlaySFX(Caption + "_Turn", false, 0f, Random.Range(Global.AudioVariationLowThreshold, 1f), Random.Range(Global.AudioVariationLowThreshold, 1f), MyTransform.position, null, SoundDuckingSetting.DoNotDuck);
         }

@@ -35,7 +35,7 @@ public class Projectile : MonoBehaviour
 	{
 		// Launch sound plays only within 5 units of the player; pitch and volume vary between 0.85
 		// and 1.0.
-		if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5.0f)
+		if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
 			SoundManager.PlaySFX(SoundStart, false, 0, Random.Range(Global.AudioVariationLowThreshold, 1.0f), Random.Range(Global.AudioVariationLowThreshold, 1.0f), _myTransform.position);
 	
 		_myRigidbody.AddForce (forceDirection.forward * ProjectileForce);
@@ -43,7 +43,7 @@ public class Projectile : MonoBehaviour
 	
 	public void SelfDestruct ()
 	{
-		if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= 5.0f)
+		if (Vector3.Distance(Player.Instance.MyTransform.position, _myTransform.position) <= Global.AudioOcclusionMedium)
 			SoundManager.PlaySFX(SoundEnd, false, 0, Random.Range(Global.AudioVariationLowThreshold, 1.0f), Random.Range(Global.AudioVariationLowThreshold, 1.0f), _myTransform.position);
 	
 		// Explosion prefab path is built from Effect, e.g. Effect "Fire" loads
