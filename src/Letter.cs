@@ -11,8 +11,7 @@ public class Letter : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			ScreenRaycastData rcd = gesture.Raycast; // Get raycast direction
-			if (rcd.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				// Reading ignores held items and has no distance beyond the tap range check.
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root") // Only if we're not tapping the UI.

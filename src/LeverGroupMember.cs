@@ -92,10 +92,9 @@ public class LeverGroupMember : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			ScreenRaycastData _raycast = gesture.Raycast;
 			// Only taps whose hit lies within one unit of the camera count, which keeps
 			// interaction to adjacent props.
-			if (_raycast.Hit3D.distance <= Global.TouchDistance)
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
 			{
 				if (Global.Instance.IsInteractionEnabled())
 				{

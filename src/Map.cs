@@ -50,8 +50,7 @@ public class Map : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			ScreenRaycastData raycast = gesture.Raycast;
-			if (raycast.Hit3D.distance <= Global.TouchDistance)
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
 			{
 				if (Global.Instance.IsInteractionEnabled())
 				{

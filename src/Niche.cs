@@ -124,9 +124,8 @@ public class Niche : MonoBehaviour
     if (!Player.Instance.IsMoving)
     {
       // This will ensure we tapped closely to this collider, rather than through it or somewhere near it
-      ScreenRaycastData screenRaycastData = gesture.Raycast;
       // Hits farther than 1 unit away are ignored, so taps through or near the niche do nothing.
-      if (screenRaycastData.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
+      if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
       {
         // Ignores taps that land on NGUI widgets other than the root.
         if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")

@@ -24,10 +24,9 @@ public class Ornamentation : MonoBehaviour
     if (!Player.Instance.IsMoving)
     {
       // This will ensure we tapped closely to this collider, rather than through it or somewhere near it
-      ScreenRaycastData screenRaycastData = gesture.Raycast;
       // Hits farther than 1 unit away are ignored, so taps through or near the decoration do
       // nothing.
-      if (screenRaycastData.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
+      if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
       {
         if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
         {

@@ -92,9 +92,8 @@ public class PushButton : MonoBehaviour
 		if (Player.Instance.IsMoving)
 			return;
 		
-		ScreenRaycastData data = gesture.Raycast;
 		// Taps only count within 1 unit of the hit point.
-		if (data.Hit3D.distance <= Global.TouchDistance)
+		if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;

@@ -84,8 +84,7 @@ public class PushButtonGroupMember : MonoBehaviour
 		if (Player.Instance.IsMoving)
 			return;
 		
-		ScreenRaycastData data = gesture.Raycast;
-		if (data.Hit3D.distance <= Global.TouchDistance)
+		if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance)
 		{
 			if (!Global.Instance.IsInteractionEnabled())
 				return;

@@ -12,8 +12,7 @@ public class Sign : MonoBehaviour
 	{
 		if (!Player.Instance.IsMoving)
 		{
-			ScreenRaycastData rcd = gesture.Raycast; // Get raycast direction
-			if (rcd.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
+			if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
 			{
 				if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root") // Only if we're not tapping the UI.
 				{

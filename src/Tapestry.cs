@@ -42,11 +42,9 @@ public class Tapestry : MonoBehaviour {
 
     private void OnTap(TapGesture gesture) {
         if(!Player.Instance.IsMoving) {
-            ScreenRaycastData raycast = gesture.Raycast;
-
             // The tap must hit within one unit of the player, and only while interaction is
             // enabled.
-            if(raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled()) {
+            if(gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled()) {
                 // Ignores taps that land on an NGUI widget other than the UI root.
                 if(UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
                     Action();

@@ -85,9 +85,7 @@ public class Torch : MonoBehaviour
     {
         if (!Player.Instance.IsMoving)
         {
-            ScreenRaycastData raycast = gesture.Raycast;
-
-            if (raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
+            if (gesture.Raycast.Hit3D.distance <= Global.TouchDistance && Global.Instance.IsInteractionEnabled())
             {
                 if (UICamera.hoveredObject == null || UICamera.hoveredObject.name == "UI Root")
                 {
